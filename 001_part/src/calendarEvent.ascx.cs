@@ -31,14 +31,6 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
         }
     }
 
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return (ASP.global_asax)this.Context.ApplicationInstance;
-        }
-    }
-
     public bool Reloaded
     {
         get

@@ -32,7 +32,7 @@ public partial class controls_module_medicalOverview : UserControl
         get { if (ViewState["surfaceItemId"] == null) return 0; else return (int)ViewState["surfaceItemId"]; }
         set { ViewState["surfaceItemId"] = value; }
     }
-    public void ReloadControl(oSurfaceFieldData controlFieldData)
+    public void ReloadControl(oSurfaceFieldData controlFieldData, bool alternateView = false)
     {
         try
         {

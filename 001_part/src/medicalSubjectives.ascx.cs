@@ -138,13 +138,13 @@ public partial class controls_module_medicalSubjectives : System.Web.UI.UserCont
                 RadHtmlChart chart = new RadHtmlChart();
 
                 chart.ID = "ScatterChart";
-                chart.Legend.Appearance.Position = HtmlChart.ChartLegendPosition.Bottom;
+                chart.Legend.Appearance.Position = ChartLegendPosition.Bottom;
                 chart.CssClass = "scatterChart";
                 chart.PlotArea.XAxis.TitleAppearance.Text = "Complaints";
-                chart.PlotArea.XAxis.Type = HtmlChart.AxisType.Date;
+                chart.PlotArea.XAxis.Type = AxisType.Date;
                 chart.PlotArea.XAxis.MinorGridLines.Visible = false;
                 chart.PlotArea.XAxis.MajorGridLines.Visible = false;
-                chart.PlotArea.XAxis.BaseUnit = HtmlChart.DateTimeBaseUnit.Weeks;
+                chart.PlotArea.XAxis.BaseUnit = DateTimeBaseUnit.Weeks;
                 chart.PlotArea.XAxis.LabelsAppearance.DataFormatString = "{0:dd/MM/yy}";
 
                 chart.PlotArea.YAxis.TitleAppearance.Text = "Score";

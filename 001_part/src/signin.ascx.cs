@@ -33,14 +33,14 @@ public partial class controls_module_signin : System.Web.UI.UserControl
 
             // Only active surfaces named PatientProfile are searched. Each one's full data table
             // is then loaded and scanned row by row.
-            List<object> lstSurfaces = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name,isActive", "PatientProfile,1", "", "pal_", false);
+            System.Collections.ArrayList lstSurfaces = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name,isActive", "PatientProfile,1", "", "pal_", false);
             foreach (object obj in lstSurfaces)
             {
                 DataTable table = framework_business.xData.GetSurfaceDataAll(((oSurface)obj).recId, true, false);
                 // Surfaces that lack any of the three columns are skipped, so a surface with
                 // another layout never throws on a missing column.
-                if (table.Columns.Contains("PatientInformation_PatientInformation_PatientNumber") &&
-                    table.Columns.Contains("PatientInformation_PatientInformation_DateofBirth") &&
+                if (table.Columns.Contains("PatientInformation_PatientDetails_PatientNumber") &&
+                    table.Columns.Contains("PatientInformation_PatientDetails_DateofBirth") &&
                     table.Columns.Contains("itemID"))
                 {
                     foreach (DataRow row in table.Rows)
@@ -48,8 +48,8 @@ public partial class controls_module_signin : System.Web.UI.UserControl
                         // The patient number must match exactly. Date of birth is compared after
                         // stripping special characters on both sides, so differently punctuated
                         // dates of the same digits match.
-                        if (row["PatientInformation_PatientInformation_PatientNumber"].ToString().Equals(pNumber) &&
-                            utils.stripSpecialCharacters(row["PatientInformation_PatientInformation_DateofBirth"].ToString()).Equals(pDOB))
+                        if (row["PatientInformation_PatientDetails_PatientNumber"].ToString().Equals(pNumber) &&
+                            utils.stripSpecialCharacters(row["PatientInformation_PatientDetails_DateofBirth"].ToString()).Equals(pDOB))
                         {
                             SurfaceItemId = Convert.ToInt32(row["itemID"].ToString());
                             // This break only leaves the row loop. Later surfaces are still
@@ -139,7 +139,7 @@ public partial class controls_module_signin : System.Web.UI.UserControl
     
     private void BindGrid()
     {
-        List<object> complaints = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientComplaints),"surfaceItemId,isActive", SurfaceItemId.ToString()+",1","", "pal_", false);
+        System.Collections.ArrayList complaints = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientComplaints),"surfaceItemId,isActive", SurfaceItemId.ToString()+",1","", "pal_", false);
         grdSubjectives.DataSource = complaints;
         grdSubjectives.DataBind();
     }

@@ -1,4 +1,3 @@
-using framework_admin;
 using System;
 using System.Collections.Generic;
 using System.Data;

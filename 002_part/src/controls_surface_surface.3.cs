@@ -1,4 +1,3 @@
-using controls_admin;
 using framework_business;
 using framework_library;
 using System;

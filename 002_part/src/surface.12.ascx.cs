@@ -224,7 +224,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
     }
 
-    private void BindSurfaceNotes(int itemId, bool isView)
+    private void BindSurfaceNotes(int itemId, bool isView = false)
     {
         try
         {
@@ -259,7 +259,7 @@ public partial class controls_surface_surface : ISurfaceBase
         }
 
     }
-    private void BindSurfaceAttachments(int itemId, bool isView)
+    private void BindSurfaceAttachments(int itemId, bool isView = false)
     {
         try
         {

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Web.Mail;
 using framework_business;
 using framework_library;
+using static framework_business.pNums;
 
 public partial class controls_surface_surface : ISurfaceBase
 {
@@ -272,7 +273,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// refreshes the grid, writes an audit note, links pending items and runs after-save actions.
     /// The return value is true only when the item and its data were saved.
     /// </summary>
-    private bool PerformSave(bool finish, bool draft)
+    private bool PerformSave(bool finish = false, bool draft = false)
     {
         //if you already have item, then you won't be creating item
         
@@ -354,7 +355,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     }
 
                                     oNote _note = new oNote();
-                                    _note.moduleId = Module.Patients.GetHashCode();
+                                    _note.moduleId = pNums.Module.Patients.GetHashCode();
                                     _note.typeId = NoteType.Patient_Admin_Note.GetHashCode();
                                     _note.entityId = SurfaceAppItemId;
                                     _note.title = "Surface Item Details Edited";
@@ -477,7 +478,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
 
                             oNote _note = new oNote();
-                            _note.moduleId = Module.Patients.GetHashCode();
+                            _note.moduleId = pNums.Module.Patients.GetHashCode();
                             _note.typeId = NoteType.Patient_Item_Created.GetHashCode();
                             _note.entityId = SurfaceAppItemId;
                             _note.title = "Surface Item Created";
@@ -638,9 +639,9 @@ public partial class controls_surface_surface : ISurfaceBase
     /// This rebuilds the generated template file for each Patients module record. It is static, so
     /// it uses no state from this control.
     /// </summary>
-    static void BuildControl(oSurface surface)
+    void BuildControl(oSurface surface)
     {
-        foreach (Object mod in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", Module.Patients.GetHashCode().ToString(), "", "pal_", false))
+        foreach (Object mod in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pNums.Module.Patients.GetHashCode().ToString(), "", "pal_", false))
             surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + ((oModule)mod).control, surfacePath, true);//rebuilds the file
     }
     #endregion

@@ -1,5 +1,4 @@
 #region using
-using controls.admin;
 using framework_business;
 using framework_library;
 using System;

@@ -178,11 +178,6 @@ public partial class controls_surface_surface : ISurfaceBase
     get { return (DefaultProfile)Context.Profile; }
   }
 
-  protected ASP.global_asax ApplicationInstance
-  {
-    get { return (ASP.global_asax)Context.ApplicationInstance; }
-  }
-
   #endregion
 
   #region Override Methods
