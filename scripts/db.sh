@@ -24,5 +24,5 @@ if [ -z "$(sql -N -e "SHOW DATABASES LIKE 'practice'")" ]; then
     CREATE USER IF NOT EXISTS 'practice'@'localhost' IDENTIFIED BY 'practice';
     GRANT ALL ON practice.* TO 'practice'@'127.0.0.1'; GRANT ALL ON practice.* TO 'practice'@'localhost';"
   sql practice < "$ROOT/db/schema.sql"
-  sql practice < "$ROOT/db/seed.sql"
+  for f in "$ROOT"/db/seed*.sql; do sql practice < "$f"; done
 fi

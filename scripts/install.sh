@@ -12,4 +12,4 @@ if [ ${#need[@]} -gt 0 ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
 fi
 [ -d "$ROOT/web/node_modules/jquery" ] || (cd "$ROOT/web" && npm ci --no-audit --no-fund --silent)
-dotnet build "$ROOT/web/web.csproj" -nologo -v q
+flock /tmp/practice-build.lock dotnet build "$ROOT/web/web.csproj" -nologo -v q

@@ -379,6 +379,14 @@ namespace framework_library
         }
 
         /// <summary>
+        /// The age in whole years on a given day.
+        /// </summary>
+        public static oAge FormatAge(DateTime birth, DateTime at)
+        {
+            return new oAge { years = calculateYears(birth, at) };
+        }
+
+        /// <summary>
         /// The date of birth in a South African ID number YYMMDD SSSS C A Z (13 digits, spaces
         /// allowed): the first six digits. The century is the one that does not put the date in
         /// the future. DateTime.MinValue when the text is not such a number (empty, passport).

@@ -16,9 +16,9 @@ namespace Telerik.Web.UI
     {
         private const string UntilFormat = "yyyy-MM-dd"; // what a browser's date input posts
 
-        private DropDownList frequency;
+        private HtmlSelect frequency;
         private HtmlInputText interval;
-        private DropDownList end;
+        private HtmlSelect end;
         private HtmlInputText count;
         private HtmlInputText until;
 
@@ -34,7 +34,7 @@ namespace Telerik.Web.UI
             {
                 EnsureChildControls();
                 RecurrenceFrequency freq;
-                switch (frequency.SelectedValue)
+                switch (SelectedValue(frequency))
                 {
                     case "DAILY": freq = RecurrenceFrequency.Daily; break;
                     case "WEEKLY": freq = RecurrenceFrequency.Weekly; break;
@@ -48,13 +48,14 @@ namespace Telerik.Web.UI
                     every = 1;
                 RecurrenceRule rule = new RecurrenceRule(freq, every);
 
-                if (end.SelectedValue == "COUNT")
+                string endKind = SelectedValue(end);
+                if (endKind == "COUNT")
                 {
                     int n;
                     if (int.TryParse(count.Value, NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0)
                         rule.Range.MaxOccurrences = n;
                 }
-                else if (end.SelectedValue == "UNTIL")
+                else if (endKind == "UNTIL")
                 {
                     DateTime date;
                     if (DateTime.TryParseExact(until.Value, UntilFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
@@ -66,33 +67,40 @@ namespace Telerik.Web.UI
             set
             {
                 EnsureChildControls();
-                frequency.ClearSelection();
-                end.ClearSelection();
+                frequency.Value = "";
+                end.Value = "";
                 interval.Value = "1";
                 count.Value = "";
                 until.Value = "";
                 if (value == null) return;
 
-                frequency.Items.FindByValue(value.Frequency.ToString().ToUpperInvariant()).Selected = true;
+                frequency.Value = value.Frequency.ToString().ToUpperInvariant();
                 interval.Value = value.Interval.ToString(CultureInfo.InvariantCulture);
                 if (value.Range.MaxOccurrences.HasValue)
                 {
-                    end.Items.FindByValue("COUNT").Selected = true;
+                    end.Value = "COUNT";
                     count.Value = value.Range.MaxOccurrences.Value.ToString(CultureInfo.InvariantCulture);
                 }
                 else if (value.Range.RecursUntil.HasValue)
                 {
-                    end.Items.FindByValue("UNTIL").Selected = true;
+                    end.Value = "UNTIL";
                     until.Value = value.Range.RecursUntil.Value.Date.ToString(UntilFormat, CultureInfo.InvariantCulture);
                 }
             }
+        }
+
+        private static string SelectedValue(HtmlSelect select)
+        {
+            foreach (ListItem item in select.Items)
+                if (item.Selected) return item.Value;
+            return "";
         }
 
         protected override void CreateChildControls()
         {
             Controls.Clear();
 
-            frequency = new DropDownList { ID = "Frequency" };
+            frequency = new HtmlSelect { ID = "Frequency" };
             frequency.Items.Add(new ListItem("No recurrence", ""));
             frequency.Items.Add(new ListItem("Daily", "DAILY"));
             frequency.Items.Add(new ListItem("Weekly", "WEEKLY"));
@@ -102,7 +110,7 @@ namespace Telerik.Web.UI
             interval = new HtmlInputText("number") { ID = "Interval", Value = "1" };
             interval.Attributes["min"] = "1";
 
-            end = new DropDownList { ID = "End" };
+            end = new HtmlSelect { ID = "End" };
             end.Items.Add(new ListItem("No end date", ""));
             end.Items.Add(new ListItem("End after (occurrences)", "COUNT"));
             end.Items.Add(new ListItem("End by (date)", "UNTIL"));
@@ -128,8 +136,8 @@ namespace Telerik.Web.UI
         {
             base.OnPreRender(e);
             EnsureChildControls();
-            frequency.Enabled = Enabled;
-            end.Enabled = Enabled;
+            frequency.Disabled = !Enabled;
+            end.Disabled = !Enabled;
             interval.Disabled = !Enabled;
             count.Disabled = !Enabled;
             until.Disabled = !Enabled;

@@ -2,3 +2,76 @@
 function CloseAllModals() {
     $('.modal').modal('hide');
 }
+
+// Shades the listing score boxes (medicalListings) by their score: 0-1 green, 2 amber, 3 or more red.
+function UpdateColors(n) {
+    $('.listingScore').each(function () {
+        var score = parseInt(this.value, 10);
+        $(this).removeClass('bg-success bg-warning bg-danger');
+        if (!isNaN(score)) $(this).addClass(score >= 3 ? 'bg-danger' : score == 2 ? 'bg-warning' : 'bg-success');
+    });
+}
+
+// Body maps: an element with class "bodyMap" gets one checkbox per body part; its value is the
+// comma list of the chosen parts. The complaint modal's map also has class "complaintBodyMap";
+// any other is the form's body map field. The values are kept here, so a partial postback that
+// redraws a map loses nothing.
+var bodyParts = ['Head', 'Neck', 'Left shoulder', 'Right shoulder', 'Upper back', 'Lower back', 'Chest', 'Abdomen',
+    'Left arm', 'Right arm', 'Left hand', 'Right hand', 'Hips', 'Left leg', 'Right leg', 'Left knee', 'Right knee',
+    'Left foot', 'Right foot'];
+var bodyMaps = { field: { value: '', view: false }, complaint: { value: '', view: false } };
+var bodyMapPending = null;
+
+function BodyMapKind(map) {
+    return $(map).hasClass('complaintBodyMap') ? 'complaint' : 'field';
+}
+
+function DrawBodyMaps() {
+    $('.bodyMap').each(function () {
+        var map = $(this), state = bodyMaps[BodyMapKind(this)], chosen = state.value.split(',');
+        if (map.find('.bodyPart').length == 0)
+            $.each(bodyParts, function (i, part) {
+                map.append($('<label class="checkbox-inline"></label>').append($('<input type="checkbox" class="bodyPart" />').val(part), ' ' + part));
+            });
+        map.find('.bodyPart').each(function () {
+            this.checked = $.inArray(this.value, chosen) >= 0;
+            this.disabled = state.view;
+        });
+    });
+}
+
+// Shows a body map value ('1' as view: read only). The complaints module calls it just before it
+// opens its modal, so the modal's map takes it; otherwise it is the form's (see pageLoad).
+function SetupBodyParts(map, mode, view) {
+    bodyMapPending = { value: map || '', view: view == '1' };
+}
+
+$(document).on('show.bs.modal', function (e) {
+    if (bodyMapPending && $(e.target).find('.complaintBodyMap').length > 0) {
+        bodyMaps.complaint = bodyMapPending;
+        bodyMapPending = null;
+    }
+    DrawBodyMaps();
+});
+
+// Run by the ScriptManager after every full or partial page load (after the startup scripts).
+function pageLoad() {
+    if (bodyMapPending) bodyMaps.field = bodyMapPending;
+    bodyMapPending = null;
+    DrawBodyMaps();
+}
+
+$(document).on('change', '.bodyMap .bodyPart', function () {
+    var map = $(this).closest('.bodyMap');
+    bodyMaps[BodyMapKind(map)].value = map.find('.bodyPart:checked').map(function () { return this.value; }).get().join(',');
+});
+
+// Saves the complaint modal's body map into the complaint (after the complaint was saved).
+function complaintBodySave(id) {
+    $.post('/bodymap.ashx', { complaintId: id, map: bodyMaps.complaint.value });
+}
+
+// Saves the form's body map as the body map field's value for the item (after the form was saved).
+function formSaveClick(surfaceItemId, surfaceFieldId) {
+    $.post('/bodymap.ashx', { surfaceItemId: surfaceItemId, surfaceFieldId: surfaceFieldId, map: bodyMaps.field.value });
+}

@@ -1,0 +1,4 @@
+public partial class controls_module_mediaFeatured
+{
+    protected global::System.Web.UI.WebControls.Repeater rptMediaPreview;
+}
