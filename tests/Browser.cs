@@ -94,7 +94,12 @@ namespace tests
             var content = new MultipartFormDataContent();
             foreach (var f in form) content.Add(new StringContent(f.Value), f.Key);
             foreach (var f in files ?? new Dictionary<string, Tuple<string, byte[]>>())
-                content.Add(new ByteArrayContent(f.Value.Item2), Name(f.Key), f.Value.Item1);
+            {
+                // A browser names each file part's type (the server reads it, e.g. image or not).
+                var part = new ByteArrayContent(f.Value.Item2);
+                part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(System.Web.MimeMapping.GetMimeMapping(f.Value.Item1));
+                content.Add(part, Name(f.Key), f.Value.Item1);
+            }
             return Read(client.PostAsync(target, content).Result);
         }
 

@@ -153,6 +153,7 @@ namespace tests
             Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), stored.signInDate);
             Assert.Equal(DateTime.MinValue, stored.signOutDate);   // unset date stored as NULL, read as MinValue
             Assert.Equal("", stored.note);                         // null string stored and read as ""
+            Assert.Single(xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId,signOutDate", item + ","));
 
             stored.note = "second";
             stored.signOutDate = new DateTime(2024, 5, 6, 9, 0, 0);

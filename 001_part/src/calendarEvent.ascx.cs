@@ -425,7 +425,8 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _event.emailReminderMin = int.Parse(ddEmailReminder.SelectedItem.Value);
             }
 
-            utils.disposeSession("tempUsers");
+            // tempUsers is kept: a second save of the same form (or a save after an upload saved
+            // the event) would otherwise write no attendees; opening an event re-seeds it.
         }
         catch (Exception ex)
         {
@@ -508,6 +509,9 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             {
                 ddEventType.ClearSelection();
                 ddEventType.Items.FindByValue(_event.calendarEventTypeId.ToString()).Selected = true;
+                // The rooms were bound for the first type: rebind them for the event's own type, or
+                // a room kept for that type is missing and the event's room is lost on save.
+                BindEventTypeRooms();
             }
             if (_event.calendarRoomOther != "")
             {

@@ -31,7 +31,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			}
 			else
 			{
-				if (pageNumber < (totalPages / pageSize))
+				if (pageNumber <= (totalPages / pageSize))
 				{
 					txbPageNumber.Value = (pageNumber + 1).ToString();
 					BindSurfaceGrid(pageNumber, pageSize);

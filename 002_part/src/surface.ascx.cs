@@ -347,7 +347,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     // With a limit of one and exactly one row, that row is loaded as the current
                     // item. The first column of the row is taken as the item's recId.
-                    if (RowLimit == 1 && surfaceData.Rows.Count == 1)
+                    if (rowLimit == 1 && surfaceData.Rows.Count == 1)
                     {
                       foreach (oSurfaceItem childItem in xData.GetTypedByCriteriaSpecific("rcId", typeof (oSurfaceItem),
                                                                                           "recId",
