@@ -136,7 +136,8 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             Response.Redirect("/error", false);
         }
     }
-    private string controlMode = "Full";
+    // Kept in ViewState: a plain field is "Full" again on the next postback, so Save/Cancel in Alt or Patient mode opened no modal.
+    private string controlMode { get { return (ViewState["controlMode"] as string) ?? "Full"; } set { ViewState["controlMode"] = value; } }
 
     private void SetupControl()
     {
@@ -327,7 +328,8 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
 
             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "complaintBodySave", "complaintBodySave(" + MedicalPatientComplaint.recId.ToString() + ");", true);
 
-            BindPatientComplaintsGrid();
+            // Rebind the list of the current mode (the Alt list was left stale).
+            if (controlMode == "Alt") BindPatientComplaintsGridAlt(); else BindPatientComplaintsGrid();
 
         }
         catch (Exception ex)
@@ -466,6 +468,8 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
                     _complaint.isActive = false;
                     xData.UpdateTyped("recId", _complaint.recId.ToString(), typeof(oMedicalPatientComplaints), _complaint, "pal_", false);
                 }
+                // Rebind the list the link sits in, so it shows the complaint as inactive.
+                if (((LinkButton)sender).ID.Contains("Alt")) BindPatientComplaintsGridAlt(); else BindPatientComplaintsGrid();
             }
         }
         catch (Exception ex)

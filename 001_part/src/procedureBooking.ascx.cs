@@ -407,6 +407,8 @@ public partial class controls_module_procedureBooking : System.Web.UI.UserContro
                                 _BookingProcedures.Rows.RemoveAt(i); break;
                             }
                         }
+                        // Renumber: new rows take id = Rows.Count, which would repeat a remaining id and remove the wrong row.
+                        for (int j = 0; j < _BookingProcedures.Rows.Count; j++) _BookingProcedures.Rows[j]["id"] = j;
                     }
                     Session["BookingProcedures"] = _BookingProcedures;
                     rptMacroProcedures.DataSource = _BookingProcedures;

@@ -26,16 +26,15 @@ namespace framework_business
         #region Connection
 
         /// <summary>
-        /// The "db" connection string of web.config, else the PRACTICE_DB environment variable,
-        /// else the local development database.
+        /// The PRACTICE_DB environment variable when the scripts set it (they start MariaDB on the
+        /// port they are given), else the "db" connection string of web.config.
         /// </summary>
         private static string ConnectionString
         {
             get
             {
-                string cs = ConfigurationManager.ConnectionStrings["db"]?.ConnectionString;
-                if (string.IsNullOrEmpty(cs)) cs = Environment.GetEnvironmentVariable("PRACTICE_DB");
-                if (string.IsNullOrEmpty(cs)) cs = "Server=127.0.0.1;Port=3307;Database=practice;User ID=practice;Password=practice;";
+                string cs = Environment.GetEnvironmentVariable("PRACTICE_DB");
+                if (string.IsNullOrEmpty(cs)) cs = ConfigurationManager.ConnectionStrings["db"]?.ConnectionString;
                 return cs;
             }
         }

@@ -3,7 +3,7 @@
 <asp:HiddenField ID="hfGridSurfaceId" runat="server" Value="0" />
 <div class="form-group">
     <asp:Label ID="lblPagingCount" runat="server" AssociatedControlID="txtPagingCount" Text="Rows per page" />
-    <asp:TextBox ID="txtPagingCount" runat="server" CssClass="form-control" TextMode="Number" />
+    <asp:TextBox ID="txtPagingCount" runat="server" CssClass="form-control" />
 </div>
 <div class="form-group">
     <asp:Label ID="lblGridEditType" runat="server" AssociatedControlID="ddGridEditType" Text="Edit in" />
