@@ -4,10 +4,6 @@
 
 SET NAMES utf8mb4;
 
--- oMedia.title (shown by mediaFeatured's list) is newer than db/schema.sql: added here until the
--- schema has it.
-ALTER TABLE `pal_Media` ADD COLUMN IF NOT EXISTS `title` VARCHAR(255) NULL;
-
 INSERT INTO `pal_Module` (`recId`, `module`, `objectName`, `control`, `isActive`) VALUES
   (201, 'signin',               'signin',               'module/signin.ascx',               1),
   (202, 'medicalPatientSignin', 'medicalPatientSignin', 'module/medicalPatientSignin.ascx', 1),
@@ -38,3 +34,21 @@ INSERT INTO `pal_CalendarStatus` (`recId`, `status`, `isActive`) VALUES
 INSERT INTO `pal_CalendarRoom` (`recId`, `name`, `calendarEventTypes`, `isActive`) VALUES
   (201, 'Reception room', '', 1),
   (202, 'Treatment room', '202', 1);
+
+-- The sign-in screens' patient: one item of the PatientProfile surface (surface 1 of
+-- db/seed_surface.sql, loaded after this file) with its patient number (field 6; 1000 is the
+-- number field's last issued number, so new patients get others), date of birth (field 7) and
+-- mobile number (field 10), and its complaints: two active (one pain-level row each at sign-in)
+-- and one no longer active.
+INSERT INTO `pal_SurfaceItem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `isActive`, `isDeleted`, `isWizardCompleted`) VALUES
+  (201, 1, 7, '2024-01-10 10:00:00', 1, 0, 1);
+
+INSERT INTO `pal_SurfaceFieldData` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceFieldID`, `surfaceFieldValueChar`, `surfaceFieldValueNum`, `surfaceFieldValueDate`, `isActive`) VALUES
+  (201, 1, 201, 6, '', 1000, NULL, 1),
+  (202, 1, 201, 7, '', 0, '1980-02-14 00:00:00', 1),
+  (203, 1, 201, 10, '0821234567', 0, NULL, 1);
+
+INSERT INTO `pal_MedicalPatientComplaints` (`recId`, `surfaceItemId`, `complaint`, `painLevel`, `isActive`) VALUES
+  (201, 201, 'Lower back pain', 6, 1),
+  (202, 201, 'Neck stiffness', 4, 1),
+  (203, 201, 'Old ankle sprain', 2, 0);

@@ -20,7 +20,7 @@ namespace tests
     {
         #region Seeded data (db/seed_screens.sql, db/seed.sql)
 
-        private const string PatientNumber = "1001";
+        private const string PatientNumber = "1000";
         private const string MobileNumber = "0821234567";
         private const string DateOfBirth = "14/02/1980";
         private const int StaffUserId = 7;

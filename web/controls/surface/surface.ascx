@@ -107,7 +107,7 @@
 <!--FORM-->
                         </div>
                         <asp:Panel ID="pnlWizzardButtons" runat="server" CssClass="btn-toolbar surface-buttons" Visible="false">
-                            <asp:Button ID="btnPrevious" runat="server" CssClass="btn btn-default" Text="Previous" OnClick="btnPrevious_Click" CausesValidation="false" />
+                            <asp:Button ID="btnPrevious" runat="server" CssClass="btn btn-default" Text="Previous" OnClick="btnPrevious_Click" CausesValidation="false" Visible="false" />
                             <asp:Button ID="btnCancelWizzard" runat="server" CssClass="btn btn-default" Text="Cancel" OnClick="btnCancelWizzard_Click" CausesValidation="false" />
                             <asp:Button ID="btnNext" runat="server" CssClass="btn btn-primary" Text="Next" OnClick="btnNext_Click" />
                             <asp:Button ID="btnFinish" runat="server" CssClass="btn btn-success" Text="Finish" OnClick="btnFinish_Click" Visible="false" />
