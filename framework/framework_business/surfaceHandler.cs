@@ -160,10 +160,14 @@ namespace framework_business
                 return field.relationalObject.Length > 0 && field.relationalObject != "0";
             }
 
-            /// <summary>The field whose change the code reacts to: posted back on change.</summary>
+            /// <summary>
+            /// The field whose change the code reacts to, posted back on change: marked so, or the
+            /// source of another field's action (VAT, Age, Gender: surfaceTextBox_TextChanged; Visible:
+            /// the show / hide rules), except Copy, which has its own button.
+            /// </summary>
             private bool PostsBack(oSurfaceField field)
             {
-                return field.isAutoPostback || fields.Exists(f => f.actionSource == field.recId);
+                return field.isAutoPostback || fields.Exists(f => f.actionSource == field.recId && ActionName(f.action) != "Copy");
             }
 
             private static bool WantsReason(oSurfaceField field)
@@ -524,7 +528,7 @@ namespace framework_business
                     }
                 }
                 sb.AppendLine("<asp:Panel ID=\"pnlSurfaceGrid_" + x + "\" runat=\"server\">");
-                if (child != null) sb.Append(GridRepeater("rpt" + field.recId, ChildGridFields(child), true, false));
+                if (child != null) sb.Append(GridRepeater("rpt" + field.recId, ChildInputs(child).FindAll(f => f.isGrid), ChildInputs(child), true, false));
                 sb.AppendLine("</asp:Panel>");
                 sb.AppendLine("<asp:Panel ID=\"pnlSurfaceCompare_" + x + "\" runat=\"server\" Visible=\"false\"></asp:Panel>");
                 sb.AppendLine("<asp:Panel ID=\"pnlSurfaceForm_" + x + "\" runat=\"server\" Visible=\"false\"></asp:Panel>");
@@ -539,10 +543,11 @@ namespace framework_business
                 return null;
             }
 
-            private static List<oSurfaceField> ChildGridFields(oSurface child)
+            /// <summary>The child surface's active fields that are not containers.</summary>
+            private static List<oSurfaceField> ChildInputs(oSurface child)
             {
                 var list = new List<oSurfaceField>();
-                foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid", child.recId + ",1,1", "sequence", "pal_", true))
+                foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive", child.recId + ",1", "sequence", "pal_", true))
                     if (!IsContainer(f)) list.Add(f);
                 return list;
             }
@@ -649,7 +654,7 @@ namespace framework_business
                 oSurface child = ChildSurface(field);
                 return "<div id=\"divv" + n + "\" runat=\"server\" class=\"surface-children\">\r\n" +
                        "<div id=\"pnlSurfaceGrid_v" + field.surfaceId + "_" + n + "\" runat=\"server\">\r\n" +
-                       (child != null ? GridRepeater("rptv" + field.recId, ChildGridFields(child), true, true) : "") +
+                       (child != null ? GridRepeater("rptv" + field.recId, ChildInputs(child).FindAll(f => f.isGrid), ChildInputs(child), true, true) : "") +
                        "</div></div>\r\n";
             }
 
@@ -665,7 +670,7 @@ namespace framework_business
             public string Grid()
             {
                 if (!gridTabbed)
-                    return GridRepeater("rptSurfaceGrid", fields.FindAll(f => f.isGrid && !IsContainer(f)), false, false);
+                    return GridRepeater("rptSurfaceGrid", Inputs().FindAll(f => f.isGrid), Inputs(), false, false);
 
                 var sb = new StringBuilder("<ul id=\"gSurfaceTabs\" class=\"nav nav-tabs\">\r\n");
                 int i = 0;
@@ -676,7 +681,7 @@ namespace framework_business
                 foreach (oSurfaceField tab in Tabs())
                 {
                     sb.AppendLine("<div class=\"tab-pane" + (i++ == 0 ? " active" : "") + "\" id=\"g_" + surface.name + "_" + tab.surfaceFieldName + "\">");
-                    sb.Append(GridRepeater("rpt" + tab.recId, GridFieldsOf(tab.recId), false, false));
+                    sb.Append(GridRepeater("rpt" + tab.recId, GridFieldsOf(tab.recId), Inputs(), false, false));
                     sb.AppendLine("</div>");
                 }
                 return sb.AppendLine("</div>").ToString();
@@ -695,18 +700,22 @@ namespace framework_business
 
             /// <summary>
             /// A grid repeater: a header (thEdit / thDelete, which the row and grid edit relabel) and
-            /// per row the status (hfActive, hfStatus, lblStatus), per grid field its cell, and the row
+            /// per row the status (hfActive, hfStatus, lblStatus), a cell per shown field, and the row
             /// links with the item's recId (lnkEdit, lnkSaveRow, lnkRemove, lnkCancel, lnkView, lnkClone).
-            /// A child surface's grid uses the child handlers; the view's child grid only views.
+            /// The row and grid edit walk every field of the surface and look its controls up in the
+            /// row; Mono's FindControl, not finding an ID in the row, looks in the surface control and
+            /// would hand them the form's inputs. So each row also holds, in a hidden cell, the cell
+            /// controls of the fields the grid does not show. A child surface's grid uses the child
+            /// handlers; the view's child grid only views.
             /// </summary>
-            private string GridRepeater(string id, List<oSurfaceField> gridFields, bool isChild, bool viewOnly)
+            private string GridRepeater(string id, List<oSurfaceField> shown, List<oSurfaceField> all, bool isChild, bool viewOnly)
             {
                 string c = isChild ? "Child" : "";
                 var sb = new StringBuilder();
                 sb.AppendLine("<asp:Repeater ID=\"" + id + "\" runat=\"server\"" + (isChild ? "" : " OnItemDataBound=\"rptSurfaceGrid_ItemDataBound\"") + ">");
                 sb.Append("<HeaderTemplate><table class=\"table table-striped table-condensed surface-table\"><thead><tr>");
                 if (!isChild) sb.Append("<th></th>");
-                foreach (oSurfaceField field in gridFields)
+                foreach (oSurfaceField field in shown)
                     sb.Append("<th>" + Html(field.surfaceFieldDisplay) + "</th>");
                 if (!viewOnly) sb.Append("<th id=\"thEdit\" runat=\"server\">Edit</th><th id=\"thDelete\" runat=\"server\">Delete</th>");
                 sb.AppendLine("<th>View</th></tr></thead><tbody></HeaderTemplate>");
@@ -714,7 +723,7 @@ namespace framework_business
                 sb.Append("<ItemTemplate><tr>");
                 if (!isChild)
                     sb.Append("<td><asp:HiddenField ID=\"hfActive\" runat=\"server\" Value='<%# Eval(\"isActive\") %>' /><asp:HiddenField ID=\"hfStatus\" runat=\"server\" Value='<%# Eval(\"isWizardCompleted\") %>' /><asp:Label ID=\"lblStatus\" runat=\"server\" /></td>");
-                foreach (oSurfaceField field in gridFields)
+                foreach (oSurfaceField field in shown)
                     sb.Append("<td>" + GridCell(field, viewOnly) + "</td>");
                 string arg = " CommandArgument='<%# Eval(\"itemID\") %>' CausesValidation=\"false\"";
                 if (!viewOnly)
@@ -726,22 +735,54 @@ namespace framework_business
                 }
                 sb.Append("<td><asp:LinkButton ID=\"lnkView\" runat=\"server\" Text=\"View\" OnClick=\"lnkView" + c + "_Click\"" + arg + " />");
                 if (!viewOnly) sb.Append(" <asp:LinkButton ID=\"lnkClone\" runat=\"server\" Text=\"Clone\" OnClick=\"lnkClone" + c + "_Click\"" + arg + " />");
-                sb.AppendLine("</td></tr></ItemTemplate>");
+                sb.Append("</td>");
+                if (!viewOnly)
+                {
+                    sb.Append("<td style=\"display:none\">");
+                    foreach (oSurfaceField field in all)
+                        if (!shown.Contains(field) && HasRowInput(field))
+                            sb.Append(GridCell(field, false));
+                    sb.Append("</td>");
+                }
+                sb.AppendLine("</tr></ItemTemplate>");
                 sb.AppendLine("<FooterTemplate></tbody></table></FooterTemplate>");
                 sb.AppendLine("</asp:Repeater>");
                 return sb.ToString();
             }
 
+            /// <summary>The roles the row and grid edit read an input of.</summary>
+            private static bool HasRowInput(oSurfaceField field)
+            {
+                switch (Role(field))
+                {
+                    case pNums.FieldType.Text:
+                    case pNums.FieldType.Hidden:
+                    case pNums.FieldType.Varchar:
+                    case pNums.FieldType.txtEmail:
+                    case pNums.FieldType.Number:
+                    case pNums.FieldType.Decimal:
+                    case pNums.FieldType.currency:
+                    case pNums.FieldType.Date:
+                    case pNums.FieldType.Checkbox:
+                    case pNums.FieldType.DropDown:
+                    case pNums.FieldType.RadioButtonList:
+                    case pNums.FieldType.Note:
+                        return true;
+                }
+                return false;
+            }
+
             /// <summary>
             /// A grid cell: the value (lbl + name, lblToSort + name) and, hidden until a row or the
-            /// grid is edited, the input the row / grid edit reads (the name itself); a check box shows
-            /// as a disabled CheckBox lblchk + name.
+            /// grid is edited, the input the row / grid edit reads (the name itself, holding the row's
+            /// value); a check box shows as a disabled CheckBox lblchk + name.
             /// </summary>
             private static string GridCell(oSurfaceField field, bool viewOnly)
             {
                 string n = field.surfaceFieldName;
+                string value = "Convert.ToString(Eval(\"" + n + "\"))";
                 string sort = "<asp:Label ID=\"lblToSort" + n + "\" runat=\"server\" CssClass=\"noShow\" Text=" + EvalText(n) + " />";
-                string isTrue = "'<%# Convert.ToString(Eval(\"" + n + "\")) == \"True\" %>'";
+                string isTrue = "'<%# " + value + " == \"True\" %>'";
                 if (Role(field) == pNums.FieldType.Checkbox)
                     return "<asp:CheckBox ID=\"lblchk" + n + "\" runat=\"server\" Enabled=\"false\" Checked=" + isTrue + " />" + sort +
                            (viewOnly ? "" : "<asp:CheckBox ID=\"" + n + "\" runat=\"server\" CssClass=\"noShow\" Checked=" + isTrue + " />");
@@ -751,21 +792,35 @@ namespace framework_business
                 switch (Role(field))
                 {
                     case pNums.FieldType.Text:
+                    case pNums.FieldType.Hidden:
                     case pNums.FieldType.Varchar:
+                    case pNums.FieldType.txtEmail:
                     case pNums.FieldType.Number:
                     case pNums.FieldType.Decimal:
                     case pNums.FieldType.currency:
                     case pNums.FieldType.Date:
-                        return cell + "<asp:TextBox ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\" Text='<%# Convert.ToString(Eval(\"" + n + "\")) %>' />";
+                        return cell + "<asp:TextBox ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\" Text='<%# " + value + " %>' />";
                     case pNums.FieldType.DropDown:
                     case pNums.FieldType.RadioButtonList:
-                        return cell + "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\">" + LookupItems(field, true) + "</asp:DropDownList>";
+                        return cell + "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\"" + (IsBound(field) ? "" : " SelectedValue='<%# " + LookupValue(field, value) + " %>'") + ">" + LookupItems(field, true) + "</asp:DropDownList>";
                     case pNums.FieldType.Note:
-                        return cell + "<textarea id=\"" + n + "\" runat=\"server\" class=\"noShow\"></textarea>";
+                        return cell + "<textarea id=\"" + n + "\" runat=\"server\" class=\"noShow\" value='<%# " + value + " %>'></textarea>";
                     case pNums.FieldType.Composite:
                         return "<asp:LinkButton ID=\"" + n + "\" runat=\"server\" Text=" + EvalText(n) + " OnClick=\"btnComposite_Click\" CommandArgument='<%# Eval(\"itemID\") %>' CausesValidation=\"false\" />" + sort;
                 }
                 return cell;
+            }
+
+            /// <summary>
+            /// The grid's data holds a lookup's display text: the expression that gives its recId
+            /// (the list's value; "0", "Select", for none).
+            /// </summary>
+            private static string LookupValue(oSurfaceField field, string value)
+            {
+                var sb = new StringBuilder();
+                foreach (oSurfaceLookup lookup in Lookups(field))
+                    sb.Append(value + " == \"" + lookup.display.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\" ? \"" + lookup.recId + "\" : ");
+                return sb.Append("\"0\"").ToString();
             }
 
             #endregion

@@ -67,7 +67,7 @@
         <asp:Panel ID="pnlResult" runat="server" CssClass="alert alert-info" Visible="false">
             <asp:Label ID="lblResult" runat="server" />
         </asp:Panel>
-        <asp:ValidationSummary ID="valSumSurface" runat="server" CssClass="alert alert-danger" />
+        <asp:ValidationSummary ID="valSumSurface" runat="server" CssClass="text-danger" />
 
         <asp:Panel ID="pnlSurfaceGrid" runat="server" CssClass="surface-grid">
             <asp:Panel ID="pnlSurfaceGridFilter" runat="server" CssClass="form-inline surface-grid-filter">
@@ -138,6 +138,8 @@
 <!--VIEW-->
                         </div>
                         <div class="btn-toolbar surface-buttons">
+                            <asp:LinkButton ID="btnNotes" runat="server" CssClass="btn btn-default" Text="Notes" OnClick="btnNotes_Click" CausesValidation="false" />
+                            <asp:LinkButton ID="btnAttachments" runat="server" CssClass="btn btn-default" Text="Files" OnClick="btnAttachments_Click" CausesValidation="false" />
                             <asp:Button ID="btnCancelView" runat="server" CssClass="btn btn-default" Text="Close" OnClick="btnCancel_Click" CausesValidation="false" />
                         </div>
                     </asp:Panel>
@@ -221,7 +223,7 @@
             <ContentTemplate>
                 <div class="modal-header"><h4 class="modal-title">Field</h4></div>
                 <div class="modal-body">
-                    <asp:ValidationSummary ID="valFieldEditSummary" runat="server" CssClass="alert alert-danger" ValidationGroup="surfaceField" />
+                    <asp:ValidationSummary ID="valFieldEditSummary" runat="server" CssClass="text-danger" ValidationGroup="surfaceField" />
                     <asp:Panel ID="pnlResultSurfaceField" runat="server" CssClass="alert alert-info" Visible="false">
                         <asp:Label ID="lblResultSurfaceField" runat="server" />
                     </asp:Panel>
