@@ -4,6 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using HtmlAgilityPack;
+using Xunit;
+
+// The tests share one running site and database: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace tests
 {
