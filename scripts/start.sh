@@ -6,8 +6,9 @@ source "$(dirname "$0")/env.sh"
 bash "$ROOT/scripts/install.sh"
 bash "$ROOT/scripts/db.sh" "$([ "${1:-}" = --fresh ] && echo fresh || echo start)"
 bash "$ROOT/scripts/stop.sh" web
-mkdir -p "$RUN/nginx-tmp" "$ROOT/web/App_Data"
-fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT \
+mkdir -p "$RUN/nginx-tmp" "$RUN/tmp" "$ROOT/web/App_Data"
+# Mono compiles the markup under TMPDIR: each run keeps its own.
+TMPDIR="$RUN/tmp" fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT \
   /logfile="$RUN/fastcgi.log" /loglevels=Standard >"$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 sed -e "s#@RUN@#$RUN#g; s#@WEB@#$ROOT/web#g; s#@WEB_PORT@#$WEB_PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g" \

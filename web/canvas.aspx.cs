@@ -78,5 +78,15 @@ public partial class canvas : Page
             Response.Redirect("/error", false);
         }
     }
+
+    /// <summary>
+    /// A child surface in plcChildApp raises SaveParentSurfaceItem to its parents, which are this
+    /// page's, not the surface that opened it: the event goes on to the page's surface.
+    /// </summary>
+    protected override bool OnBubbleEvent(object source, EventArgs args)
+    {
+        ISurfaceBase surface = plcCanvas.Controls.Count > 0 ? plcCanvas.Controls[0] as ISurfaceBase : null;
+        return surface != null && surface.HandOnBubbleEvent(source, args);
+    }
     #endregion
 }

@@ -204,7 +204,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                                     {
                                                         if (field.surfaceFieldName == "ParentSurfaceItemId")
                                                         {
-                                                            oFieldData.surfaceFieldValueNum = this.ParentSurfaceItemId;
+                                                            // Mend: the copy belongs to this surface's item, whose children the
+                                                            // grid lists (SurfaceAppItemId, as PopulateSurfaceForm links them), not
+                                                            // to this surface's own parent, which made the copies templates.
+                                                            oFieldData.surfaceFieldValueNum = this.SurfaceAppItemId;
                                                             break;
                                                         }
                                                         break;
@@ -226,7 +229,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                         dynamicParameters3.Add(surfaceId3);
                                         oDynamicParam parentSurfaceItemId3 = new oDynamicParam();
                                         parentSurfaceItemId3.paramDisplayName = "ParentSurfaceItemId";
-                                        parentSurfaceItemId3.paramObject = this.ParentSurfaceItemId;
+                                        // Mend: re-read under this item, where the copies were linked (was ParentSurfaceItemId).
+                                        parentSurfaceItemId3.paramObject = this.SurfaceAppItemId;
                                         dynamicParameters3.Add(parentSurfaceItemId3);
 
                                         dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData),

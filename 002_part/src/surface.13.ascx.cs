@@ -342,7 +342,7 @@ public partial class controls_surface_surface : ISurfaceBase
             BindParentFields();
 
             if (_SurfaceField.sequence > 0)
-                ddSequence.SelectedItem.Text = _SurfaceField.sequence.ToString();
+                ddSequence.SelectedValue = _SurfaceField.sequence.ToString();
 
             if (ddLookupCategory.Items.FindByValue(_SurfaceField.lookupCategory.ToString()) != null)
                 ddLookupCategory.SelectedValue = _SurfaceField.lookupCategory.ToString();

@@ -170,7 +170,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         else label.RemoveCssClass("noShow");
                     switch (enmFieldType)
                     {
-                        case pNums.FieldType.Varchar:
+                        case pNums.FieldType.TextBox:
                             TextBox txt = (TextBox)item.FindControl(field.surfaceFieldName);
                             if (txt != null)
                                 if (editMode) txt.RemoveCssClass("noShow");
@@ -399,7 +399,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                         {
-                            case pNums.FieldType.Varchar:
+                            case pNums.FieldType.TextBox:
                                 {
                                     TextBox txt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
 

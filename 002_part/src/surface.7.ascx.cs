@@ -431,10 +431,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                     msourceFolder = image.Split('|')[1];
                                     mSurfaceFieldId = image.Split('|')[2];
 
-                                    msourceName = msourcePath.Substring(0, msourcePath.LastIndexOf("\\") - 1) + _surfaceItem.recId.ToString() + "\\";
+                                    msourceName = Path.Combine(Path.GetDirectoryName(msourcePath.TrimEnd('\\', '/')), _surfaceItem.recId.ToString()) + Path.DirectorySeparatorChar;
                                     utils.validateFolder(msourceName);
 
-                                    File.Move(msourcePath + msourceFolder, msourceName + msourceFolder);
+                                    File.Move(Path.Combine(msourcePath, msourceFolder), msourceName + msourceFolder);
 
                                     foreach (oSurfaceFieldData _surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", _surfaceItem.recId + "," + mSurfaceFieldId, "", "pal_", false))
                                     {

@@ -168,7 +168,7 @@ public partial class controls_surface_surface : ISurfaceBase
 						SurfaceAppItemId = surfaceItem.recId;
 						ActiveTabPanel = string.Empty;
 						PopulateSurfaceForm(surfaceItem, false);
-						CalculateAge("PatientInformation_RalneLor_DateofBirth", "PatientInformation_RalneLor_Age");
+						CalculateAge("PatientInformation_PatientDetails_DateofBirth", "PatientInformation_PatientDetails_Age"); // the group every other call names (was "RalneLor")
 						SetPatientType("PatientType_PatientType_PatientType");
 						if (SurfaceApp.isWizzard) { btnFinish.Visible = false; btnNext.Visible = true; }
 						TogglePanels("pnlSurfaceForm");
@@ -564,7 +564,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			// do we have a match where we need to toggle the visibility of another control ?
 			if (cbElement.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryonDuty")
 			{
-				Control ctlVisibility = pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty");
+				Control ctlVisibility = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty"); // the form's group (divf), as the radio list toggles it (was the view's divv)
 				if (ctlVisibility != null) { ctlVisibility.Visible = cbElement.Checked; }
 			}
 		}

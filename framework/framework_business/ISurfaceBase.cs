@@ -29,6 +29,16 @@ namespace framework_business
 
         #region Methods
         public abstract void ReloadControl(oSurfaceItem item, bool isView, bool isNew, bool isPersisting = false);
+
+        /// <summary>
+        /// A child surface sits in the host page's placeholder (plcChildApp), not inside the surface
+        /// that opened it, so its bubbled event (SaveParentSurfaceItem) reaches the page: the page
+        /// hands it on here, to this surface's own OnBubbleEvent.
+        /// </summary>
+        public bool HandOnBubbleEvent(object source, EventArgs args)
+        {
+            return OnBubbleEvent(source, args);
+        }
         #endregion
     }
 

@@ -166,7 +166,7 @@ namespace framework_business
             // one file each; apart because they share a switch with a name of the roles above
             Composite = 22,                 // surface.13 (link to a canvas: contentId = pal_Canvas.recId), surface.8
             Hidden = 23,                    // surface.13 (switch with Text)
-            Varchar = 24,                   // surface.3 (switch with TextBox), surface.6
+            Varchar = 24,                   // surface.3 (switch with TextBox)
             SingleCheck = 25,               // surface.6 (switch with Boolean)
             txtEmail = 26,                  // controls_surface_surface.2 (switch with txt)
 

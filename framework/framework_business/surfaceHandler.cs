@@ -42,7 +42,13 @@ namespace framework_business
             if (File.Exists(output) && !overwrite) return;
 
             string template = File.ReadAllText(HttpContext.Current.Server.MapPath(templatePath));
+            Type built = File.Exists(output) ? CompiledType(outputFolder + surface.name + ".ascx") : null;
             File.WriteAllText(output, BuildSurfaceMarkup(surface, template));
+            // The host drops the old compiled control when its file watcher reports the change, a
+            // moment after the write: wait for that (2 s at most), so that the page the designer
+            // redirects to already has the new control.
+            for (int i = 0; built != null && i < 40 && CompiledType(outputFolder + surface.name + ".ascx") == built; i++)
+                System.Threading.Thread.Sleep(50);
         }
 
         /// <summary>The template with the surface's name, title and field markup put in.</summary>
@@ -67,6 +73,19 @@ namespace framework_business
         #endregion
 
         #region Private Methods
+
+        /// <summary>The compiled class of a control's markup, or null when the markup does not compile.</summary>
+        private static Type CompiledType(string virtualPath)
+        {
+            try
+            {
+                return System.Web.Compilation.BuildManager.GetCompiledType(virtualPath);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         /// <summary>Text for an attribute value of the markup.</summary>
         private static string Attr(string text)
@@ -442,8 +461,10 @@ namespace framework_business
                 {
                     string id = n + "_" + lookup.recId;
                     sb.Append("<asp:Panel runat=\"server\" CssClass=\"checkbox\">");
-                    sb.Append("<asp:CheckBox ID=\"" + id + "\" runat=\"server\" Text=\" " + Attr(lookup.display) + "\" OnCheckedChanged=\"surfaceCheckboxList_OnCheckedChanged\"" +
-                              (lookup.wantsReason || PostsBack(field) ? " AutoPostBack=\"true\"" : "") + " />");
+                    // The text is the lookup as it is (the show / hide rule compares it with actionValue);
+                    // a box that posts back does so through its wrapper (CheckBox_FixAutoPostBack_OnPreRender).
+                    sb.Append("<asp:CheckBox ID=\"" + id + "\" runat=\"server\" Text=\"" + Attr(lookup.display) + "\" OnCheckedChanged=\"surfaceCheckboxList_OnCheckedChanged\"" +
+                              (lookup.wantsReason || PostsBack(field) ? " OnPreRender=\"CheckBox_FixAutoPostBack_OnPreRender\"" : "") + " />");
                     if (lookup.wantsReason)
                         sb.Append(" <asp:TextBox ID=\"" + id + "Text\" runat=\"server\" CssClass=\"form-control input-sm\" Enabled=\"false\" />");
                     sb.Append("</asp:Panel>\r\n");
@@ -466,11 +487,36 @@ namespace framework_business
                        "<telerik:RadAsyncUpload ID=\"" + n + "\" runat=\"server\" />\r\n";
             }
 
-            /// <summary>A button (surfaceButton_Click: the patient status, the copy buttons).</summary>
+            /// <summary>
+            /// A button (surfaceButton_Click: the patient status, the copy buttons), or one of the
+            /// navigation buttons its name ends with (ButtonHandler); the debtors and sales buttons act
+            /// on a saved item, so they are links of the grid rows (GridCell), not of the form.
+            /// </summary>
             private static string FormButton(oSurfaceField field)
             {
+                string handler = ButtonHandler(field);
+                if (handler == "btnDebtors_Click" || handler == "btnSales_Click") return "";
                 return "<asp:Button ID=\"" + field.surfaceFieldName + "\" runat=\"server\" CssClass=\"btn btn-warning\" Text=\"" +
-                       Attr(field.controlText != "" ? field.controlText : field.surfaceFieldDisplay) + "\" OnClick=\"surfaceButton_Click\" CausesValidation=\"false\" />\r\n";
+                       Attr(field.controlText != "" ? field.controlText : field.surfaceFieldDisplay) + "\" OnClick=\"" + handler + "\" CausesValidation=\"false\" />\r\n";
+            }
+
+            /// <summary>
+            /// The click handler of a button field by the last part of its name: _Mediswitch
+            /// (btnMediswitch_Click: the MediSwitch modal), _Close (btnClose_Click: the page again),
+            /// _Debtors (btnDebtors_Click: the item to /pages/enquiry), _Sales (btnSales_Click: the
+            /// item to /pages/sales); any other button: surfaceButton_Click.
+            /// </summary>
+            private static string ButtonHandler(oSurfaceField field)
+            {
+                string n = field.surfaceFieldName;
+                switch (n.Substring(n.LastIndexOf('_') + 1))
+                {
+                    case "Mediswitch": return "btnMediswitch_Click";
+                    case "Close": return "btnClose_Click";
+                    case "Debtors": return "btnDebtors_Click";
+                    case "Sales": return "btnSales_Click";
+                }
+                return "surfaceButton_Click";
             }
 
             /// <summary>A module control: ID objectName + name (+ "View" in the view); a body map is drawn by the site script.</summary>
@@ -528,10 +574,18 @@ namespace framework_business
                     }
                 }
                 sb.AppendLine("<asp:Panel ID=\"pnlSurfaceGrid_" + x + "\" runat=\"server\">");
-                if (child != null) sb.Append(GridRepeater("rpt" + field.recId, ChildInputs(child).FindAll(f => f.isGrid), ChildInputs(child), true, false));
+                // One list of the child's fields: the row's hidden cell holds the fields it does not show (by reference).
+                List<oSurfaceField> inputs = child != null ? ChildInputs(child) : null;
+                if (child != null) sb.Append(GridRepeater("rpt" + field.recId, inputs.FindAll(f => f.isGrid), inputs, true, false));
                 sb.AppendLine("</asp:Panel>");
-                sb.AppendLine("<asp:Panel ID=\"pnlSurfaceCompare_" + x + "\" runat=\"server\" Visible=\"false\"></asp:Panel>");
-                sb.AppendLine("<asp:Panel ID=\"pnlSurfaceForm_" + x + "\" runat=\"server\" Visible=\"false\"></asp:Panel>");
+                // The children side by side (BindCompareDropdowns(child, name)) and, for a row limit
+                // of 1, the single child as a view (PopulateSurfaceView(child, true): lblv + child id + name).
+                sb.AppendLine("<asp:Panel ID=\"pnlSurfaceCompare_" + x + "\" runat=\"server\" Visible=\"false\">");
+                if (child != null && field.isComparable) sb.Append(CompareColumns(child, ChildInputs(child), "__" + n, "Child"));
+                sb.AppendLine("</asp:Panel>");
+                sb.AppendLine("<asp:Panel ID=\"pnlSurfaceForm_" + x + "\" runat=\"server\" Visible=\"false\">");
+                if (child != null && field.relationalValues == "1") sb.Append(ChildView(child));
+                sb.AppendLine("</asp:Panel>");
                 sb.AppendLine("</div>");
                 return sb.ToString();
             }
@@ -541,6 +595,22 @@ namespace framework_business
                 foreach (oSurface child in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", field.relationalSurface, "", "pal_", true))
                     return child;
                 return null;
+            }
+
+            /// <summary>The single child's values: a label lblv + child surface id + name per field the view shows.</summary>
+            private static string ChildView(oSurface child)
+            {
+                var sb = new StringBuilder();
+                foreach (oSurfaceField f in ChildInputs(child))
+                {
+                    if (f.isHiddenFromView) continue;
+                    string id = "lblv" + child.recId + f.surfaceFieldName;
+                    string value = Role(f) == pNums.FieldType.Note
+                        ? "<textarea id=\"" + id + "\" runat=\"server\" class=\"form-control\" rows=\"3\" readonly=\"readonly\"></textarea>"
+                        : "<asp:Label ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control-static surface-value\" />";
+                    sb.AppendLine("<div class=\"form-group surface-field\"><label class=\"control-label\">" + Html(f.surfaceFieldDisplay) + "</label> " + value + "</div>");
+                }
+                return sb.ToString();
             }
 
             /// <summary>The child surface's active fields that are not containers.</summary>
@@ -647,15 +717,15 @@ namespace framework_business
                 return "";
             }
 
-            /// <summary>A child surface's rows: divv + name and the element pnlSurfaceGrid_v{surface id}_{name} holding the repeater.</summary>
+            /// <summary>A child surface's rows: divv + name and the Panel pnlSurfaceGrid_v{surface id}_{name} holding the repeater (BindChildGrid casts it to Panel).</summary>
             private string ViewChildGrid(oSurfaceField field)
             {
                 string n = field.surfaceFieldName;
                 oSurface child = ChildSurface(field);
                 return "<div id=\"divv" + n + "\" runat=\"server\" class=\"surface-children\">\r\n" +
-                       "<div id=\"pnlSurfaceGrid_v" + field.surfaceId + "_" + n + "\" runat=\"server\">\r\n" +
+                       "<asp:Panel ID=\"pnlSurfaceGrid_v" + field.surfaceId + "_" + n + "\" runat=\"server\">\r\n" +
                        (child != null ? GridRepeater("rptv" + field.recId, ChildInputs(child).FindAll(f => f.isGrid), ChildInputs(child), true, true) : "") +
-                       "</div></div>\r\n";
+                       "</asp:Panel></div>\r\n";
             }
 
             #endregion
@@ -807,6 +877,14 @@ namespace framework_business
                         return cell + "<textarea id=\"" + n + "\" runat=\"server\" class=\"noShow\" value='<%# " + value + " %>'></textarea>";
                     case pNums.FieldType.Composite:
                         return "<asp:LinkButton ID=\"" + n + "\" runat=\"server\" Text=" + EvalText(n) + " OnClick=\"btnComposite_Click\" CommandArgument='<%# Eval(\"itemID\") %>' CausesValidation=\"false\" />" + sort;
+                    case pNums.FieldType.Button:
+                        string handler = ButtonHandler(field);
+                        if (handler == "btnDebtors_Click" || handler == "btnSales_Click")
+                            return "<asp:LinkButton ID=\"" + n + "\" runat=\"server\" Text=\"" + Attr(field.controlText != "" ? field.controlText : field.surfaceFieldDisplay) + "\" OnClick=\"" + handler + "\" CommandArgument='<%# Eval(\"itemID\") %>' CausesValidation=\"false\" />" + sort;
+                        break;
+                    case pNums.FieldType.Image:
+                        // the row's picture edit (surfaceImageEdit_Click: the item and field to #modImageUpload)
+                        return cell + " <asp:LinkButton ID=\"img" + n + "\" runat=\"server\" Text=\"Change\" OnClick=\"surfaceImageEdit_Click\" data-id='<%# Eval(\"itemID\") %>' data-fieldId=\"" + field.recId + "\" CausesValidation=\"false\" />";
                 }
                 return cell;
             }
@@ -834,18 +912,29 @@ namespace framework_business
             /// </summary>
             public string Compare()
             {
-                if (!surface.isComparable || surface.columnCount <= 0) return "";
+                if (!surface.isComparable) return "";
+                return CompareColumns(surface, Inputs(), "", "");
+            }
+
+            /// <summary>
+            /// The columns of a compare view of surface s. A child grid's compare (suffix "__" + the
+            /// grid field's name, c = "Child") uses the child handlers and puts the suffix after every
+            /// ID, as BindCompareDropdowns and PopulateSurfaceCompareView look them up.
+            /// </summary>
+            private static string CompareColumns(oSurface s, List<oSurfaceField> inputs, string suffix, string c)
+            {
+                if (s.columnCount <= 0) return "";
                 var sb = new StringBuilder("<div class=\"row\">\r\n");
-                int width = Math.Max(1, 12 / surface.columnCount);
-                for (int i = 1; i <= surface.columnCount; i++)
+                int width = Math.Max(1, 12 / s.columnCount);
+                for (int i = 1; i <= s.columnCount; i++)
                 {
-                    string x = i + "__" + surface.recId;
+                    string x = i + "__" + s.recId + suffix;
                     sb.AppendLine("<div class=\"col-md-" + width + "\">");
                     sb.AppendLine("<asp:DropDownList ID=\"ddlCompare_" + x + "\" runat=\"server\" CssClass=\"form-control\" AutoPostBack=\"true\" OnSelectedIndexChanged=\"ddlCompare_SelectedIndexChanged\" />");
-                    sb.AppendLine("<asp:LinkButton ID=\"lnkEdit_" + x + "\" runat=\"server\" Text=\"Edit\" OnClick=\"lnkEditCompare_Click\" CausesValidation=\"false\" /> <asp:LinkButton ID=\"lnkClone_" + x + "\" runat=\"server\" Text=\"Clone\" OnClick=\"lnkCloneCompare_Click\" CausesValidation=\"false\" />");
-                    foreach (oSurfaceField field in Inputs())
+                    sb.AppendLine("<asp:LinkButton ID=\"lnkEdit_" + x + "\" runat=\"server\" Text=\"Edit\" OnClick=\"lnkEditCompare" + c + "_Click\" CausesValidation=\"false\" /> <asp:LinkButton ID=\"lnkClone_" + x + "\" runat=\"server\" Text=\"Clone\" OnClick=\"lnkCloneCompare" + c + "_Click\" CausesValidation=\"false\" />");
+                    foreach (oSurfaceField field in inputs)
                         if (!field.isHiddenFromView)
-                            sb.AppendLine("<div class=\"form-group\"><label class=\"control-label\">" + Html(field.surfaceFieldDisplay) + "</label> <asp:Label ID=\"lblC_" + i + field.surfaceFieldName + "\" runat=\"server\" CssClass=\"form-control-static\" /></div>");
+                            sb.AppendLine("<div class=\"form-group\"><label class=\"control-label\">" + Html(field.surfaceFieldDisplay) + "</label> <asp:Label ID=\"lblC_" + i + field.surfaceFieldName + suffix + "\" runat=\"server\" CssClass=\"form-control-static\" /></div>");
                     sb.AppendLine("</div>");
                 }
                 return sb.AppendLine("</div>").ToString();
