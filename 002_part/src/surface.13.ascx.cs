@@ -341,8 +341,9 @@ public partial class controls_surface_surface : ISurfaceBase
             //Bind Lookup Lists
             BindParentFields();
 
-            if (_SurfaceField.sequence > 0)
-                ddSequence.SelectedValue = _SurfaceField.sequence.ToString();
+            if (ddSequence.Items.FindByValue(_SurfaceField.sequence.ToString()) == null)
+                ddSequence.Items.Add(_SurfaceField.sequence.ToString());
+            ddSequence.SelectedValue = _SurfaceField.sequence.ToString();
 
             if (ddLookupCategory.Items.FindByValue(_SurfaceField.lookupCategory.ToString()) != null)
                 ddLookupCategory.SelectedValue = _SurfaceField.lookupCategory.ToString();
