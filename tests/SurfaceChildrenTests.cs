@@ -275,6 +275,8 @@ namespace tests
         {
             string title = Fresh("Card ");
             var templates = Children(ContactParentFieldId, 0);
+            var names = templates.Select(i => Data(i, ContactNameFieldId).surfaceFieldValueChar).OrderBy(s => s).ToList();
+            Assert.Equal(Templates, names);
             var browser = SignedIn("/pages/EmergencyCard").PostBack("btnNew");
             browser.Click("EmergencyCard$btnSave", Values("Card_CardDetails_Title", title));
             Assert.Contains("your item was updated successfully.", browser.Html);   // New saved the card (a draft) to link the copies
@@ -387,7 +389,7 @@ namespace tests
             string surname = Fresh("Shell"), name = Fresh("Kin ");
             var browser = SignedIn().PostBack("btnNew");
             browser.PostBack(RowLink(browser, ContactsGrid, Templates[0], "lnkClone"), Values(P + "FirstNames", "Ben", P + "Surname", surname, P + "IDPassportNumber", surname));
-            string prefix = "PatientContacts" + Children(ContactParentFieldId, 0).Single(i => Data(i, ContactNameFieldId).surfaceFieldValueChar == Templates[0]) + "$";
+            string prefix = Regex.Match(browser.Html, "\\$(PatientContacts\\d+\\$)" + C + "Name\"").Groups[1].Value;
             browser.Click(prefix + "btnSave", Values(prefix + C + "Name", name));
             NoError(browser);
 
