@@ -182,9 +182,10 @@ namespace tests
         [Fact]
         public void VatAgeAndGenderFillTheirFieldsWhenTheSourceChanges()
         {
-            int years = 30;
-            // Born on 1 January: the same date whichever way day and month are read.
-            string birthDate = "01/01/" + (DateTime.Today.Year - years);
+            // Born on 15 March: typed day first, as the form shows dates.
+            DateTime birth = new DateTime(DateTime.Today.Year - 30, 3, 15);
+            int years = 30 - (DateTime.Today < birth.AddYears(30) ? 1 : 0);
+            string birthDate = birth.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             // A South African ID number: born 12 July 1985, sequence 0123 (female).
             string idNumber = "8507120123084";
             int ageFromId = DateTime.Today.Year - 1985 - (DateTime.Today < new DateTime(DateTime.Today.Year, 7, 12) ? 1 : 0);

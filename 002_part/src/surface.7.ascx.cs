@@ -636,8 +636,8 @@ public partial class controls_surface_surface : ISurfaceBase
     #endregion
     #region "build control"
     /// <summary>
-    /// This rebuilds the generated template file for each Patients module record. It is static, so
-    /// it uses no state from this control.
+    /// This rebuilds the generated template file for each Patients module record. It uses no state
+    /// from this control.
     /// </summary>
     void BuildControl(oSurface surface)
     {
