@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using framework_business;
 using Xunit;
+using static tests.Browser;
 
 namespace tests
 {
@@ -18,18 +19,6 @@ namespace tests
         #region Helpers
 
         private const int AdminUserId = 8;
-
-        private static string Fresh(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static Dictionary<string, string> Values(params string[] pairs)
-        {
-            var values = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) values[pairs[i]] = pairs[i + 1];
-            return values;
-        }
 
         private static int Save(object item)
         {

@@ -123,6 +123,20 @@ namespace tests
             return node == null ? null : WebUtility.HtmlDecode(node.InnerText).Trim();
         }
 
+        /// <summary>A name no other test uses.</summary>
+        public static string Fresh(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        /// <summary>Form values from name, value pairs.</summary>
+        public static Dictionary<string, string> Values(params string[] pairs)
+        {
+            var values = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) values[pairs[i]] = pairs[i + 1];
+            return values;
+        }
+
         public void Dispose() { client.Dispose(); }
     }
 }

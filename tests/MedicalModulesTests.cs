@@ -6,6 +6,7 @@ using System.Net.Http;
 using framework_business;
 using HtmlAgilityPack;
 using Xunit;
+using static tests.Browser;
 
 namespace tests
 {
@@ -34,18 +35,6 @@ namespace tests
         #endregion
 
         #region Helpers
-
-        private static string Fresh(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static Dictionary<string, string> Values(params string[] pairs)
-        {
-            var values = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) values[pairs[i]] = pairs[i + 1];
-            return values;
-        }
 
         private static Browser SignedIn(int userId)
         {

@@ -7,6 +7,7 @@ using System.Text;
 using framework_business;
 using HtmlAgilityPack;
 using Xunit;
+using static tests.Browser;
 
 namespace tests
 {
@@ -35,13 +36,6 @@ namespace tests
         private static string Fresh(string prefix)
         {
             return prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
-        private static Dictionary<string, string> Values(params string[] pairs)
-        {
-            var values = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) values[pairs[i]] = pairs[i + 1];
-            return values;
         }
 
         /// <summary>A browser signed in as the staff user through the home page's sign-in stand-in.</summary>

@@ -5,6 +5,7 @@ using System.Net;
 using framework_business;
 using HtmlAgilityPack;
 using Xunit;
+using static tests.Browser;
 
 namespace tests
 {
@@ -21,18 +22,6 @@ namespace tests
 
         // a 4 x 3 PNG
         private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAADCAIAAAA7ljmRAAAAEElEQVR4nGP4z8AARww4OQD1MQv1NXv7ggAAAABJRU5ErkJggg==");
-
-        private static string Fresh(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static Dictionary<string, string> Values(params string[] pairs)
-        {
-            var values = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) values[pairs[i]] = pairs[i + 1];
-            return values;
-        }
 
         private static Dictionary<string, Tuple<string, byte[]>> File(string id, string fileName, byte[] content)
         {
