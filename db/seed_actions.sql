@@ -116,4 +116,7 @@ INSERT INTO `pal_SurfaceField` (`recId`, `surfaceId`, `parentId`, `sequence`, `s
   (466, 402, 453, 466, 4, 'PatientInformation_PersonResponsibleforAccountPayment_EmployerName', 'Employer Name', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', '', '', '', 0, 0, 0, 0, 0, '', 0),
   (467, 402, 453, 467, 4, 'PatientInformation_PersonResponsibleforAccountPayment_Occupation', 'Occupation', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', '', '', '', 0, 0, 0, 0, 0, '', 0),
   (468, 402, 434, 468, 2, 'PatientInformation_MotherDetails', 'Mother Details', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', '', '', '', 0, 0, 0, 0, 0, '', 0),
-  (469, 402, 468, 469, 4, 'PatientInformation_MotherDetails_FirstNames', 'First Names', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', '', '', '', 0, 0, 0, 0, 0, '', 0);
+  (469, 402, 468, 469, 4, 'PatientInformation_MotherDetails_FirstNames', 'First Names', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', '', '', '', 0, 0, 0, 0, 0, '', 0),
+  -- the patient's contacts (child surface PatientContacts of db/seed_children.sql): a contact saved
+  -- in a new form saves the form through the bubbled SaveParentSurfaceItem
+  (470, 402, 435, 470, 11, 'PatientInformation_PatientDetails_Contacts', 'Contacts', '', 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 0, 0, 0, '', 'PatientContacts', '', '', 0, 0, 0, 0, 0, '', 0);

@@ -23,9 +23,11 @@ namespace tests
         #region Seeded data (db/seed.sql, db/seed_actions.sql)
 
         private const int AdminUserId = 8;
+        private const int PatientUserId = 2;
         private const int RegisteredUserId = 3;
         private const int ReferenceFieldId = 410;
         private const int PatientSurnameFieldId = 438;
+        private const int EmailSentFieldId = 451;
 
         #endregion
 
@@ -159,6 +161,37 @@ namespace tests
                 Assert.Contains("your item was updated successfully.", browser.Html);
 
                 var mail = MailsContaining("Name: Nomsa " + surname, start);
+                Assert.Single(mail);
+                Assert.Contains("A new patient has registered.", mail[0]);
+            }
+        }
+
+        [Fact]
+        public void RegistrationMailIsSentOnceForAPatientsBubbledSave()
+        {
+            // A contact (a template's clone) saved in a new form makes the patient and bubbles
+            // SaveParentSurfaceItem: the form is saved by SaveBubbleData, which sends the e-mail.
+            string surname = Fresh("Bubbled"), kin = Fresh("Kin ");
+            DateTime start = DateTime.UtcNow;
+            using (var browser = SignedIn(PatientUserId))
+            {
+                NewForm(browser, "PatientActions");
+                browser.PostBack(RowLink(browser, "Next of kin", "lnkClone"), Values("PatientInformation_PatientDetails_FirstNames", "Sipho",
+                    "PatientInformation_PatientDetails_Surname", surname));
+                string contact = Regex.Match(browser.Html, "\\$(PatientContacts\\d+\\$)Contact_ContactDetails_Name\"").Groups[1].Value;
+                browser.Click(contact + "btnSave", Values(contact + "Contact_ContactDetails_Name", kin));
+                int item = ItemOf(PatientSurnameFieldId, surname);
+                Assert.True(xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", item + "," + EmailSentFieldId, "", "pal_", false)
+                    .Cast<oSurfaceFieldData>().Single().surfaceFieldValueBool);
+
+                // A second contact of the same patient sends nothing more.
+                browser.Click(contact + "btnCancel");
+                browser.PostBack(RowLink(browser, kin, "lnkClone"));
+                contact = Regex.Match(browser.Html, "\\$(PatientContacts\\d+\\$)Contact_ContactDetails_Name\"").Groups[1].Value;
+                browser.Click(contact + "btnSave", Values(contact + "Contact_ContactDetails_Name", Fresh("Kin ")));
+                Assert.Contains("your item was created successfully.", browser.Html);
+
+                var mail = MailsContaining("Name: Sipho " + surname, start);
                 Assert.Single(mail);
                 Assert.Contains("A new patient has registered.", mail[0]);
             }
