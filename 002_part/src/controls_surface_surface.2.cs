@@ -375,7 +375,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                 bDefaultTabShown = true;
                                 aSurfaceTab.Attributes.Remove("style");
 
-                                string script = "setCurrentTab(" + (tabIndex - 1) + ")";
+                                string script = "setCurrentTab(" + (tabIndex - 1) + ");";
                                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickDefaultTrigger", script, true);
 
                                 btnPrevious.Visible = false;
@@ -390,7 +390,7 @@ public partial class controls_surface_surface:ISurfaceBase
                             aSurfaceTab.Attributes.Remove("class");
                             aSurfaceTab.Attributes.Add("class", "tb-item");
 
-                            string script = "setCurrentTab(" + (tabIndex - 1) + ")";  //show radial progress for current tab (after post back)
+                            string script = "setCurrentTab(" + (tabIndex - 1) + ");";  //show radial progress for current tab (after post back)
                             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "setCurrentTab1", script, true);
                         }
                     }
@@ -468,7 +468,7 @@ public partial class controls_surface_surface:ISurfaceBase
 
                         ActiveTabPanel = aSurfaceTab.ClientID;
 
-                        string script = "setCurrentTab(" + (tabIndex - 1) + ")";
+                        string script = "setCurrentTab(" + (tabIndex - 1) + ");";
                         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickNextTabTrigger", script, true);
 
                         //check if this is last tab
@@ -549,7 +549,7 @@ public partial class controls_surface_surface:ISurfaceBase
                         {
                             aSurfaceTab.Attributes.Remove("style");
 
-                            string script = "setCurrentTab(" + tabIndex + ")";
+                            string script = "setCurrentTab(" + tabIndex + ");";
                             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickPreviousTabTrigger", script, true);
 
                             btnFinish.Visible = false;

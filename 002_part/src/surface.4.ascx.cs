@@ -1299,7 +1299,7 @@ using framework_library;
                                 }
                                 if (topicCount > 0)
                                 {
-                                    string _script = "setCurrentTab(" + (topicCount - 1) + ")";
+                                    string _script = "setCurrentTab(" + (topicCount - 1) + ");";
                                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showFirstNonWizard", _script, true);
                                 }
                             }

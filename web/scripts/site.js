@@ -3,6 +3,20 @@ function CloseAllModals() {
     $('.modal').modal('hide');
 }
 
+// Shows tab n (0 = the first, hidden tabs counted) of the surface's form tabs and view tabs.
+function setCurrentTab(n) {
+    $('#fsurfaceTabs, #vsurfaceTabs').each(function () {
+        $(this).find('a[data-toggle=tab]').eq(n).tab('show');
+    });
+}
+
+// Opens the groups whose toggle links are named (a comma list of ids, "tog" + the group's name).
+function ExpandSurfaceGroupAccordian(toggles) {
+    $.each(toggles.split(','), function (i, id) {
+        $($('#' + id).attr('href')).collapse('show');
+    });
+}
+
 // Shades the listing score boxes (medicalListings) by their score: 0-1 green, 2 amber, 3 or more red.
 function UpdateColors(n) {
     $('.listingScore').each(function () {
