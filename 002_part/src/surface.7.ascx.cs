@@ -739,7 +739,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (c != null) c.Visible = y;
 
                 // Visibility set on the server reaches the browser on a partial postback only when
-                // the enclosing UpdatePanel is updated.
+                // the enclosing UpdatePanel is updated: the groups (divf) are in upSurface.
+                upSurface.Update();
                 if (this.FindControl("upPatientInformation_PatientDetails") != null) ((UpdatePanel)this.FindControl("upPatientInformation_PatientDetails")).Update();
                 if (this.FindControl("upPatientInformation_SpouseDetailsifapplicable") != null) ((UpdatePanel)this.FindControl("upPatientInformation_SpouseDetailsifapplicable")).Update();
                 if (this.FindControl("upPatientInformation_FatherDetails") != null) ((UpdatePanel)this.FindControl("upPatientInformation_FatherDetails")).Update();

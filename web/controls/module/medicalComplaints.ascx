@@ -1,5 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="controls_module_medicalComplaints" %>
 <div class="medicalComplaints">
+    <%-- The lists are refreshed on each partial postback, also the complaint modal's Save. --%>
+    <asp:UpdatePanel ID="upComplaintLists" runat="server"><ContentTemplate>
     <asp:Panel ID="pnlFull" runat="server">
         <asp:Button ID="btnNew" runat="server" Text="New complaint" CssClass="btn btn-default" OnClick="btnNew_Click" CausesValidation="false" />
         <table class="table table-condensed">
@@ -62,6 +64,7 @@
             </ul>
         </asp:Panel>
     </asp:Panel>
+    </ContentTemplate></asp:UpdatePanel>
 
     <div id="modComplaint" runat="server" class="modComplaintFull modal fade" tabindex="-1" role="dialog">
         <div class="modal-dialog modal-lg" role="document"><div class="modal-content">

@@ -149,11 +149,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<%-- Attachments of the item (btnAttachments_Click) and of an attachment field (btnfAddFile_Click). --%>
+<%-- Attachments of the item (btnAttachments_Click) and of an attachment field (btnfAddFile_Click).
+     The modals outside upSurface are filled by partial postbacks: their bodies are refreshed on each one. --%>
 <div class="modal fade" id="modFiles{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <div class="modal-header"><button type="button" class="close" data-dismiss="modal">&times;</button><h4 class="modal-title">Files</h4></div>
-        <div class="modal-body"><admin:attachments ID="files" runat="server" /></div>
+        <asp:UpdatePanel ID="upFilesModal" runat="server"><ContentTemplate><div class="modal-body"><admin:attachments ID="files" runat="server" /></div></ContentTemplate></asp:UpdatePanel>
     </div></div>
 </div>
 <div class="modal fade" id="modAddFile{NAME}" tabindex="-1" role="dialog">
@@ -179,7 +180,7 @@
 <div class="modal fade" id="modNotes{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <div class="modal-header"><button type="button" class="close" data-dismiss="modal">&times;</button><h4 class="modal-title">Notes</h4></div>
-        <div class="modal-body"><admin:notes ID="notes" runat="server" /></div>
+        <asp:UpdatePanel ID="upNotesModal" runat="server"><ContentTemplate><div class="modal-body"><admin:notes ID="notes" runat="server" /></div></ContentTemplate></asp:UpdatePanel>
     </div></div>
 </div>
 <div class="modal fade" id="modAddNote{NAME}" tabindex="-1" role="dialog">
@@ -338,21 +339,21 @@
 <div class="modal fade" id="modGridOptions{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <div class="modal-header"><h4 class="modal-title">Grid options</h4></div>
-        <div class="modal-body"><admin:surfaceGrids ID="surfaceGrids1" runat="server" /></div>
+        <asp:UpdatePanel ID="upGridOptionsModal" runat="server"><ContentTemplate><div class="modal-body"><admin:surfaceGrids ID="surfaceGrids1" runat="server" /></div></ContentTemplate></asp:UpdatePanel>
         <div class="modal-footer"><asp:Button ID="btnCloseGridOptions" runat="server" CssClass="btn btn-default" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" /></div>
     </div></div>
 </div>
 <div class="modal fade" id="modLoookups{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <div class="modal-header"><h4 class="modal-title">Picklists</h4></div>
-        <div class="modal-body"><admin:surfaceLookups ID="surfaceLookups1" runat="server" /></div>
+        <asp:UpdatePanel ID="upLookupsModal" runat="server"><ContentTemplate><div class="modal-body"><admin:surfaceLookups ID="surfaceLookups1" runat="server" /></div></ContentTemplate></asp:UpdatePanel>
         <div class="modal-footer"><asp:Button ID="btnClosePicklist" runat="server" CssClass="btn btn-default" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" /></div>
     </div></div>
 </div>
 <div class="modal fade" id="modLookupCategories{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <div class="modal-header"><h4 class="modal-title">Picklist categories</h4></div>
-        <div class="modal-body"><admin:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" /></div>
+        <asp:UpdatePanel ID="upLookupCategoriesModal" runat="server"><ContentTemplate><div class="modal-body"><admin:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" /></div></ContentTemplate></asp:UpdatePanel>
         <div class="modal-footer"><asp:Button ID="btnCloseCategory" runat="server" CssClass="btn btn-default" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" /></div>
     </div></div>
 </div>
