@@ -43,7 +43,7 @@ namespace tests
             return browser;
         }
 
-        /// <summary>Saves a new item through the surface's form, marked as a finished record; returns its recId.</summary>
+        /// <summary>Saves a new item through the surface's form; returns its recId.</summary>
         private static int NewItem(Browser browser, string surname, string dateOfBirth = "")
         {
             browser.Get("/pages/PatientProfile").PostBack("btnNew");
@@ -51,12 +51,7 @@ namespace tests
                 "PatientInformation_PatientDetails_Surname", surname, "PatientInformation_PatientDetails_IDPassportNumber", surname,
                 "PatientInformation_PatientDetails_DateofBirth", dateOfBirth));
             Assert.Contains("your item was created successfully.", browser.Html);
-            // A finished record: an item whose wizard is not completed gets the wizard's buttons (no Save) after any postback.
-            int item = ItemOf(surname);
-            var saved = (oSurfaceItem)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", item.ToString(), "", "pal_", false)[0];
-            saved.isWizardCompleted = true;
-            Assert.True(xData.UpdateTyped("recId", item.ToString(), typeof(oSurfaceItem), saved, "pal_", false));
-            return item;
+            return ItemOf(surname);
         }
 
         private static int ItemOf(string surname)
@@ -306,18 +301,26 @@ namespace tests
         }
 
         [Fact]
-        public void BookingsAddedWhileTheItemIsNewAreLinkedWhenItIsCreated()
+        public void ModuleRowsAddedWhileTheItemIsNewAreLinkedWhenItIsCreated()
         {
             string surname = Fresh("NewBookings");
             using (var browser = SignedIn(AdminUserId))
             {
                 browser.Get("/pages/PatientProfile").PostBack("btnNew");
                 browser.Click(MacroButton);
-                // After a postback a new item of the wizard surface is saved by Next.
-                browser.Click("PatientProfile$btnNext", Values("PatientInformation_PatientDetails_FirstNames", "Test",
+                browser.Click(Complaints + "btnNew");
+                browser.Click(Complaints + "btnSave", Values(Complaints + "txtComplaint", "Elbow", Complaints + "rblPainLevel", "2"));
+                browser.Click("PatientProfile$btnSave", Values("PatientInformation_PatientDetails_FirstNames", "Test", Overview + "txtLimitations", "No lifting",
                     "PatientInformation_PatientDetails_Surname", surname, "PatientInformation_PatientDetails_IDPassportNumber", surname));
+                // a complaint added after the first save is the item's too
+                browser.Click(Complaints + "btnNew");
+                browser.Click(Complaints + "btnSave", Values(Complaints + "txtComplaint", "Wrist", Complaints + "rblPainLevel", "3"));
 
-                Assert.Equal(new[] { "1x1", "3x1", "5x2" }, BookingsOf(ItemOf(surname)));
+                int item = ItemOf(surname);
+                Assert.Equal(new[] { "1x1", "3x1", "5x2" }, BookingsOf(item));
+                Assert.Equal(new[] { "Elbow", "Wrist" }, ComplaintsOf(item).Select(c => c.complaint));
+                Assert.Equal("No lifting", xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientOverview), "surfaceItemId", item.ToString(), "", "pal_", false)
+                    .Cast<oMedicalPatientOverview>().Single().limitation);
             }
         }
 

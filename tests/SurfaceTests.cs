@@ -642,10 +642,7 @@ namespace tests
             using (var browser = SignedIn(AdminUserId))
             {
                 int item = NewPatient(browser, surname);
-                // a finished record (an unfinished wizard item gets the wizard's buttons, no Save, after a postback)
-                var finished = Item(item);
-                finished.isWizardCompleted = true;
-                Assert.True(xData.UpdateTyped("recId", item.ToString(), typeof(oSurfaceItem), finished, "pal_", false));
+                // an unfinished wizard item: only the restricted user gets the wizard's buttons (no Save)
                 OpenRow(browser, surname, "lnkEdit");
                 Assert.NotNull(Input(browser, "reason" + P + "Title").Attributes["disabled"]);
 

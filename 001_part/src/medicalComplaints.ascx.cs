@@ -302,6 +302,8 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             MedicalPatientComplaint.complaintNotes = txtComplaintNotes.Text;
             MedicalPatientComplaint.isActive = rblComplaintStatus.SelectedValue == "1";            
 
+            // A new item's form takes the item's id from the surface once the item is created.
+            if (SurfaceItemId == 0 && NamingContainer is ISurfaceBase) SurfaceItemId = ((ISurfaceBase)NamingContainer).SurfaceAppItemId;
             if(SurfaceItemId > 0)
                 MedicalPatientComplaint.surfaceItemId = SurfaceItemId;
 
@@ -323,6 +325,12 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
                     MedicalPatientComplaint.updatedBy = ((oUser)Session["user"]).recId;
                 }
                 MedicalPatientComplaint.recId = xData.SaveTyped("recId", typeof(oMedicalPatientComplaints), MedicalPatientComplaint, "pal_", false);
+                // The complaint of an item not yet created is linked to it when the surface creates it.
+                if (SurfaceItemId == 0)
+                {
+                    if (!utils.verifySession("PatientComplaintItemsNotLinked")) Session["PatientComplaintItemsNotLinked"] = new ArrayList();
+                    ((ArrayList)Session["PatientComplaintItemsNotLinked"]).Add(MedicalPatientComplaint.recId);
+                }
             }
 
 

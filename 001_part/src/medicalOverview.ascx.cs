@@ -60,12 +60,13 @@ public partial class controls_module_medicalOverview : UserControl
     {
         try
         {
-            // Saves the limitation for the item (an item not yet created has id 0: nothing is saved).
-            if (MedicalPatientOverview == null || _surfaceFieldData.surfaceItemId == 0) return;
+            // Saves the limitation for the item (an item not yet created has id 0: the surface links it when it creates the item).
+            if (MedicalPatientOverview == null) return;
             SaveLimitation();
             MedicalPatientOverview.surfaceItemId = _surfaceFieldData.surfaceItemId;
             if (MedicalPatientOverview.recId > 0) xData.UpdateTyped("recId", MedicalPatientOverview.recId.ToString(), typeof(oMedicalPatientOverview), MedicalPatientOverview, "pal_", false);
             else MedicalPatientOverview.recId = xData.SaveTyped("recId", typeof(oMedicalPatientOverview), MedicalPatientOverview, "pal_", false);
+            if (_surfaceFieldData.surfaceItemId == 0) Session["PatientOverviewItemsNotLinked"] = new System.Collections.ArrayList { MedicalPatientOverview };
         }
         catch (Exception ex)
         {

@@ -467,6 +467,28 @@ public partial class controls_surface_surface : ISurfaceBase
                                 }
                             }
                             #endregion
+                            #region "link the complaints and the overview that were not created and are linked to this item"
+                            // Complaints are held by recId and read again: they may have been edited since.
+                            if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                            {
+                                foreach (int _complaintId in (ArrayList)Session["PatientComplaintItemsNotLinked"])
+                                    foreach (oMedicalPatientComplaints _complaintItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientComplaints), "recId", _complaintId.ToString(), "", "pal_", false))
+                                    {
+                                        _complaintItem.surfaceItemId = _surfaceItem.recId;
+                                        xData.UpdateTyped("recId", _complaintItem.recId.ToString(), typeof(oMedicalPatientComplaints), _complaintItem, "pal_", false);
+                                    }
+                                utils.disposeSession("PatientComplaintItemsNotLinked");
+                            }
+                            if (utils.verifySession("PatientOverviewItemsNotLinked"))
+                            {
+                                foreach (oMedicalPatientOverview _overviewItem in (ArrayList)Session["PatientOverviewItemsNotLinked"])
+                                {
+                                    _overviewItem.surfaceItemId = _surfaceItem.recId;
+                                    xData.UpdateTyped("recId", _overviewItem.recId.ToString(), typeof(oMedicalPatientOverview), _overviewItem, "pal_", false);
+                                }
+                                utils.disposeSession("PatientOverviewItemsNotLinked");
+                            }
+                            #endregion
 
                             string _fieldName = "";
                             foreach (Object obj in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", this.SurfaceApp.recId + ","

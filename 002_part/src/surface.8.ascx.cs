@@ -674,7 +674,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         isWizardComplete = this.SurfaceAppItem.isWizardCompleted;
                     }
 
-                    if (!isWizardComplete)
+                    if (!isWizardComplete && user.userType == UserType.retrict.GetHashCode())
                     {
                         x = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode() + ",0", "sequence", "pal_");
 
@@ -728,7 +728,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     else
                     {
                         x = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
-                        // A completed wizard shows its tabs as a normal form.
+                        // A completed wizard, or any user but the restricted one, shows its tabs as a normal form.
                         SetTabsVisible(x, false);
 
                         if (setup.code == "SHOU-1")
