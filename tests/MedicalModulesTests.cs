@@ -140,6 +140,10 @@ namespace tests
                 browser.PostBack(RowLink(browser, "Neck stiffness", "lnkRemove"));
                 Assert.Equal("Inactive", Rows(browser, "//div[@class='medicalComplaints']").Single(r => r[0] == "Neck stiffness")[3]);
                 Assert.False(ComplaintsOf(item).Single(c => c.complaint == "Neck stiffness").isActive);
+
+                // The next item saved leaves the complaint edited last (held in Session) as it is.
+                NewItem(browser, Fresh("Other"));
+                Assert.Equal("Left knee pain|True", ComplaintsOf(item).First().complaint + "|" + ComplaintsOf(item).First().isActive);
             }
         }
 

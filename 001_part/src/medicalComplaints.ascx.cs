@@ -15,6 +15,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
         try
         {
             SurfaceItemId = controlFieldData.surfaceItemId;
+            MedicalPatientComplaint = null;   // the complaint held from another item is not saved into this one
 
             oUser _user = new oUser();
             if (utils.verifySession("user"))
