@@ -460,6 +460,9 @@ namespace tests
                 Assert.NotEqual(source, clone);
                 Assert.Equal("0820000004", Data(clone, MobileFieldId).surfaceFieldValueChar);
                 Assert.Equal(surname, Data(source, SurnameFieldId).surfaceFieldValueChar);
+                // the saved clone is an item of its own: the next save updates it
+                browser.Click(SaveButton);
+                Assert.Contains("your item was updated successfully.", browser.Html);
             }
         }
 

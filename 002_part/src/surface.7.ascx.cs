@@ -410,6 +410,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             #endregion
                             SurfaceAppItem = _surfaceItem;
                             SurfaceAppItemId = _surfaceItem.recId;
+                            IsClone = false;   // a saved clone is an item of its own: later saves update it
 
                             lblResult.Text = "your item was created successfully.";
 
