@@ -321,6 +321,10 @@ namespace tests
                 Assert.True(visit.signInDate > DateTime.Now.AddMinutes(-5));
                 Assert.Equal(DateTime.MinValue, visit.signOutDate);
 
+                // opened again (view, then form), the visit is still in progress: the click signs it out
+                browser.Get("/pages/PatientActions").Click("btnSearch", Values("txbSearchSurface", surname));
+                Assert.Equal("Status: In Progress", Value(browser.PostBack(RowLink(browser, surname, "lnkView")), "btnvPatientProfile_PatientStatus"));
+                Assert.Equal("Status: In Progress", Value(browser.PostBack("btnEdit"), "PatientProfile_PatientStatus"));
                 browser.Click("PatientProfile_PatientStatus");
                 Assert.Equal("Status: Pending", Value(browser, "PatientProfile_PatientStatus"));
                 visit = xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", item.ToString(), "", "pal_", false).Cast<oMedicalPatientVisitLog>().Single();

@@ -624,10 +624,10 @@ public partial class controls_surface_surface : ISurfaceBase {
                             foreach (oMedicalPatientVisitLog patientStatus in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
                             {
 
-                                // A sign-out year after 1900 shows "In Progress". Otherwise it
-                                // shows "Pending". With no visits at all, the button keeps its
-                                // markup text and classes.
-                                if (patientStatus.signOutDate.Year > 1900)
+                                // A visit not yet signed out (no sign-out year after 1900) shows
+                                // "In Progress". Otherwise it shows "Pending". With no visits at
+                                // all, the button keeps its markup text and classes.
+                                if (patientStatus.signOutDate.Year <= 1900)
                                 {
 
                                     btnProfilePatientStatus.Text = "Status: In Progress";

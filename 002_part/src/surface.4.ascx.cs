@@ -1157,12 +1157,12 @@ using framework_library;
                                     if(oField.surfaceFieldName == "PatientProfile_PatientStatus")
                                     {
                                         // Only the latest visit log by sign-in date is read. A
-                                        // sign-out year after 1900 shows "In Progress", and
-                                        // anything else shows "Pending". With no log, the button
-                                        // is left as it is.
+                                        // visit not yet signed out (no sign-out year after 1900)
+                                        // shows "In Progress", and a signed-out one "Pending". With
+                                        // no log, the button is left as it is.
                                         foreach(oMedicalPatientVisitLog logData in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC"))
                                         {
-                                            if (logData.signOutDate.Year > 1900)
+                                            if (logData.signOutDate.Year <= 1900)
                                             {
                                                 btnRef.Text = "Status: In Progress";
                                                 btnRef.AddCssClass("btn-success");
