@@ -255,11 +255,14 @@ namespace tests
                 Assert.Equal(subject, Value(browser, "txtSubject"));
                 Assert.Equal("WEEKLY", Selected(browser, "Frequency"));
                 Assert.Contains(PatientUserName, browser.Html);
+                // "No recurrence" turns the rule off
+                browser.Click("btnSaveUpdate", Values("Frequency", ""));
+                Assert.Equal("", EventBySubject(subject).recurrenceRule);
             }
         }
 
         [Fact]
-        public void EventEndingBeforeItStartsIsNotSaved()
+        public void EventEndingBeforeItStartsIsNotSavedUntilCorrected()
         {
             string subject = Fresh("Backwards");
             using (var browser = new Browser().Get("/pages/calendarEvent"))
@@ -268,8 +271,12 @@ namespace tests
                 browser.Click("btnSaveInsert", Values("txtSubject", subject, "txtStartTime", "10:00", "txtEndTime", "09:00"));
 
                 Assert.Equal("Event cannot end before it starts.", browser.Text("lblEventResult"));
+                Assert.Empty(xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarEvent), "subject", subject, "", "pal_", false));
+                // corrected, the event is saved and the message goes
+                browser.Click("btnSaveInsert", Values("txtEndTime", "11:00"));
+                Assert.Null(browser.Text("lblEventResult"));
             }
-            Assert.Empty(xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarEvent), "subject", subject, "", "pal_", false));
+            EventBySubject(subject);
         }
 
         [Fact]

@@ -363,6 +363,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 {
                     // remove recurrence - done last
                     DeleteRecurrenceExceptions(_event);
+                    _event.recurrenceRule = "";
                 }
                 else
                 {
@@ -565,6 +566,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
         try
         {
             bool _isSaved = false;
+            lblEventResult.Visible = false;   // an earlier refusal's message goes with the next save
             oCalendarEvent _event = new oCalendarEvent();
             if (Event.recId > 0) // update
             {
