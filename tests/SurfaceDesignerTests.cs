@@ -234,6 +234,13 @@ namespace tests
             var option = browser.Document.DocumentNode.SelectSingleNode("//select[@name='" + browser.Name(Form(surface, surface.name + "_Details_Colour")) + "']/option[@value='" + lookup.recId + "']");
             Assert.NotNull(option);
             Assert.Equal(entry, WebUtility.HtmlDecode(option.InnerText).Trim());
+
+            // an entry added once the field uses the category shows in it too
+            string second = Fresh("Navy ");
+            browser.PostBack("ddLookupCategories", Values("ddLookupCategories", categoryId));
+            browser.Click("btnSaveLookup", Values("txtLookupDisplay", second));
+            browser.Get("/pages/" + surface.name).PostBack("btnNew");
+            Assert.Contains(second, browser.Document.DocumentNode.SelectSingleNode("//select[@name='" + browser.Name(Form(surface, surface.name + "_Details_Colour")) + "']").InnerText);
         }
 
         [Fact]

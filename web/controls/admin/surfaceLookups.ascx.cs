@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -155,6 +156,13 @@ public partial class controls_admin_surfaceLookups : System.Web.UI.UserControl
                 xData.UpdateTyped("recId", lookup.recId.ToString(), typeof(oSurfaceLookup), lookup, "pal_", false);
             else
                 xData.SaveTyped("recId", typeof(oSurfaceLookup), lookup, "pal_", false);
+
+            // The generated control of each surface with a field of this category holds its entries:
+            // rebuild it, as the designer's save does (BuildControl).
+            foreach (int surfaceId in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "lookupCategory,isActive", categoryId + ",1", "", "pal_", false).Cast<oSurfaceField>().Select(f => f.surfaceId).Distinct())
+                foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), "", "pal_", false))
+                    foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pNums.Module.Patients.GetHashCode().ToString(), "", "pal_", false))
+                        surfaceHandler.BuildSurfaceAppTemplate(surface, "~/controls/" + module.control, "~/controls/surface/", true);
 
             lblLookupResult.Text = "Saved.";
             ClearEdit();
