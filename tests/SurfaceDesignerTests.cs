@@ -244,6 +244,21 @@ namespace tests
         }
 
         [Fact]
+        public void DesignerSavesInARowKeepTheUserSignedIn()
+        {
+            int tab, group;
+            var surface = NewSurface(out tab, out group);
+            var browser = Designer(surface);
+            // each save rebuilds the control: the host must not restart the application (dropping the sessions) after a few
+            for (int i = 0; i < 17; i++)
+            {
+                browser.PostBack("lnkInEd" + surface.name + "_Details_Name");
+                browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Name"));
+                Assert.NotNull(Element(browser, surface, "lnkInEd" + surface.name + "_Details_Name"));
+            }
+        }
+
+        [Fact]
         public void NoteWithAFileAndAnAttachmentAreListedOnTheItem()
         {
             int tab, group;
