@@ -234,6 +234,28 @@ namespace tests
             var option = browser.Document.DocumentNode.SelectSingleNode("//select[@name='" + browser.Name(Form(surface, surface.name + "_Details_Colour")) + "']/option[@value='" + lookup.recId + "']");
             Assert.NotNull(option);
             Assert.Equal(entry, WebUtility.HtmlDecode(option.InnerText).Trim());
+
+            // an entry added once the field uses the category shows in it too
+            string second = Fresh("Navy ");
+            browser.PostBack("ddLookupCategories", Values("ddLookupCategories", categoryId));
+            browser.Click("btnSaveLookup", Values("txtLookupDisplay", second));
+            browser.Get("/pages/" + surface.name).PostBack("btnNew");
+            Assert.Contains(second, browser.Document.DocumentNode.SelectSingleNode("//select[@name='" + browser.Name(Form(surface, surface.name + "_Details_Colour")) + "']").InnerText);
+        }
+
+        [Fact]
+        public void DesignerSavesInARowKeepTheUserSignedIn()
+        {
+            int tab, group;
+            var surface = NewSurface(out tab, out group);
+            var browser = Designer(surface);
+            // each save rebuilds the control: the host must not restart the application (dropping the sessions) after a few
+            for (int i = 0; i < 17; i++)
+            {
+                browser.PostBack("lnkInEd" + surface.name + "_Details_Name");
+                browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Name"));
+                Assert.NotNull(Element(browser, surface, "lnkInEd" + surface.name + "_Details_Name"));
+            }
         }
 
         [Fact]
