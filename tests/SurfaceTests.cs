@@ -655,6 +655,8 @@ namespace tests
                 browser.Click(SaveButton, Values("reason" + P + "Title", "Prof"));
 
                 Assert.Contains("your item was updated successfully.", browser.Html);
+                // nor are the tabs hidden from the wizard hidden from the others
+                Assert.DoesNotContain("display", browser.Document.DocumentNode.SelectSingleNode("//li[contains(@id,'li_fMedical')]").GetAttributeValue("style", ""));
                 Assert.Equal(1, CountOf(surname));
                 Assert.Equal(5, Data(item, TitleFieldId).surfaceFieldLookupID);
                 Assert.Equal("Prof", Data(item, TitleFieldId).surfaceFieldValueChar);

@@ -339,6 +339,8 @@ public partial class controls_surface_surface:ISurfaceBase
         oUser aUser = new oUser();
         if (framework_library.utils.verifySession("user"))
             aUser = (oUser)Session["user"];
+        // Only the restricted user gets the wizard (PopulateSurfaceForm); the others see its tabs as a form.
+        bool isWizard = SurfaceApp.isWizzard && aUser.userType == pNums.UserType.retrict.GetHashCode();
 
         foreach (oSurfaceField fieldTab in fieldTabs)
         {
@@ -363,7 +365,7 @@ public partial class controls_surface_surface:ISurfaceBase
                 // Wizard tabs are moved with the client function setCurrentTab. Non-wizard tabs,
                 // and wizards that are already completed, use the Bootstrap tab('show') call on
                 // the surfaceTabs list instead.
-                if (SurfaceApp.isWizzard && !fieldTab.isHiddenFromWizzard)
+                if (isWizard && !fieldTab.isHiddenFromWizzard)
                 {
                     //wizzard
                     if ((!fieldTab.isHiddenFromForm || (isView && !fieldTab.isHiddenFromView)))
@@ -395,7 +397,7 @@ public partial class controls_surface_surface:ISurfaceBase
                         }
                     }
                 }
-                else if (!SurfaceApp.isWizzard || (SurfaceAppItem != null && SurfaceAppItem.isWizardCompleted))
+                else if (!isWizard || (SurfaceAppItem != null && SurfaceAppItem.isWizardCompleted))
                 {
                     //non wizzard  - only for already completed wizard
                     if (ActiveTabPanel == null || ActiveTabPanel == string.Empty)

@@ -257,8 +257,8 @@ namespace framework_business
                 foreach (oSurfaceField child in Children(tab.recId))
                     sb.Append(FormItem(child, "f" + n));
                 sb.AppendLine("<div class=\"surface-tab-nav\"><span id=\"f" + n + "Hidden\" runat=\"server\" class=\"tab-index hidden\"></span>");
-                sb.AppendLine("<a id=\"btn" + n + "Left\" runat=\"server\" href=\"#\" class=\"btn btn-default\" onclick=\"$('#fsurfaceTabs a[data-toggle=tab]').eq(parseInt($(this).siblings('.tab-index').text(),10)-1).tab('show');return false;\">&laquo; Previous</a>");
-                sb.AppendLine("<a id=\"btn" + n + "Right\" runat=\"server\" href=\"#\" class=\"btn btn-default\" onclick=\"$('#fsurfaceTabs a[data-toggle=tab]').eq(parseInt($(this).siblings('.tab-index').text(),10)+1).tab('show');return false;\">Next &raquo;</a></div>");
+                sb.AppendLine("<a id=\"btn" + n + "Left\" runat=\"server\" href=\"#\" class=\"btn btn-default\" onclick=\"$('#fsurfaceTabs a[href=\\'#f_" + surface.name + "_" + n + "\\']').parent().prev().find('a').tab('show');return false;\">&laquo; Previous</a>");
+                sb.AppendLine("<a id=\"btn" + n + "Right\" runat=\"server\" href=\"#\" class=\"btn btn-default\" onclick=\"$('#fsurfaceTabs a[href=\\'#f_" + surface.name + "_" + n + "\\']').parent().next().find('a').tab('show');return false;\">Next &raquo;</a></div>");
                 sb.AppendLine("</div>");
                 return sb.ToString();
             }
@@ -314,7 +314,7 @@ namespace framework_business
                        "<asp:LinkButton ID=\"lnkInEd" + n + "\" runat=\"server\" Text=\"Edit\" OnClick=\"lnkEditField_Click\" CausesValidation=\"false\" /> " +
                        (isGroup ? "<asp:LinkButton ID=\"lnkInAd" + n + "\" runat=\"server\" Text=\"Add field\" OnClick=\"btnNewGroupField_Click\" CausesValidation=\"false\" /> " : "") +
                        "<asp:LinkButton ID=\"lnkInDel" + n + "\" runat=\"server\" Text=\"Remove\" OnClick=\"lnkRemoveField_Click\" CausesValidation=\"false\" OnClientClick=\"return confirm('Remove this field?');\" /> " +
-                       "<a id=\"lnkInMove" + n + "\" runat=\"server\" href=\"#\" class=\"surface-move\">Move</a>" +
+                       "<a id=\"lnkInMove" + n + "\" runat=\"server\" href=\"javascript:void(0)\" class=\"surface-move\">Move</a>" +
                        "</asp:Panel>\r\n";
             }
 

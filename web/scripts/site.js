@@ -17,12 +17,13 @@ function ExpandSurfaceGroupAccordian(toggles) {
     });
 }
 
-// Shades the listing score boxes (medicalListings) by their score: 0-1 green, 2 amber, 3 or more red.
+// Shades the listing score boxes (medicalListings) by their score: 0-1 green, 2 amber, 3 or more red
+// (Bootstrap's bg-success, bg-warning and bg-danger colours, set on the box: .form-control's white
+// background outranks those classes).
 function UpdateColors(n) {
     $('.listingScore').each(function () {
         var score = parseInt(this.value, 10);
-        $(this).removeClass('bg-success bg-warning bg-danger');
-        if (!isNaN(score)) $(this).addClass(score >= 3 ? 'bg-danger' : score == 2 ? 'bg-warning' : 'bg-success');
+        $(this).css('background-color', isNaN(score) ? '' : score >= 3 ? '#f2dede' : score == 2 ? '#fcf8e3' : '#dff0d8');
     });
 }
 
@@ -35,6 +36,18 @@ var bodyParts = ['Head', 'Neck', 'Left shoulder', 'Right shoulder', 'Upper back'
     'Left foot', 'Right foot'];
 var bodyMaps = { field: { value: '', view: false }, complaint: { value: '', view: false } };
 var bodyMapPending = null;
+var bodyMapSaved = false;
+
+// The form's map is also kept in the tab's session storage (from: the value the form was shown
+// with, to: the value chosen since): Save is a full postback, and the formSaveClick of its
+// response posts the chosen value.
+function KeepFieldMap(from) {
+    sessionStorage.setItem('bodyMapField', JSON.stringify({ from: from, to: bodyMaps.field.value }));
+}
+
+function KeptFieldMap() {
+    return JSON.parse(sessionStorage.getItem('bodyMapField')) || { from: '', to: bodyMaps.field.value };
+}
 
 function BodyMapKind(map) {
     return $(map).hasClass('complaintBodyMap') ? 'complaint' : 'field';
@@ -70,14 +83,20 @@ $(document).on('show.bs.modal', function (e) {
 
 // Run by the ScriptManager after every full or partial page load (after the startup scripts).
 function pageLoad() {
+    var kept = KeptFieldMap();
     if (bodyMapPending) bodyMaps.field = bodyMapPending;
+    // After a save the form shows the map it saved, unless it now shows another one.
+    if (bodyMapSaved && (!bodyMapPending || bodyMapPending.value == kept.from)) bodyMaps.field.value = kept.to;
+    if (bodyMapPending || bodyMapSaved) KeepFieldMap(bodyMaps.field.value);
     bodyMapPending = null;
+    bodyMapSaved = false;
     DrawBodyMaps();
 }
 
 $(document).on('change', '.bodyMap .bodyPart', function () {
     var map = $(this).closest('.bodyMap');
     bodyMaps[BodyMapKind(map)].value = map.find('.bodyPart:checked').map(function () { return this.value; }).get().join(',');
+    if (BodyMapKind(map) == 'field') KeepFieldMap(KeptFieldMap().from);
 });
 
 // Saves the complaint modal's body map into the complaint (after the complaint was saved).
@@ -87,5 +106,6 @@ function complaintBodySave(id) {
 
 // Saves the form's body map as the body map field's value for the item (after the form was saved).
 function formSaveClick(surfaceItemId, surfaceFieldId) {
-    $.post('/bodymap.ashx', { surfaceItemId: surfaceItemId, surfaceFieldId: surfaceFieldId, map: bodyMaps.field.value });
+    bodyMapSaved = true;
+    $.post('/bodymap.ashx', { surfaceItemId: surfaceItemId, surfaceFieldId: surfaceFieldId, map: KeptFieldMap().to });
 }

@@ -70,7 +70,7 @@
         <asp:ValidationSummary ID="valSumSurface" runat="server" CssClass="text-danger" />
 
         <asp:Panel ID="pnlSurfaceGrid" runat="server" CssClass="surface-grid">
-            <asp:Panel ID="pnlSurfaceGridFilter" runat="server" CssClass="form-inline surface-grid-filter">
+            <asp:Panel ID="pnlSurfaceGridFilter" runat="server" CssClass="form-inline surface-grid-filter" DefaultButton="btnSearch">
                 <asp:DropDownList ID="ddSurfaceEntries" runat="server" CssClass="form-control" AutoPostBack="true" OnSelectedIndexChanged="ddSurfaceEntries_SelectedIndexChanged">
                     <asp:ListItem Value="10">10</asp:ListItem>
                     <asp:ListItem Value="25">25</asp:ListItem>
