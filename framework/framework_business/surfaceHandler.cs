@@ -382,8 +382,8 @@ namespace framework_business
 
             private string FormCheckBox(oSurfaceField field)
             {
-                return "<div class=\"checkbox\"><asp:CheckBox ID=\"" + field.surfaceFieldName + "\" runat=\"server\" Text=\" " + Attr(field.surfaceFieldDisplay) + "\" OnCheckedChanged=\"surfaceCheckbox_OnCheckedChanged\"" +
-                       (PostsBack(field) ? " AutoPostBack=\"true\"" : "") + " /></div>\r\n";
+                return "<div class=\"checkbox\"><label><asp:CheckBox ID=\"" + field.surfaceFieldName + "\" runat=\"server\" OnCheckedChanged=\"surfaceCheckbox_OnCheckedChanged\"" +
+                       (PostsBack(field) ? " AutoPostBack=\"true\"" : "") + " /> " + Html(field.surfaceFieldDisplay) + "</label></div>\r\n";
             }
 
             /// <summary>"Select" (0) and the picklist's lookups; a list bound from a module's table gets its items from the code.</summary>
@@ -460,7 +460,7 @@ namespace framework_business
                 foreach (oSurfaceLookup lookup in Lookups(field))
                 {
                     string id = n + "_" + lookup.recId;
-                    sb.Append("<asp:Panel runat=\"server\" CssClass=\"checkbox\">");
+                    sb.Append("<asp:Panel runat=\"server\" CssClass=\"checkbox-inline\">");
                     // The text is the lookup as it is (the show / hide rule compares it with actionValue);
                     // a box that posts back does so through its wrapper (CheckBox_FixAutoPostBack_OnPreRender).
                     sb.Append("<asp:CheckBox ID=\"" + id + "\" runat=\"server\" Text=\"" + Attr(lookup.display) + "\" OnCheckedChanged=\"surfaceCheckboxList_OnCheckedChanged\"" +

@@ -109,3 +109,11 @@ function formSaveClick(surfaceItemId, surfaceFieldId) {
     bodyMapSaved = true;
     $.post('/bodymap.ashx', { surfaceItemId: surfaceItemId, surfaceFieldId: surfaceFieldId, map: KeptFieldMap().to });
 }
+
+// Fills the image preview modal from the attachment link that opens it (data-image, data-title, data-caption).
+$(document).on('show.bs.modal', '#image-preview', function (e) {
+    var link = $(e.relatedTarget);
+    $(this).find('img').attr('src', link.data('image'));
+    $(this).find('.modal-title').text(link.data('title'));
+    $(this).find('.caption').text(link.data('caption'));
+});

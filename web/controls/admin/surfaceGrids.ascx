@@ -10,7 +10,7 @@
     <asp:DropDownList ID="ddGridEditType" runat="server" CssClass="form-control" />
 </div>
 <div class="checkbox">
-    <asp:CheckBox ID="chkTabbed" runat="server" Text="Tabbed" />
+    <label><asp:CheckBox ID="chkTabbed" runat="server" /> Tabbed</label>
 </div>
 <asp:Button ID="btnSaveGridOptions" runat="server" Text="Save" CssClass="btn btn-primary" OnClick="btnSaveGridOptions_Click" CausesValidation="false" />
 <asp:Label ID="lblGridResult" runat="server" />

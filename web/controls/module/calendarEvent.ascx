@@ -13,16 +13,16 @@
         <div class="form-group col-sm-6">
             <label>Start</label>
             <input type="text" id="txtStartDate" runat="server" class="form-control" placeholder="dd/mm/yyyy" />
-            <asp:TextBox ID="txtStartTime" runat="server" CssClass="form-control" placeholder="HH:mm" />
+            <asp:TextBox ID="txtStartTime" runat="server" CssClass="form-control" placeholder="HH:mm" pattern="([01][0-9]|2[0-3]):[0-5][0-9]" title="HH:mm, e.g. 09:00" />
         </div>
         <div class="form-group col-sm-6">
             <label>End</label>
             <input type="text" id="txtEndDate" runat="server" class="form-control" placeholder="dd/mm/yyyy" />
-            <asp:TextBox ID="txtEndTime" runat="server" CssClass="form-control" placeholder="HH:mm" />
+            <asp:TextBox ID="txtEndTime" runat="server" CssClass="form-control" placeholder="HH:mm" pattern="([01][0-9]|2[0-3]):[0-5][0-9]" title="HH:mm, e.g. 09:00" />
         </div>
     </div>
     <div class="checkbox">
-        <asp:CheckBox ID="chkAllDay" runat="server" Text="All day" AutoPostBack="true" OnCheckedChanged="chkAllDay_CheckedChanged" />
+        <label><asp:CheckBox ID="chkAllDay" runat="server" AutoPostBack="true" OnCheckedChanged="chkAllDay_CheckedChanged" /> All day</label>
     </div>
     <div class="row">
         <div class="form-group col-sm-4">
@@ -137,5 +137,11 @@
             <asp:Button ID="btnCancelNote" runat="server" Text="Cancel" CssClass="btn btn-default" CausesValidation="false" OnClick="btnCancelNote_Click" />
             <asp:Button ID="btnSaveNote" runat="server" Text="Save note" CssClass="btn btn-primary" CausesValidation="false" OnClick="btnSaveNote_Click" />
         </div>
+    </div></div>
+</div>
+<div class="modal fade" id="image-preview" tabindex="-1" role="dialog">
+    <div class="modal-dialog" role="document"><div class="modal-content">
+        <div class="modal-header"><button type="button" class="close" data-dismiss="modal">&times;</button><h4 class="modal-title"></h4></div>
+        <div class="modal-body"><img class="img-responsive" src="" alt="" /><p class="caption"></p></div>
     </div></div>
 </div>

@@ -17,6 +17,7 @@
     .noShow, .noShowSurfaceAdd { display: none !important; }
     .surface-image { width: 160px; height: 120px; background-size: cover; background-position: center; border: 1px solid #ddd; }
     .draft { font-style: italic; color: #999; }
+    .checkbox-inline > label { font-weight: normal; }
 </style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
@@ -272,15 +273,15 @@
                     </div>
                     <div id="validationGroup" runat="server" class="checkbox">
                         <asp:Label ID="lblValidation" runat="server" Text="Validation" CssClass="control-label" />
-                        <asp:CheckBox ID="chkRequired" runat="server" Text=" Required" />
+                        <label><asp:CheckBox ID="chkRequired" runat="server" /> Required</label>
                     </div>
                     <div id="defaultDateCurrent" runat="server" class="checkbox">
                         <asp:Label ID="lblDefaultCurrent" runat="server" Text="Date" CssClass="control-label" />
-                        <asp:CheckBox ID="chkDefaultCurrent" runat="server" Text=" Default to today" />
+                        <label><asp:CheckBox ID="chkDefaultCurrent" runat="server" /> Default to today</label>
                     </div>
                     <div id="isAutoPostback" runat="server" class="checkbox">
                         <asp:Label ID="lblIsAutoPostback" runat="server" Text="Postback" CssClass="control-label" />
-                        <asp:CheckBox ID="chkIsAutoPostback" runat="server" Text=" Post back on change" />
+                        <label><asp:CheckBox ID="chkIsAutoPostback" runat="server" /> Post back on change</label>
                     </div>
                     <div id="placeholderGroup" runat="server" class="form-group">
                         <asp:Label ID="lblPlaceholder" runat="server" Text="Placeholder" CssClass="control-label" />
@@ -292,7 +293,7 @@
                     </div>
                     <div id="isControlled" runat="server" class="checkbox">
                         <asp:Label ID="lblIsControlled" runat="server" Text="Counter" CssClass="control-label" />
-                        <asp:CheckBox ID="chkIsControlled" runat="server" Text=" Controlled" AutoPostBack="true" OnCheckedChanged="chkIsControlled_CheckedChanged" />
+                        <label><asp:CheckBox ID="chkIsControlled" runat="server" AutoPostBack="true" OnCheckedChanged="chkIsControlled_CheckedChanged" /> Controlled</label>
                     </div>
                     <div id="controlledValue" runat="server" class="form-group">
                         <asp:Label ID="lblControlledValue" runat="server" Text="Controlled value" CssClass="control-label" />
@@ -314,15 +315,15 @@
                         <asp:Label ID="lblMaxLength" runat="server" Text="Maximum length" CssClass="control-label" />
                         <input type="text" id="txtLength" runat="server" class="form-control" />
                     </div>
-                    <div class="checkbox">
+                    <div class="form-group">
                         <asp:Label ID="lblStatus" runat="server" Text="Status" CssClass="control-label" />
-                        <asp:CheckBox ID="chkActiveField" runat="server" Text=" Active" />
-                        <asp:CheckBox ID="chkHiddenField" runat="server" Text=" Hidden" />
-                        <asp:CheckBox ID="chkHiddenWizzard" runat="server" Text=" Hidden from wizard" />
-                        <asp:CheckBox ID="chkReadOnlyField" runat="server" Text=" Read only" />
-                        <asp:CheckBox ID="chkGridActive" runat="server" Text=" In grid" />
-                        <asp:CheckBox ID="chkFilter" runat="server" Text=" Filter" />
-                        <asp:CheckBox ID="chkUnique" runat="server" Text=" Unique" />
+                        <asp:CheckBox ID="chkActiveField" runat="server" Text=" Active" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkHiddenField" runat="server" Text=" Hidden" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkHiddenWizzard" runat="server" Text=" Hidden from wizard" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkReadOnlyField" runat="server" Text=" Read only" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkGridActive" runat="server" Text=" In grid" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkFilter" runat="server" Text=" Filter" CssClass="checkbox-inline" />
+                        <asp:CheckBox ID="chkUnique" runat="server" Text=" Unique" CssClass="checkbox-inline" />
                     </div>
                 </div>
                 <div class="modal-footer">
