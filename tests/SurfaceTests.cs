@@ -645,6 +645,8 @@ namespace tests
             using (var browser = SignedIn(AdminUserId))
             {
                 int item = NewPatient(browser, surname);
+                // nor are the tabs hidden from the wizard hidden from the others
+                Assert.DoesNotContain("display", browser.Document.DocumentNode.SelectSingleNode("//a[@href='#f_PatientProfile_Medical']/..").GetAttributeValue("style", ""));
                 // an unfinished wizard item: only the restricted user gets the wizard's buttons (no Save)
                 OpenRow(browser, surname, "lnkEdit");
                 Assert.NotNull(Input(browser, "reason" + P + "Title").Attributes["disabled"]);
@@ -655,8 +657,6 @@ namespace tests
                 browser.Click(SaveButton, Values("reason" + P + "Title", "Prof"));
 
                 Assert.Contains("your item was updated successfully.", browser.Html);
-                // nor are the tabs hidden from the wizard hidden from the others
-                Assert.DoesNotContain("display", browser.Document.DocumentNode.SelectSingleNode("//li[contains(@id,'li_fMedical')]").GetAttributeValue("style", ""));
                 Assert.Equal(1, CountOf(surname));
                 Assert.Equal(5, Data(item, TitleFieldId).surfaceFieldLookupID);
                 Assert.Equal("Prof", Data(item, TitleFieldId).surfaceFieldValueChar);
