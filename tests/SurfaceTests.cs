@@ -645,7 +645,7 @@ namespace tests
             using (var browser = SignedIn(AdminUserId))
             {
                 int item = NewPatient(browser, surname);
-                // nor are the tabs hidden from the wizard hidden from the others
+                // only the restricted user gets the wizard: the tabs hidden from it stay shown to the others
                 Assert.DoesNotContain("display", browser.Document.DocumentNode.SelectSingleNode("//a[@href='#f_PatientProfile_Medical']/..").GetAttributeValue("style", ""));
                 // an unfinished wizard item: only the restricted user gets the wizard's buttons (no Save)
                 OpenRow(browser, surname, "lnkEdit");

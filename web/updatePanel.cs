@@ -35,7 +35,11 @@ public class updatePanel : UpdatePanel
 
     private bool InRefreshedParent
     {
-        get { return ParentPanel != null && ParentPanel.ChildrenAsTriggers && ParentPanel.Refreshed; }
+        get
+        {
+            updatePanel parent = ParentPanel;
+            return parent != null && parent.ChildrenAsTriggers && parent.Refreshed;
+        }
     }
 
     protected override bool RequiresUpdate
@@ -48,7 +52,7 @@ public class updatePanel : UpdatePanel
     protected override void RenderChildren(HtmlTextWriter writer)
     {
         updatePanel parent = ParentPanel;
-        if (!IsInPartialRendering || parent == null || !parent.ChildrenAsTriggers || InRefreshedParent)
+        if (!IsInPartialRendering || parent == null || !parent.ChildrenAsTriggers || parent.Refreshed)
         {
             base.RenderChildren(writer);
             return;
