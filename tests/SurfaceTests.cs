@@ -467,6 +467,28 @@ namespace tests
         }
 
         [Fact]
+        public void ACloneLeftWithCancelLeavesTheNextEditAnUpdate()
+        {
+            string edited = Fresh("Edited"), cloned = Fresh("Cloned");
+            using (var browser = SignedIn(AdminUserId))
+            {
+                int item = NewPatient(browser, edited, P + "MobileNumber", "0820000005");
+                NewPatient(browser, cloned);
+                OpenRow(browser, cloned, "lnkClone");
+                browser.Click("PatientProfile$btnCancel");
+                // the edit is opened from the grid of the same page, which keeps the page's state
+                browser.Click("btnSearch", Values("txbSearchSurface", edited));
+                browser.PostBack(RowLink(browser, edited, "lnkEdit"));
+
+                browser.Click(SaveButton, Values(P + "MobileNumber", "0820000006"));
+
+                Assert.Contains("your item was updated successfully.", browser.Html);
+                Assert.Equal("0820000006", Data(item, MobileFieldId).surfaceFieldValueChar);
+                Assert.Equal(1, CountOf(edited));
+            }
+        }
+
+        [Fact]
         public void DeleteHidesTheItem()
         {
             string surname = Fresh("Delete");

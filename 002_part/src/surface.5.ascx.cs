@@ -56,6 +56,7 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 SurfaceAppItem = item;
                 SurfaceAppItemId = item.recId;
+                IsClone = false;
 
                 ActiveTabPanel = string.Empty;
 

@@ -678,6 +678,7 @@ public partial class controls_surface_surface : ISurfaceBase
         // Clearing the loaded item makes the next PerformSave take the create branch.
         SurfaceAppItem = null;
         SurfaceAppItemId = 0;
+        IsClone = false;
         ActiveTabPanel = string.Empty;
 
         oSurfaceItem _surfaceItem = new oSurfaceItem();
