@@ -172,7 +172,7 @@ namespace tests
         {
             var surface = NewSurface();
             var browser = OnSurface(surface);
-            string name = Fresh("Name "), text = Fresh("Note text ");
+            string name = Fresh("Name "), text = Fresh("Note <b>text</b> ");   // shown as typed, tags too
 
             browser.PostBack("btnNew");
             browser.PostBack(surface.name + "_Details_Notes");

@@ -185,15 +185,15 @@ namespace tests
                     form[home.Name("ddUsers")] = AdminUserId.ToString();
                     form[home.Name("btnSignIn")] = "Sign in";
                     client.PostAsync("/home", new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
-                    Assert.Equal(HttpStatusCode.OK, client.PostAsync("/bodymap.ashx", new FormUrlEncodedContent(Values("complaintId", complaint.ToString(), "map", "Neck,Lower back"))).Result.StatusCode);
+                    Assert.Equal(HttpStatusCode.OK, client.PostAsync("/bodymap.ashx", new FormUrlEncodedContent(Values("complaintId", complaint.ToString(), "map", "Neck,Lower back's left"))).Result.StatusCode);
                     Assert.Equal(HttpStatusCode.OK, client.PostAsync("/bodymap.ashx", new FormUrlEncodedContent(Values("surfaceItemId", item.ToString(), "surfaceFieldId", BodyMapFieldId.ToString(), "map", "Left knee"))).Result.StatusCode);
                 }
 
-                Assert.Equal("Neck,Lower back", ComplaintsOf(item).Single().bodyMap);
+                Assert.Equal("Neck,Lower back's left", ComplaintsOf(item).Single().bodyMap);
                 Open(browser, surname);
                 Assert.Contains("SetupBodyParts('Left knee','1');", browser.Html);
                 browser.PostBack(RowLink(browser, "Back pain", "lnkView"));
-                Assert.Contains("SetupBodyParts('Neck,Lower back','1');", browser.Html);
+                Assert.Contains("SetupBodyParts('Neck,Lower back\\u0027s left','1');", browser.Html);
             }
         }
 
@@ -311,6 +311,9 @@ namespace tests
             using (var browser = SignedIn(AdminUserId))
             {
                 browser.Get("/pages/PatientProfile").PostBack("btnNew");
+                // another user's booking for a new item of theirs, not yet linked
+                var pending = new oMedicalPatientProcedureBooking { procedureId = 6, procedureQty = 4, userIdSaved = PatientUserId, dateSaved = DateTime.Now };
+                pending.recId = xData.SaveTyped("recId", typeof(oMedicalPatientProcedureBooking), pending, "pal_", false);
                 browser.Click(MacroButton);
                 browser.Click(Complaints + "btnNew");
                 browser.Click(Complaints + "btnSave", Values(Complaints + "txtComplaint", "Elbow", Complaints + "rblPainLevel", "2"));
@@ -322,6 +325,8 @@ namespace tests
 
                 int item = ItemOf(surname);
                 Assert.Equal(new[] { "1x1", "3x1", "5x2" }, BookingsOf(item));
+                Assert.True(xData.VerifyExists("recId", typeof(oMedicalPatientProcedureBooking), "recId", pending.recId.ToString()));
+                xData.DeleteTyped("recId", pending.recId.ToString(), typeof(oMedicalPatientProcedureBooking));
                 Assert.Equal(new[] { "Elbow", "Wrist" }, ComplaintsOf(item).Select(c => c.complaint));
                 Assert.Equal("No lifting", xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientOverview), "surfaceItemId", item.ToString(), "", "pal_", false)
                     .Cast<oMedicalPatientOverview>().Single().limitation);

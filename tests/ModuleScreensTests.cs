@@ -222,6 +222,10 @@ namespace tests
                 Assert.Equal("30", Selected(browser, "ddEmailReminder"));
                 Assert.Contains(PatientUserName, browser.Html);
                 Assert.NotNull(Field(browser, "btnSaveUpdate"));
+
+                // a start time that does not read leaves the event as it was
+                browser.Click("btnSaveUpdate", Values("txtStartTime", "9h30"));
+                Assert.Equal(DateTime.Today.AddHours(10), EventBySubject(subject).start);
             }
         }
 
@@ -302,12 +306,13 @@ namespace tests
         [Fact]
         public void NoteIsStoredWithTheEventAndItsFile()
         {
-            string subject = Fresh("Follow-up"), caption = Fresh("Bring the x-rays");
+            string subject = Fresh("Follow-up"), caption = Fresh("Bring the <b>x-rays</b> ");   // shown as typed, tags too
             using (var browser = SignedIn().Get("/pages/calendarEvent"))
             {
-                browser.Click("btnfAddNotes");
-                browser.Click("btnSaveNote", Values("txtSubject", subject, "radNewNote", caption),
+                // the file is uploaded (and the note saved) before its text is finished
+                browser.Click("btnfAddNotes", Values("txtSubject", subject, "radNewNote", "Bring"),
                     new Dictionary<string, Tuple<string, byte[]>> { { "radUploadNotes", File("x-ray list.txt", "knee, hip") } });
+                browser.Click("btnSaveNote", Values("radNewNote", caption));
 
                 oCalendarEvent saved = EventBySubject(subject);
                 var note = xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId", "22," + saved.recId, "", "pal_", false).Cast<oNote>().Single();

@@ -27,6 +27,7 @@ namespace tests
         private const int RegisteredUserId = 3;
         private const int ReferenceFieldId = 410;
         private const int PatientSurnameFieldId = 438;
+        private const int PostalAddressFieldId = 446;
         private const int EmailSentFieldId = 451;
 
         #endregion
@@ -216,6 +217,8 @@ namespace tests
                 NewForm(browser, "SurfaceActions");
                 browser.PostBack("Actions_Values_Amount", Values("Actions_Values_Amount", "200"));
                 Assert.Equal("30.00", Value(browser, "Actions_Values_AmountVAT"));
+                browser.PostBack("Actions_Values_Amount", Values("Actions_Values_Amount", ""));
+                Assert.Equal("0.00", Value(browser, "Actions_Values_AmountVAT"));
 
                 browser.PostBack("Actions_Values_BirthDate", Values("Actions_Values_BirthDate", birthDate));
                 Assert.Equal(years.ToString(), Value(browser, "Actions_Values_AgeFromDate"));
@@ -357,6 +360,11 @@ namespace tests
             {
                 NewForm(browser, "PatientActions").Click("PatientActions$btnSave", Values("PatientInformation_PatientDetails_Surname", surname,
                     "PatientInformation_PatientDetails_DateofBirth", "01/01/" + (DateTime.Today.Year - 40)));
+                // a postal address (numbered parts) stored empty
+                var postal = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", ItemOf(PatientSurnameFieldId, surname) + "," + PostalAddressFieldId, "", "pal_", false)
+                    .Cast<oSurfaceFieldData>().Single();
+                postal.surfaceFieldValueChar = "";
+                xData.SaveTyped("recId", typeof(oSurfaceFieldData), postal, "pal_", false);
                 browser.Get("/pages/PatientActions").Click("btnSearch", Values("txbSearchSurface", surname));
                 browser.PostBack(RowLink(browser, surname, "lnkView")).PostBack("btnEdit");
                 Assert.Equal("40", Value(browser, "PatientInformation_PatientDetails_Age"));

@@ -157,6 +157,11 @@ namespace tests
             browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Kids", "ddParentFields", group.ToString(), "ddSurfaceApps", surface.name, "chkActiveField", "on"));
             Assert.Contains("cannot be added as a grid field", browser.Text("lblResultSurfaceField"));
             Assert.Empty(Fields(surface, surface.name + "_Details_Kids"));
+
+            // a new tab is named by its display alone
+            browser.PostBack("ddFieldTypes", Values("ddFieldTypes", ((int)pNums.FieldType.Tab).ToString()));
+            browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Extra Tab", "chkActiveField", "on"));
+            Assert.Single(Fields(surface, "ExtraTab"));
         }
 
         [Fact]
@@ -290,6 +295,15 @@ namespace tests
             Assert.Equal("scan", noteFile.display);
             Assert.Single(Items(surface));
             Assert.Contains(text, browser.Text(n + "NotesfNotes"));
+
+            // a note left with Cancel once its file was uploaded: the next note is a new one
+            string next = Fresh("Next note ");
+            browser.PostBack(n + "Notes");
+            browser.Click("btnCancelNote", Values("radNewNote", "Left"), File("radUploadNotes", "draft.png", Png));
+            browser.PostBack(n + "Notes");
+            browser.Click("btnSaveNote", Values("radNewNote", next));
+            Assert.Equal(new[] { text, "Left", next }, xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId", (int)pNums.Module.surfaceApp + "," + item.recId, "recId", "pal_", false)
+                .Cast<oNote>().Select(x => x.caption));
 
             // the view lists both, and its Notes and Files buttons open them
             browser.Get("/pages/" + surface.name);

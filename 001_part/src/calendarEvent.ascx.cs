@@ -40,7 +40,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
         }
         set
         {
-            ViewState["reloaded"] = true;
+            ViewState["reloaded"] = value;
         }
     }
 
@@ -572,6 +572,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             {
                 _event = Event;
                 SaveFormValues(ref _event);
+                if (Response.RedirectLocation != null) return false;   // the form's values could not be read (sent to /error)
                 if (_event.end < _event.start)
                 {
                     lblEventResult.Text = "Event cannot end before it starts.";
@@ -592,6 +593,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             {
                 _event = Event;
                 SaveFormValues(ref _event);
+                if (Response.RedirectLocation != null) return false;   // the form's values could not be read (sent to /error)
 
                 if (_event.end < _event.start)
                 {
@@ -972,6 +974,8 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     ms.Close();
                     arrIcon = ms.ToArray();
                 }
+                iconImage.Dispose();
+                fileIcon.Dispose();
 
                 string _data = Convert.ToBase64String(arrIcon);
                 src = string.Format("data:image/png;base64,{0}", _data);
@@ -1101,7 +1105,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 }
 
                 //caption
-                html.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + _note.caption + "</div>");
+                html.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + HttpUtility.HtmlEncode(_note.caption) + "</div>");
 
                 // documents
                 string critarea = 17 + "," + _note.recId;
@@ -1226,8 +1230,8 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _attachment.dateSaved = DateTime.Now;
             }
 
-            _attachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
-            _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+            _attachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
+            _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
             _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
@@ -1353,8 +1357,8 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _attachment.dateSaved = DateTime.Now;
             }
 
-            _attachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
-            _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+            _attachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
+            _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
             _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
@@ -1445,11 +1449,16 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _save.title = _user.name + " (" + utils.fixDate(DateTime.Now) + ")";
                 _save.typeId = 1;
                 _save.userIdSaved = _user.recId;
+                if (ddNoteCustom.SelectedItem != null)
+                    _save.customValue = ddNoteCustom.SelectedItem.Text;
                 _save.recId = xData.SaveTyped("recId", typeof(oNote), _save, "pal_", false);
             }
             else
             {
-                // note now saved
+                // note saved with an upload: it takes the text as it is now
+                oNote _save = (oNote)ViewState["newNote"];
+                _save.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", _save.recId.ToString(), typeof(oNote), _save, "pal_", false);
                 ViewState["newNote"] = null;
             }
 

@@ -122,6 +122,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
                 SurfaceItemId = _surfaceFieldData.surfaceItemId;
 
                 SaveComplaint();
+                if (Response.RedirectLocation != null) return;   // SaveComplaint failed (sent to /error): nothing is written
 
                 if (MedicalPatientComplaint.recId > 0)
                     xData.UpdateTyped("recId", MedicalPatientComplaint.recId.ToString(), typeof(oMedicalPatientComplaints), MedicalPatientComplaint, "pal_", false);
@@ -243,7 +244,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             rblComplaintStatus.Items.FindByValue(MedicalPatientComplaint.isActive ? "1" : "0").Selected = true;
 
             string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + bodyHighlight + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
         }
         catch (Exception ex)
         {
@@ -261,7 +262,9 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             MedicalPatientComplaint.complaint = txtComplaint.Text;
             MedicalPatientComplaint.complaintAge = rblComplaintAge.SelectedValue;
             MedicalPatientComplaint.worstTime = rblWorstTime.SelectedValue;
-            MedicalPatientComplaint.painLevel = Convert.ToInt32(rblPainLevel.SelectedValue);
+            int painLevel = 0;   // no level chosen saves as 0
+            int.TryParse(rblPainLevel.SelectedValue, out painLevel);
+            MedicalPatientComplaint.painLevel = painLevel;
 
             string itemCollection = string.Empty;
             foreach (ListItem _item in cblDiscomfortTypes.Items)
@@ -498,7 +501,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             controlMode = "Full";
 
             string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + bodyHighlight + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showComplaintForm", "$('.modComplaint" + controlMode + "').modal();", true);
             upComplaintForm.Update();
         }

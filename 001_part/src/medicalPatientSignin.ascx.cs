@@ -107,7 +107,9 @@ public partial class controls_module_medicalPatientSignin : System.Web.UI.UserCo
 
                         _medicalPatientSubjectives.visitLogId =_medicalPatientVisitLogId;
                         _medicalPatientSubjectives.complaintId = Convert.ToInt32(_lblId.Text);
-                        _medicalPatientSubjectives.score = Convert.ToInt32(_rbl.SelectedValue);                        
+                        int _score = 0;   // no pain level selected saves 0
+                        int.TryParse(_rbl.SelectedValue, out _score);
+                        _medicalPatientSubjectives.score = _score;
 
                         xData.SaveTyped("recId", typeof(oMedicalPatientSubjectivesLog), _medicalPatientSubjectives, "pal_");
                 }

@@ -156,7 +156,14 @@ public partial class controls_module_procedureBooking : System.Web.UI.UserContro
     {
         try
         {
-            if (xData.DeleteTyped("surfaceItemId", surfaceItemId.ToString(), typeof(oMedicalPatientProcedureBooking), "pal_"))
+            // Without the list in Session nothing is replaced. A new item (id 0) replaces only the
+            // rows this user left unlinked, not other users' pending ones.
+            if (!utils.verifySession("BookingProcedures")) return;
+            int _userId = utils.verifySession("user") ? ((oUser)Session["user"]).recId : 0;
+            if (surfaceItemId == 0)
+                foreach (oMedicalPatientProcedureBooking _pending in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientProcedureBooking), "surfaceItemId,userIdSaved", "0," + _userId, "", "pal_"))
+                    xData.DeleteTyped("recId", _pending.recId.ToString(), typeof(oMedicalPatientProcedureBooking), "pal_");
+            if (surfaceItemId == 0 || xData.DeleteTyped("surfaceItemId", surfaceItemId.ToString(), typeof(oMedicalPatientProcedureBooking), "pal_"))
             {
                 ArrayList _newList = new ArrayList();
                 if (utils.verifySession("BookingProcedures"))

@@ -108,10 +108,10 @@ public partial class controls_module_signin : System.Web.UI.UserControl
                     subjective = new oMedicalPatientSubjectivesLog();
                     subjective.visitLogId = visitlogId;
                     subjective.complaintId = Convert.ToInt32(lblId.Text);
-                    // SelectedValue is converted directly, so a row with no pain level selected
-                    // makes this throw. The visit log is already saved by then, and any subjective
-                    // rows saved earlier stay stored.
-                    subjective.score = Convert.ToInt32(rblPainLevel.SelectedValue);
+                    // A row with no pain level selected saves 0.
+                    int score = 0;
+                    int.TryParse(rblPainLevel.SelectedValue, out score);
+                    subjective.score = score;
                     framework_business.xData.SaveTyped("recId", typeof(oMedicalPatientSubjectivesLog), subjective, "pal_", false);
                 }
             }

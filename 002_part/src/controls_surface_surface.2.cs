@@ -716,7 +716,7 @@ public partial class controls_surface_surface:ISurfaceBase
                     if (tabIndex == 0)
                     {
                         aSurfaceTabLeft.Visible = false;
-                        aSurfaceTabRight.Visible = true;
+                        aSurfaceTabRight.Visible = tabIndex != tabCount;   // a single tab is also the last
                     }
                     else if (tabIndex == tabCount)
                     {

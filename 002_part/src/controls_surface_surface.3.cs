@@ -186,7 +186,7 @@ public partial class controls_surface_surface : ISurfaceBase
             case "PatientInformation_SpouseDetailsIfapplicable_CopyPatientAddress":
                 ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_ResidentialAddress")).Value = ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_PatientDetails_ResidentialAddress")).Value;
                 ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_PostalAddress")).Value = ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_PatientDetails_PostalAddress")).Value;
-                ((UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_PatientDetails")).Update();
+                ((UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable")).Update();
                 break;
             // This copies within the patient section, so residential and postal end up identical
             // until one is edited. The postal text is replaced, not appended to.
@@ -229,7 +229,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_ResidentialAddress")).Value = ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_ResidentialAddress")).Value;
                 ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_PostalAddress")).Value = ((HtmlTextArea)this.pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_PostalAddress")).Value;
                 ((TextBox)this.pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_EmployerName")).Text = ((TextBox)this.pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_EmployerName")).Text;
-                ((UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable")).Update();
+                ((UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid")).Update();
                 break;
                 #endregion
         }

@@ -266,7 +266,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         {
                                             BindCompareDropdowns(childSurface, gridSurfaceField.surfaceFieldName);
                                             pnlSurfaceCompare.Visible = true;
-                                            pnlSurfaceGrid.Visible = false;
+                                            if (pnlSurfaceGrid != null) pnlSurfaceGrid.Visible = false;
                                         } 
                                     }
                                         

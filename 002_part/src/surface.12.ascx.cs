@@ -315,6 +315,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     streampointer.Close();
                     bitmapData = streampointer.ToArray();
                 }
+                img.Dispose();
+                ico.Dispose();
 
                 // Convert to base64.
                 string base64String = Convert.ToBase64String(bitmapData, 0, bitmapData.Length);
@@ -377,7 +379,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                  string.Concat(new[] { "/upload/", attachment.folderName, "/file/", attachment.fileName }));
                         if (!File.Exists(localPath))
                         {
-                            localPath = localPath.Replace("/file", "");
+                            localPath = localPath.Replace(Path.DirectorySeparatorChar + "file", "");
                             webPath = webPath.Replace("/file", "");
 
                         }
@@ -471,7 +473,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             }
                             stb.AppendLine(HttpUtility.HtmlEncode(note.customValue) + "</b></div>");
                         }
-                        stb.AppendLine(@"<div style=""padding:0px 0px 0px 10px"">" + note.caption + "</div>");
+                        stb.AppendLine(@"<div style=""padding:0px 0px 0px 10px"">" + HttpUtility.HtmlEncode(note.caption) + "</div>");
 
                         ArrayList theAttachments = xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "moduleId,entityId", string.Concat(new object[]
 								{
@@ -511,7 +513,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                              string.Concat(new[] { "/upload/", attachment.folderName, "/file/", attachment.fileName }));
                                     if (!File.Exists(localPath))
                                     {
-                                        localPath = localPath.Replace("/file", "");
+                                        localPath = localPath.Replace(Path.DirectorySeparatorChar + "file", "");
                                         webPath = webPath.Replace("/file", "");
 
                                     }
@@ -631,9 +633,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 attachment.userIdSaved = userId;
                 attachment.dateSaved = DateTime.Now;
             }
-            attachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
+            attachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
             attachment.fileName = attachment.entityId + "_" +
-                                  utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+                                  utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
             string imgFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "image/"));
             string thumbFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "thumb/"));
             string tempFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "temp/"));
@@ -747,8 +749,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 attachment.userIdSaved = userId;
                 attachment.dateSaved = DateTime.Now;
             }
-            attachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
-            attachment.fileName = attachment.entityId + "_" + utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+            attachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
+            attachment.fileName = attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
             string imgFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "image/"));
             string thumbFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "thumb/"));
             string tempFolderPath = (Server.MapPath("~/upload/" + attachment.folderName + "/" + "temp/"));
@@ -786,6 +788,7 @@ public partial class controls_surface_surface : ISurfaceBase
     }
     protected void btnCancelNote_Click(object sender, System.EventArgs e)
     {
+        this.ViewState["newNote"] = null;   // the next note is a new one
         if (SurfaceAppItemId != 0)
             this.BindSurfaceNotes(SurfaceAppItemId, this.pnlSurfaceView.Visible);
     }
@@ -826,10 +829,16 @@ public partial class controls_surface_surface : ISurfaceBase
                 newNoteItem.fieldName = hfFieldNameNote.Value;
                 newNoteItem.typeId = 1;
                 newNoteItem.userIdSaved = user.recId;
+                if (ddNoteCustom.SelectedItem != null)
+                    newNoteItem.customValue = ddNoteCustom.SelectedItem.Text;
                 newNoteItem.recId = xData.SaveTyped("recId", typeof(oNote), newNoteItem, "pal_", false);
             }
             else
             {
+                // the note saved with an upload takes the text as it is now
+                oNote savedNote = (oNote)this.ViewState["newNote"];
+                savedNote.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", savedNote.recId.ToString(), typeof(oNote), savedNote, "pal_", false);
                 this.ViewState["newNote"] = null;
             }
 

@@ -495,8 +495,8 @@ public partial class controls_surface_surface : ISurfaceBase
 
             // Only types other than Label, Section and TextList get the three-part name. TextList
             // gets parent_display.
-            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Label).GetHashCode().ToString())
-            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Section).GetHashCode().ToString())
+            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Label).GetHashCode().ToString() &&
+                ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Section).GetHashCode().ToString())
             {
                 if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.TextList).GetHashCode().ToString())
                 {
@@ -504,7 +504,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     int parentIdNum = 0;
                     string parentName = string.Empty;
 
-                    if (ddParentFields.SelectedValue != null)
+                    if (ddParentFields.SelectedValue != string.Empty)
                     {
                         parentIdNum = Int32.Parse(ddParentFields.SelectedValue);
                         // Two lookups: first the selected parent, then that parent's own parent.
@@ -523,10 +523,10 @@ public partial class controls_surface_surface : ISurfaceBase
                     // if stripCharacters leaves those letters alone. If the parent has no parent
                     // of its own, parentName stays empty and the name starts with "_".
                     _SurfaceField.surfaceFieldName = utils.stripCharacters(parentName).Replace(" ", "") + "_" +
-                    utils.stripCharacters(ddParentFields.SelectedItem.Text).Replace(" ", "") + "_" + utils.stripCharacters(txtDisplay.Value).Replace(" ", "");
+                    utils.stripCharacters(ddParentFields.SelectedItem?.Text).Replace(" ", "") + "_" + utils.stripCharacters(txtDisplay.Value).Replace(" ", "");
                 }
                 else
-                    _SurfaceField.surfaceFieldName = utils.stripCharacters(ddParentFields.SelectedItem.Text).Replace(" ", "") + "_" + utils.stripCharacters(txtDisplay.Value).Replace(" ", "");
+                    _SurfaceField.surfaceFieldName = utils.stripCharacters(ddParentFields.SelectedItem?.Text).Replace(" ", "") + "_" + utils.stripCharacters(txtDisplay.Value).Replace(" ", "");
             }
             else
                 _SurfaceField.surfaceFieldName = utils.stripCharacters(txtDisplay.Value).Replace(" ", "");

@@ -138,7 +138,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                             {
                                                 string imageURL = "/images/placeholder.png";
 
-                                                imageURL = "/upload/surface/" + relatedFieldData.surfaceFieldValueChar;
+                                                if (relatedFieldData.surfaceFieldValueChar != "") imageURL = "/upload/surface/" + relatedFieldData.surfaceFieldValueChar;
                                                 
                                                 divRelatedImage.Style.Add("background-image", "url(" + imageURL + ")");
                                             }

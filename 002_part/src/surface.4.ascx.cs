@@ -767,11 +767,11 @@ using framework_library;
                                                     {
                                                         Control DivInjuryOnDuty = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                                         if (DivInjuryOnDuty != null)
-                                                            DivInjuryOnDuty.Visible = rbListRadio.SelectedItem.Text == "Yes";
+                                                            DivInjuryOnDuty.Visible = rbListRadio.SelectedItem != null && rbListRadio.SelectedItem.Text == "Yes";
 
                                                         Control DivMedicalAid = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                                         if (DivMedicalAid != null)
-                                                            DivMedicalAid.Visible = rbListRadio.SelectedItem.Text != "Yes";
+                                                            DivMedicalAid.Visible = rbListRadio.SelectedItem == null || rbListRadio.SelectedItem.Text != "Yes";
 
                                                         UpdatePanel divEmployerDetailsInjuryonDuty = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                                         if (divEmployerDetailsInjuryonDuty != null)
@@ -926,7 +926,7 @@ using framework_library;
                                         // character on. A part is only used when that index
                                         // matches its position. For example, "[2]abc" at position
                                         // 2 gives "abc". Only single-digit indexes can match, and
-                                        // parts shorter than two characters throw.
+                                        // parts shorter than three characters are skipped.
                                         string[] arrLookup = _item.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
                                         for (int i = 0; i < arrLookup.Length; i++)
                                         {
@@ -936,7 +936,7 @@ using framework_library;
                                             // Parts are only enabled or disabled when a stored
                                             // value exists. With no value, the cleared boxes keep
                                             // their earlier Enabled state.
-                                            if (txtTextAuto != null && recIdStr.Substring(1, 1) == cnt.ToString())
+                                            if (txtTextAuto != null && recIdStr.Length > 2 && recIdStr.Substring(1, 1) == cnt.ToString())
                                             {
                                                 txtTextAuto.Text = recIdStr.Substring(3);
                                                 if (txtTextAuto.Text != "" && !populatedFields.Contains("|" + oField.parentId + "|"))

@@ -261,7 +261,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     }
                                     else
                                         sfData.surfaceFieldValueNum = iTemp;
-                                    if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = iTemp.ToString();
+                                    if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = sfData.surfaceFieldValueNum.ToString();
                                 }
                                 else
                                 {
@@ -492,7 +492,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             if (tbInputTelephoneNUmber6 != null) tel += "~6~" + tbInputTelephoneNUmber6.Text;
 
                             // Drops the last separator from the joined phone string.
-                            if (tel.Substring(tel.Length - 4).Equals("~|~") && tel.Length > 4) tel = tel.Substring(0, tel.Length - 4);
+                            if (tel.EndsWith("~|~")) tel = tel.Substring(0, tel.Length - 3);
 
                             sfData.surfaceFieldValueChar = tel;
 

@@ -195,11 +195,10 @@ public partial class controls_surface_surface : ISurfaceBase
                             if (ddl != null)
                                 if (editMode)
                                 {
-                                    // This rewrites the text of the currently selected item rather
-                                    // than choosing an item by value. If the label is missing or
-                                    // nothing is selected, it throws and ends in the error
-                                    // redirect.
-                                    ddl.SelectedItem.Text = HttpUtility.HtmlDecode(label.Text);
+                                    // The item whose text the label shows is selected (none when no
+                                    // item has that text). If the label is missing, it throws and
+                                    // ends in the error redirect.
+                                    ddl.SelectedIndex = ddl.Items.IndexOf(ddl.Items.FindByText(HttpUtility.HtmlDecode(label.Text)));
                                     ddl.RemoveCssClass("noShow");
                                 }
                                 else

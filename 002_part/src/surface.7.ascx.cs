@@ -528,10 +528,10 @@ public partial class controls_surface_surface : ISurfaceBase
                 }
                 
                 #region "link image maps if any"
-                // This runs for both edit and create. It links each pending image map to
-                // _surfaceItem.recId and activates it, and the session list is cleared afterwards
-                // either way.
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                // This runs for both edit and create once the item has its recId. It links each
+                // pending image map to _surfaceItem.recId and activates it, and the session list is
+                // cleared afterwards. A create that failed keeps them pending.
+                if (_surfaceItem.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     foreach (oImageMap _imageMap in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
@@ -540,7 +540,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         xData.UpdateTyped("recId", _imageMap.recId.ToString(), typeof(oImageMap), _imageMap, "pal_", false);
                     }
                 }
-                utils.disposeSession("ImageMapItemsNotLinked");
+                if (_surfaceItem.recId > 0) utils.disposeSession("ImageMapItemsNotLinked");
                 #endregion
                
                 #region "execute actions after save"

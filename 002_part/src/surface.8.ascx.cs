@@ -384,9 +384,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                 compString = compString + "~6~" + newSixth.Text;
                             }
 
-                            if (compString.Substring(compString.Length - 4).Equals("~|~") && compString.Length > 4)
+                            if (compString.EndsWith("~|~"))
                             {
-                                compString = compString.Substring(0, compString.Length - 4);
+                                compString = compString.Substring(0, compString.Length - 3);
                             }
 
 

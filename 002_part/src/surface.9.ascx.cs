@@ -504,13 +504,16 @@ public partial class controls_surface_surface : ISurfaceBase
 							oSetup setup = framework_business.handler.ReturnSetup(false);
 							// can we action this
 							if (!setup.vatRegistered) { continue; }
-							decimal formValue = Convert.ToDecimal(tbElement.Text);
+							decimal formValue = 0;   // a cleared or non-numeric amount counts as 0
+							decimal.TryParse(tbElement.Text, out formValue);
 							formData = CalculateVAT(setup.vatRate, formValue, false).ToString("N2");
 							continue;
 						case "Age":
 							if (surfaceField.surfaceFieldTypeId == 7)
 							{
-								data = framework_library.utils.CalculateAge(DateTime.Parse(tbElement.Text), null);
+								DateTime birthDate;   // a cleared or unreadable date gives age 0, as an empty ID number does
+								DateTime.TryParse(tbElement.Text, out birthDate);
+								data = framework_library.utils.CalculateAge(birthDate, null);
 								formData = data.ToString();
 							}
 							else { data = framework_library.utils.CalculateAge(null, tbElement.Text); formData = data.ToString(); }

@@ -349,7 +349,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     // item. The first column of the row is taken as the item's recId.
                     if (rowLimit == 1 && surfaceData.Rows.Count == 1)
                     {
-                      foreach (oSurfaceItem childItem in xData.GetTypedByCriteriaSpecific("rcId", typeof (oSurfaceItem),
+                      foreach (oSurfaceItem childItem in xData.GetTypedByCriteriaSpecific("recId", typeof (oSurfaceItem),
                                                                                           "recId",
                                                                                           surfaceData.Rows[0][0]
                                                                                                      .ToString()))
@@ -465,9 +465,9 @@ public partial class controls_surface_surface : ISurfaceBase
 
           // Get Total
           int count = xData.GetSurfaceDataCount(surface.recId, createdUserID,false);
-          // Integer division plus one: 100 records at 50 per page gives 3 pages, not 2, while 120
-          // records gives 3. The page count is always at least 1, even when there are no records.
-          lblPageCount.Text = ((int) (count/maxRecords + 1)).ToString();
+          // Rounded up: 100 records at 50 per page gives 2 pages, and 120 records gives 3. The page
+          // count is always at least 1, even when there are no records.
+          lblPageCount.Text = Math.Max(1, (count + maxRecords - 1)/maxRecords).ToString();
 
           // Hide Pager based on Page Count
           if (lblPageCount.Text == "1")
