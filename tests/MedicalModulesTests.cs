@@ -310,10 +310,10 @@ namespace tests
             string surname = Fresh("NewBookings");
             using (var browser = SignedIn(AdminUserId))
             {
-                browser.Get("/pages/PatientProfile").PostBack("btnNew");
-                // another user's booking for a new item of theirs, not yet linked
+                // another user's booking for a new item of theirs, not yet linked: not shown here, and kept
                 var pending = new oMedicalPatientProcedureBooking { procedureId = 6, procedureQty = 4, userIdSaved = PatientUserId, dateSaved = DateTime.Now };
                 pending.recId = xData.SaveTyped("recId", typeof(oMedicalPatientProcedureBooking), pending, "pal_", false);
+                browser.Get("/pages/PatientProfile").PostBack("btnNew");
                 browser.Click(MacroButton);
                 browser.Click(Complaints + "btnNew");
                 browser.Click(Complaints + "btnSave", Values(Complaints + "txtComplaint", "Elbow", Complaints + "rblPainLevel", "2"));

@@ -321,6 +321,12 @@ namespace tests
                 var attachment = xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "moduleId,entityId", "17," + note.recId, "", "pal_", false).Cast<oAttachment>().Single();
                 Assert.Equal("x-ray list", attachment.display);
                 Assert.Contains(caption, browser.Text("divfTaskNotes"));
+
+                // a note left with Cancel once its file was uploaded: the next note is a new one
+                browser.Click("btnCancelNote", Values("radNewNote", "Left"), new Dictionary<string, Tuple<string, byte[]>> { { "radUploadNotes", File("draft.txt", "-") } });
+                browser.Click("btnSaveNote", Values("radNewNote", "Next"));
+                Assert.Equal(new[] { caption, "Left", "Next" }, xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId", "22," + saved.recId, "recId", "pal_", false)
+                    .Cast<oNote>().Select(n => n.caption));
             }
         }
 

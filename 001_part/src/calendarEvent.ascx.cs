@@ -1410,6 +1410,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
 
     protected void btnCancelNote_Click(object sender, EventArgs e)
     {
+        ViewState["newNote"] = null;   // the next note is a new one
         BindAttachments(Event.recId, divfTaskAttachments);
         BindNotes(Event.recId, divfTaskNotes);
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfNoteModalClose",

@@ -21,7 +21,11 @@ public partial class controls_module_procedureBooking : System.Web.UI.UserContro
             BindMacroProcedures();
             LoadProcedures();
 
-            ArrayList _bookingList = xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientProcedureBooking), "surfaceItemId", controlFieldData.surfaceItemId.ToString(), "", "pal_");
+            // A new item (id 0) shows only the rows this user left unlinked, not other users' pending ones.
+            int _userId = utils.verifySession("user") ? ((oUser)Session["user"]).recId : 0;
+            ArrayList _bookingList = controlFieldData.surfaceItemId == 0
+                ? xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientProcedureBooking), "surfaceItemId,userIdSaved", "0," + _userId, "", "pal_")
+                : xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientProcedureBooking), "surfaceItemId", controlFieldData.surfaceItemId.ToString(), "", "pal_");
 
             PopulateForm(_bookingList);
         }

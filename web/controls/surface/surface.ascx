@@ -187,7 +187,7 @@
 <div class="modal fade" id="modAddNote{NAME}" tabindex="-1" role="dialog">
     <div class="modal-dialog" role="document"><div class="modal-content">
         <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
-            <Triggers><asp:PostBackTrigger ControlID="btnSaveNote" /></Triggers>
+            <Triggers><asp:PostBackTrigger ControlID="btnSaveNote" /><asp:PostBackTrigger ControlID="btnCancelNote" /></Triggers>
             <ContentTemplate>
                 <div class="modal-header"><h4 class="modal-title">Add a note</h4></div>
                 <asp:Panel ID="pnlNotes" runat="server" CssClass="modal-body">
@@ -201,7 +201,7 @@
                     <telerik:RadProgressManager ID="radProgressNotes" runat="server" />
                 </asp:Panel>
                 <div class="modal-footer">
-                    <asp:Button ID="btnCancelNote" runat="server" CssClass="btn btn-default" Text="Cancel" OnClick="btnCancelNote_Click" CausesValidation="false" data-dismiss="modal" />
+                    <asp:Button ID="btnCancelNote" runat="server" CssClass="btn btn-default" Text="Cancel" OnClick="btnCancelNote_Click" CausesValidation="false" />
                     <asp:Button ID="btnSaveNote" runat="server" CssClass="btn btn-primary" Text="Save note" OnClick="btnSaveNote_Click" CausesValidation="false" />
                 </div>
             </ContentTemplate>
