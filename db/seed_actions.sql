@@ -1,4 +1,4 @@
--- Issue 10 (surface actions and patient helpers), loaded after db/seed.sql: two surfaces of their own,
+-- Surface actions and patient helpers, loaded after db/seed.sql: two surfaces of their own,
 -- so that no other surface's fields change. recIds from 401. Field names follow the designer
 -- (Tab_Group_Field); the patient helpers find their controls by these fixed names.
 --   surface 401 SurfaceActions (/pages/SurfaceActions): the after-save action "Surface Save" (seed.sql

@@ -1,4 +1,4 @@
--- Child surfaces of issue 7 (on surface 1 of db/seed_surface.sql, loaded after this file). A child
+-- Child surfaces (on surface 1 of db/seed_surface.sql, loaded after this file). A child
 -- surface lists the items of another surface that belong to the current item: the child's field named exactly
 -- ParentSurfaceItemId (a number, pNums.FieldType 5) holds the parent item's recId
 -- (sp_GetChildSurfaceData); 0 marks a template row, copied to a new parent whose grid field asks

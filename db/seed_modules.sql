@@ -1,4 +1,4 @@
--- The medical field modules (001_part) that sit in surface forms, and the data they need.
+-- The medical field modules (controls/module) that sit in surface forms, and the data they need.
 -- A surface field of the module role holds one of these recIds in controlledValue; the control's
 -- ID is objectName + surfaceFieldName (and + "View" in the view).
 INSERT INTO pal_Module (recId, module, objectName, control, isActive) VALUES

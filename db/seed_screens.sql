@@ -1,4 +1,4 @@
--- Rows for the module screens of issue 5 (001_part signin, medicalPatientSignin, mediaFeatured,
+-- Rows for the module screens (module controls signin, medicalPatientSignin, mediaFeatured,
 -- calendarEvent), loaded after db/seed.sql. The canvas page /pages/<module> hosts the control of
 -- the active pal_Module row of that name (~/controls/ + control), with ID = objectName.
 

@@ -1,4 +1,4 @@
--- The demonstration surface of issue 6, "PatientProfile" (/pages/PatientProfile), loaded after
+-- The demonstration surface, "PatientProfile" (/pages/PatientProfile), loaded after
 -- db/seed.sql. Its fields are named as the code reads them (surfaceFieldName = Tab_Group_Field with
 -- the spaces and other characters taken out, as the designer builds it). Type ids are
 -- pNums.FieldType: 1 tab, 2 group, 4 text, 5 number, 7 date, 8 check box, 9 drop-down list.

@@ -11,7 +11,7 @@ using static tests.Browser;
 namespace tests
 {
     /// <summary>
-    /// The medical field modules (001_part medicalComplaints, medicalListings, medicalOverview,
+    /// The medical field modules (controls/module medicalComplaints, medicalListings, medicalOverview,
     /// medicalSubjectives, procedureBooking) inside the demonstration surface's form (/pages/PatientProfile,
     /// tab "Medical" of db/seed_modules.sql), driven through the running site on an item each test saves
     /// for itself (fresh surname), and read back from the database.

@@ -12,7 +12,7 @@ using static tests.Browser;
 namespace tests
 {
     /// <summary>
-    /// Surface actions and patient helpers (issue 10), through the running site on the surfaces of
+    /// Surface actions and patient helpers, through the running site on the surfaces of
     /// db/seed_actions.sql: SurfaceActions (after-save action, field actions, composite link) and
     /// PatientActions (registration e-mail, copy from patient, visit status, patient type). Each test
     /// works on a new form or an item it saves itself (fresh values). E-mail lands as .eml files in the

@@ -174,7 +174,7 @@ namespace tests
 
             browser.PostBack("lnkInEd" + surface.name + "_Details_Age");
             Assert.Equal("Age", browser.Document.DocumentNode.SelectSingleNode("//input[@name='" + browser.Name("txtDisplay") + "']").GetAttributeValue("value", ""));
-            // the field's sequence is the one selected (surface.13.ascx.cs:345 relabelled the selected item instead)
+            // the field's sequence is the one selected (surface.FieldDesigner.ascx.cs relabelled the selected item instead)
             Assert.Equal("3", Selected(browser, "ddSequence"));
             browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Years"));
 

@@ -430,7 +430,7 @@ namespace framework_business
 
         /// <summary>
         /// One stored value as the user sees it, by the field's type (the view's own rules,
-        /// surface.2.ascx.cs PopulateSurfaceView). data: char, num, decimal, date, bool, lookup id
+        /// surface.View.ascx.cs PopulateSurfaceView). data: char, num, decimal, date, bool, lookup id
         /// at positions 2..7, or null when the item has no value for the field.
         /// </summary>
         private static string Shown(int fieldTypeId, string relationalObject, object[] data, Dictionary<int, string> lookups)

@@ -1,6 +1,6 @@
 // Stand-in for the commercial Telerik UI for ASP.NET AJAX control suite (Telerik.Web.UI), written
-// from this code's callers (002_part/src/surface.5.ascx.cs, surface.12.ascx.cs,
-// 001_part/src/calendarEvent.ascx.cs): only the members they call.
+// from this code's callers (controls/surface/surface.EditForm.ascx.cs, surface.ChildRowsNotesAndAttachments.ascx.cs,
+// controls/module/calendarEvent.ascx.cs): only the members they call.
 //
 // A plain file input: the page's form is made to post multipart, the files come back in the
 // postback, and FileUploaded fires once per file when the page raises its post data changes

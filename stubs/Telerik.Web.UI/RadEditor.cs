@@ -1,5 +1,5 @@
 // Stand-in for the commercial Telerik UI for ASP.NET AJAX control suite (Telerik.Web.UI), written
-// from this code's callers (002_part/src/surface.12.ascx.cs, 001_part/src/calendarEvent.ascx.cs):
+// from this code's callers (controls/surface/surface.ChildRowsNotesAndAttachments.ascx.cs, controls/module/calendarEvent.ascx.cs):
 // only the members they call. A plain textarea whose Content is kept across postbacks.
 using System.Collections.Specialized;
 using System.Web;

@@ -1,5 +1,5 @@
 // Stand-in for the commercial Telerik UI for ASP.NET AJAX control suite (Telerik.Web.UI), written
-// from this code's callers (001_part/src/medicalSubjectives.ascx.cs): only the members they call.
+// from this code's callers (controls/module/medicalSubjectives.ascx.cs): only the members they call.
 // No chart is drawn: the control renders the chart title and, as a plain table, each series' points
 // (x, milliseconds since 1970-01-01, shown as a date in the x axis' label format; y as a number).
 // The settings the callers make that only shape a drawn chart (legend position, axis type and base

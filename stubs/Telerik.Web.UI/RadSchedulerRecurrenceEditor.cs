@@ -1,5 +1,5 @@
 // Stand-in for the commercial Telerik UI for ASP.NET AJAX control suite (Telerik.Web.UI), written
-// from this code's callers (001_part/src/calendarEvent.ascx.cs): only the members they call.
+// from this code's callers (controls/module/calendarEvent.ascx.cs): only the members they call.
 //
 // The user picks no recurrence or a daily/weekly/monthly/yearly repetition, its interval, and its
 // end (none, after a number of occurrences, or by a date). The child controls keep the choice across

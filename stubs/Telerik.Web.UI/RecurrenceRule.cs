@@ -1,5 +1,5 @@
 // Stand-in for the commercial Telerik UI for ASP.NET AJAX control suite (Telerik.Web.UI), written
-// from this code's callers (001_part/src/calendarEvent.ascx.cs): only the members they call.
+// from this code's callers (controls/module/calendarEvent.ascx.cs): only the members they call.
 //
 // A rule is kept as plain text, one iCalendar-style line each:
 //   DTSTART:20240105T090000Z

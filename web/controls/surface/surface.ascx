@@ -11,7 +11,7 @@
     copies it to ~/controls/surface/<surface name>.ascx, puts the surface's name, title and modal
     classes in place of {NAME}, {TITLE}, {MODAL}, {MODAL-DIALOG}, {MODAL-CONTENT}, and the markup of
     the surface's fields in place of the markers REGISTER, GRID, COMPARE, TABS-F, FORM, TABS-V, VIEW.
-    The fixed controls are the ones controls_surface_surface declares (002_part/src/surface.ascx.cs).
+    The fixed controls are the ones controls_surface_surface declares (surface.ascx.cs).
 --%>
 <style type="text/css">
     .noShow, .noShowSurfaceAdd { display: none !important; }
