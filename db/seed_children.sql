@@ -3,7 +3,7 @@
 -- ParentSurfaceItemId (a number, pNums.FieldType 5) holds the parent item's recId
 -- (sp_GetChildSurfaceData); 0 marks a template row, copied to a new parent whose grid field asks
 -- for it (defaultToCurrent). A parent shows a child surface through a field of the child-grid role
--- (pNums.FieldType.GRID, 11): relationalSurface = the child surface's name, relationalValues = the
+-- (pNums.FieldType.Children, 11): relationalSurface = the child surface's name, relationalValues = the
 -- row limit ('1' also shows the single child as a view), isComparable = a side-by-side compare of
 -- the children in place of the list (List / Compare toggle).
 -- Field names must not contain "Form" or "Compare": btnNewChild_Click reads them out of the New

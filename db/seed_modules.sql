@@ -25,7 +25,7 @@ INSERT INTO pal_Module (recId, module, objectName, control, isActive) VALUES
   (106, 'BodyMap', '', '', 1);
 
 -- The module fields on the demonstration surface (PatientProfile, recId 1): tab "Medical" (not part
--- of the wizard) > group "Medical History" > one field per module (type 19, pNums.FieldType.BodyMap,
+-- of the wizard) > group "Medical History" > one field per module (type 19, pNums.FieldType.ControlledLink,
 -- the module role), controlledValue = the module's recId.
 INSERT INTO `pal_SurfaceField` (`recId`, `surfaceId`, `parentId`, `sequence`, `surfaceFieldTypeId`, `surfaceFieldName`, `surfaceFieldDisplay`,
     `placeholder`, `length`, `isActive`, `isGrid`, `isFilter`, `required`, `isAutoPostback`, `isHidden`, `isHiddenFromWizzard`, `isHiddenFromForm`,

@@ -153,7 +153,7 @@ namespace tests
             Assert.Single(Fields(surface, name));
 
             // a child grid may not show its own surface
-            browser.PostBack("ddFieldTypes", Values("ddFieldTypes", ((int)pNums.FieldType.GRID).ToString()));
+            browser.PostBack("ddFieldTypes", Values("ddFieldTypes", ((int)pNums.FieldType.Children).ToString()));
             browser.Click("btnSaveSurfaceField", Values("txtDisplay", "Kids", "ddParentFields", group.ToString(), "ddSurfaceApps", surface.name, "chkActiveField", "on"));
             Assert.Contains("cannot be added as a grid field", browser.Text("lblResultSurfaceField"));
             Assert.Empty(Fields(surface, surface.name + "_Details_Kids"));

@@ -569,11 +569,11 @@ namespace tests
             int tab = Field(surface.recId, 0, surface.name, pNums.FieldType.Tab, 1);
             int group = Field(surface.recId, tab, surface.name + "_G", pNums.FieldType.Group, 2);
             int seq = 3;
-            // each field is named by its role (an enum's ToString may give any of its alias names)
+            // each field is named by its role
             foreach (var role in new Dictionary<string, pNums.FieldType> { { "Text", pNums.FieldType.Text }, { "Number", pNums.FieldType.Number },
                 { "Decimal", pNums.FieldType.Decimal }, { "Date", pNums.FieldType.Date }, { "Checkbox", pNums.FieldType.Checkbox },
                 { "DropDown", pNums.FieldType.DropDown }, { "RadioButtonList", pNums.FieldType.RadioButtonList }, { "MultiSelect", pNums.FieldType.MultiSelect },
-                { "currency", pNums.FieldType.currency }, { "Telephone", pNums.FieldType.Telephone }, { "CheckBoxList", pNums.FieldType.CheckBoxList },
+                { "currency", pNums.FieldType.Currency }, { "Telephone", pNums.FieldType.txtMultiple }, { "CheckBoxList", pNums.FieldType.CheckBoxList },
                 { "Image", pNums.FieldType.Image }, { "Button", pNums.FieldType.Button }, { "Note", pNums.FieldType.Note },
                 { "Attachment", pNums.FieldType.Attachment }, { "Notes", pNums.FieldType.Notes } })
                 Field(surface.recId, group, surface.name + "_G_" + role.Key, role.Value, seq++, true, 1);   // lookups: category 1 (Title)

@@ -277,15 +277,15 @@ namespace tests
             int cat = NewCategory();
             int red = NewLookup(cat, "Red");
             int blue = NewLookup(cat, "Blue");
-            int fName = NewField(surface, "Main_Details_Name", pNums.FieldType.Char, 1);
-            int fNumber = NewField(surface, "Main_Details_Number", pNums.FieldType.Numeric, 2);
+            int fName = NewField(surface, "Main_Details_Name", pNums.FieldType.Text, 1);
+            int fNumber = NewField(surface, "Main_Details_Number", pNums.FieldType.Number, 2);
             int fBirth = NewField(surface, "Main_Details_DateofBirth", pNums.FieldType.Date, 3);
-            int fConsent = NewField(surface, "Main_Details_Consent", pNums.FieldType.Boolean, 4);
-            int fColour = NewField(surface, "Main_Details_Colour", pNums.FieldType.Lookup_v, 5);
-            int fTags = NewField(surface, "Main_Details_Tags", pNums.FieldType.LookupMulti, 6);
-            int fChecks = NewField(surface, "Main_Details_Checks", pNums.FieldType.MultiCheck, 7);
+            int fConsent = NewField(surface, "Main_Details_Consent", pNums.FieldType.Checkbox, 4);
+            int fColour = NewField(surface, "Main_Details_Colour", pNums.FieldType.DropDown, 5);
+            int fTags = NewField(surface, "Main_Details_Tags", pNums.FieldType.MultiSelect, 6);
+            int fChecks = NewField(surface, "Main_Details_Checks", pNums.FieldType.CheckBoxList, 7);
             int fAmount = NewField(surface, "Main_Details_Amount", pNums.FieldType.Decimal, 8);
-            NewField(surface, "Main_Details_Old", pNums.FieldType.Char, 0, isActive: false);
+            NewField(surface, "Main_Details_Old", pNums.FieldType.Text, 0, isActive: false);
             int ann = 900000 + surface, bob = 800000 + surface;
 
             int i1 = NewItem(surface, createdBy: ann);
@@ -382,8 +382,8 @@ namespace tests
         public void ChildSurfaceProcedureListsAParentsItemsWithAndWithoutRowLimit()
         {
             int child = Save(new oSurface { name = "xDataChild" + Guid.NewGuid().ToString("N"), surface = "Child", isActive = true });
-            int link = NewField(child, "ParentSurfaceItemId", pNums.FieldType.Numeric, 1);
-            int note = NewField(child, "Visit_Visit_Note", pNums.FieldType.Char, 2);
+            int link = NewField(child, "ParentSurfaceItemId", pNums.FieldType.Number, 1);
+            int note = NewField(child, "Visit_Visit_Note", pNums.FieldType.Text, 2);
             int parent = NewItem(0), otherParent = NewItem(0);
             Func<int, string, bool, int> childItem = (parentId, text, isDeleted) =>
             {

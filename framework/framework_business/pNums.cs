@@ -8,182 +8,78 @@ namespace framework_business
     {
         #region FieldType
         /// <summary>
-        /// oSurfaceField.surfaceFieldTypeId = pal_SurfaceFieldType.recId. The surface's files each
-        /// name the same field kinds in their own words, so there is one id per role and the other
-        /// names are aliases of it (the file that uses each name is noted). Names that share a
-        /// switch in the code keep different ids; where such a pair would otherwise be one role,
-        /// the second name has an id of its own (Hidden, Varchar, SingleCheck, Composite).
+        /// oSurfaceField.surfaceFieldTypeId = pal_SurfaceFieldType.recId: one id per field role.
+        /// Names that share a switch in the code keep different ids; where such a pair would
+        /// otherwise be one role, the second name has an id of its own (Hidden, Varchar,
+        /// SingleCheck, Composite, txtEmail).
         /// Fixed by the code: Date = 7, the child-surface grid = 11, the related-field display =
         /// 13, the note (text area) = 21.
         /// </summary>
         public enum FieldType
         {
-            // 1 tab: the top container of a form
+            // the top container of a form
             Tab = 1,
-            tab = Tab,                      // surface.4
-            Label = Tab,                    // surface.13, surface.5
-            Column = Tab,                   // surface.2
-            SurfaceTabStop = Tab,           // surface.11
-            Title = Tab,                    // surface.7 (grid tabs)
-
-            // 2 group: a container inside a tab
+            // a container inside a tab
             Group = 2,
-            group = Group,                  // surface.4
-            TextList = Group,               // surface.13
-            Paragraph = Group,              // surface.5
-            UPDATEPANEL = Group,            // controls_surface_surface
-
-            // 3 section: another top container
+            // another top container
             Section = 3,
-            medicalTab = Section,           // surface.4
-
-            // 4 text box (surfaceFieldValueChar)
+            // text box (surfaceFieldValueChar)
             Text = 4,
-            text = Text,                    // surface.4
-            InputText = Text,               // surface.5
-            TextBox = Text,                 // surface.3, .7, .8
-            Char = Text,                    // surface.2
-            String = Text,                  // surface.11
-            txt = Text,                     // controls_surface_surface.2
-
-            // 5 whole number (surfaceFieldValueNum)
+            // whole number (surfaceFieldValueNum)
             Number = 5,
-            number = Number,                // surface.4
-            InputNumber = Number,           // surface.5
-            TextBoxDigit = Number,          // surface.3
-            Numeric = Number,               // surface.2, .13
-            NumberGeneral = Number,         // surface.6
-            Integer = Number,               // surface.11
-            txtNum = Number,                // controls_surface_surface.2
-
-            // 6 decimal (surfaceFieldValueDecimal)
+            // decimal (surfaceFieldValueDecimal)
             Decimal = 6,
-            textDecimal = Decimal,          // surface.4
-            InputDecimal = Decimal,         // surface.5
-
-            // 7 date (surfaceFieldValueDate)
+            // date (surfaceFieldValueDate)
             Date = 7,
-            datepicker = Date,              // surface.4
-            DateInput = Date,               // surface.5
-            TextBoxDate = Date,             // surface.3
-            DateTime = Date,                // surface.8
-            txtDate = Date,                 // controls_surface_surface.2
-
-            // 8 check box (surfaceFieldValueBool)
+            // check box (surfaceFieldValueBool)
             Checkbox = 8,
-            checkbox = Checkbox,            // surface.4
-            CheckBox = Checkbox,            // surface.3, .5
-            Boolean = Checkbox,             // surface.2, .6
-            chk = Checkbox,                 // controls_surface_surface.2
-
-            // 9 drop-down list of lookups (surfaceFieldLookupID; reason text in surfaceFieldValueChar)
+            // drop-down list of lookups (surfaceFieldLookupID; reason text in surfaceFieldValueChar)
             DropDown = 9,
-            dropdown = DropDown,            // surface.4
-            DropDownList = DropDown,        // surface.3, .5
-            Lookup_v = DropDown,            // surface.2
-            ddl = DropDown,                 // controls_surface_surface.2
-            Picklist = DropDown,            // surface.13
-
-            // 10 radio list of lookups (surfaceFieldLookupID; reason text in surfaceFieldValueChar)
+            // radio list of lookups (surfaceFieldLookupID; reason text in surfaceFieldValueChar)
             RadioButtonList = 10,
-            radiolist = RadioButtonList,    // surface.4
-            Lookup = RadioButtonList,       // surface.2, .3, .6, .7
-            rbl = RadioButtonList,          // controls_surface_surface.2
-            RadioButton = RadioButtonList,  // surface.13
-
-            // 11 child surface grid (relationalSurface = the child surface's name)
-            GRID = 11,
-            multiselectretrieve = GRID,     // surface.4
-            Children = GRID,                // surface.2
-            SurfaceApp = GRID,              // surface
-            Relational = GRID,              // surface.13
-
-            // 12 multi-select list of lookups ("3,7,12" in surfaceFieldValueChar)
+            // child surface grid (relationalSurface = the child surface's name)
+            Children = 11,
+            // multi-select list of lookups ("3,7,12" in surfaceFieldValueChar)
             MultiSelect = 12,
-            multiselectlist = MultiSelect,  // surface.4
-            ListBox = MultiSelect,          // surface.5
-            LookupMulti = MultiSelect,      // surface.2
-            MultiChoice = MultiSelect,      // surface.3
-
-            // 13 display of a field of another surface (relationalSurface, relationalFields)
-            SuperSelect = 13,
-            textStatic = SuperSelect,       // surface.4
-            LookupRelates = SuperSelect,    // surface.2
-
-            // 14 currency (surfaceFieldValueDecimal, or the text when it does not parse)
-            currency = 14,
-            textOnly = currency,            // surface.4
-            Decimal_v = currency,           // surface.2
-            TextBoxDecimal = currency,      // surface.3
-            Numbercurrency = currency,      // surface.6
-            Rating = currency,              // surface.8
-            DollarAmount = currency,        // surface.13
-
-            // 15 numbered parts: several boxes kept as "~1~a~|~~2~b…" in surfaceFieldValueChar
-            Telephone = 15,
-            autonumber = Telephone,         // surface.4
-            telNumber = Telephone,          // surface.5
-            cellNumber = Telephone,         // surface.11
-            Date_time = Telephone,          // surface.2
-            txtMultiple = Telephone,        // controls_surface_surface.2
-            AutoNum = Telephone,            // surface.6 (skipped by the row edit)
-
-            // 16 check-box group of lookups ("4~R~text~|~9~R~~|~" in surfaceFieldValueChar)
+            // display of a field of another surface (relationalSurface, relationalFields)
+            LookupRelates = 13,
+            // currency (surfaceFieldValueDecimal, or the text when it does not parse)
+            Currency = 14,
+            // numbered parts: several boxes kept as "~1~a~|~~2~b…" in surfaceFieldValueChar
+            txtMultiple = 15,
+            // check-box group of lookups ("4~R~text~|~9~R~~|~" in surfaceFieldValueChar)
             CheckBoxList = 16,
-            checkboxgroup = CheckBoxList,   // surface.4
-            checkBoxList = CheckBoxList,    // surface.5
-            MultiCheck = CheckBoxList,      // surface.2
-            Multiple_Lookup = CheckBoxList, // surface.3
-            chkMultiple = CheckBoxList,     // controls_surface_surface.2
-            CompositeList = CheckBoxList,   // surface.13
-
-            // 17 image upload (file name in surfaceFieldValueChar)
+            // image upload (file name in surfaceFieldValueChar)
             Image = 17,
-            fileUpload = Image,             // surface.4
-            Upload = Image,                 // surface.13
-
-            // 18 button
             Button = 18,
-            procedurebuttonaction = Button, // surface.4
-
-            // 19 module control (oSurfaceField.controlledValue = pal_Module.recId)
-            BodyMap = 19,
-            surveyscoring = BodyMap,        // surface.4
-            ControlledLink = BodyMap,       // surface.5
-
-            // 20 content block (contentId = pal_Content.recId)
+            // module control (oSurfaceField.controlledValue = pal_Module.recId)
+            ControlledLink = 19,
+            // content block (contentId = pal_Content.recId)
             Content = 20,
-
-            // 21 text area (surfaceFieldValueChar)
+            // text area (surfaceFieldValueChar)
             Note = 21,
-            textarea = Note,                // surface.4
-            Multiline = Note,               // surface.5
-            TextArea = Note,                // surface.2, .11
-            Textarea = Note,                // surface.7
-            txtArea = Note,                 // controls_surface_surface.2
-            LongVarchar = Note,             // surface.6
 
-            // one file each; apart because they share a switch with a name of the roles above
-            Composite = 22,                 // surface.13 (link to a canvas: contentId = pal_Canvas.recId), surface.8
-            Hidden = 23,                    // surface.13 (switch with Text)
-            Varchar = 24,                   // surface.3 (switch with TextBox)
-            SingleCheck = 25,               // surface.6 (switch with Boolean)
-            txtEmail = 26,                  // controls_surface_surface.2 (switch with txt)
+            // apart because they share a switch with a name of the roles above
+            Composite = 22,                 // link to a canvas: contentId = pal_Canvas.recId
+            Hidden = 23,                    // switch with Text
+            Varchar = 24,                   // switch with Text
+            SingleCheck = 25,               // switch with Checkbox
+            txtEmail = 26,                  // switch with Text
 
             // single roles
-            FlashPlayer = 27,               // surface.3
-            Attachment = 28,                // surface.12
-            Notes = 29,                     // surface.12
-            Item_Title = 30,                // surface.7
-            WebMethod = 31,                 // surface.8
-            PopupPanel = 32,                // surface.9
-            LocationLink = 33,              // surface.9
-            InternetAddress = 34,           // surface.6
-            SurfaceNavigation = 35,         // surface.6
-            Map = 36,                       // surface.13
-            Placeholder = 37,               // surface.13
-            Address = 38,                   // surface.13
-            Slug = 39                       // surface.13
+            FlashPlayer = 27,
+            Attachment = 28,
+            Notes = 29,
+            Item_Title = 30,
+            WebMethod = 31,
+            PopupPanel = 32,
+            LocationLink = 33,
+            InternetAddress = 34,
+            SurfaceNavigation = 35,
+            Map = 36,
+            Placeholder = 37,
+            Address = 38,
+            Slug = 39
         }
         #endregion
 

@@ -126,7 +126,7 @@ namespace framework_business
 
                 // The module of each module field (its controlledValue is the pal_Module recId).
                 foreach (oSurfaceField field in fields)
-                    if (Role(field) == pNums.FieldType.BodyMap)
+                    if (Role(field) == pNums.FieldType.ControlledLink)
                         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_", true))
                             modules[field.recId] = module;
 
@@ -330,7 +330,7 @@ namespace framework_business
                         return FormTextBox(field, group, "form-control") + CopyButton(field);
                     case pNums.FieldType.Number: return FormTextBox(field, group, "form-control surface-number") + CopyButton(field);
                     case pNums.FieldType.Decimal:
-                    case pNums.FieldType.currency:
+                    case pNums.FieldType.Currency:
                         return FormTextBox(field, group, "form-control surface-decimal") + CopyButton(field);
                     case pNums.FieldType.Date: return FormTextBox(field, group, "form-control datepicker") + CopyButton(field);
                     case pNums.FieldType.Checkbox: return FormCheckBox(field);
@@ -338,13 +338,13 @@ namespace framework_business
                     case pNums.FieldType.RadioButtonList: return FormRadioList(field, group);
                     case pNums.FieldType.MultiSelect: return FormListBox(field, group);
                     case pNums.FieldType.Note: return FormTextArea(field, group) + CopyButton(field);
-                    case pNums.FieldType.Telephone: return FormParts(field) + CopyButton(field);
+                    case pNums.FieldType.txtMultiple: return FormParts(field) + CopyButton(field);
                     case pNums.FieldType.CheckBoxList: return FormCheckBoxList(field);
-                    case pNums.FieldType.SuperSelect: return FormRelated(field);
-                    case pNums.FieldType.GRID: return FormChildGrid(field);
+                    case pNums.FieldType.LookupRelates: return FormRelated(field);
+                    case pNums.FieldType.Children: return FormChildGrid(field);
                     case pNums.FieldType.Image: return FormImage(field);
                     case pNums.FieldType.Button: return FormButton(field);
-                    case pNums.FieldType.BodyMap: return FormModule(field, "");
+                    case pNums.FieldType.ControlledLink: return FormModule(field, "");
                     case pNums.FieldType.Content: return Content(field);
                     case pNums.FieldType.FlashPlayer: return "<asp:Label ID=\"" + field.surfaceFieldName + "\" runat=\"server\" />\r\n";
                     case pNums.FieldType.Attachment: return FormAttachments(field);
@@ -690,20 +690,20 @@ namespace framework_business
                     case pNums.FieldType.DropDown:
                     case pNums.FieldType.RadioButtonList:
                     case pNums.FieldType.MultiSelect:
-                    case pNums.FieldType.currency:
+                    case pNums.FieldType.Currency:
                     case pNums.FieldType.CheckBoxList:
                     case pNums.FieldType.FlashPlayer:
                         return "<asp:Label ID=\"lblv" + n + "\" runat=\"server\" CssClass=\"form-control-static surface-value\" />\r\n";
                     case pNums.FieldType.Note:
                         return "<textarea id=\"lblv" + n + "\" runat=\"server\" class=\"form-control\" rows=\"4\" readonly=\"readonly\"></textarea>\r\n";
-                    case pNums.FieldType.SuperSelect:
+                    case pNums.FieldType.LookupRelates:
                         return "<asp:Label ID=\"lblv" + n + "Label\" runat=\"server\" CssClass=\"control-label\" /> <asp:Label ID=\"lblv" + n + "Value\" runat=\"server\" CssClass=\"form-control-static\" />\r\n" +
                                "<div id=\"v" + n + "Div\" runat=\"server\" class=\"surface-image\"></div>\r\n";
                     case pNums.FieldType.Image:
                         return "<div id=\"v" + n + "Div\" runat=\"server\" class=\"surface-image\"></div>\r\n";
                     case pNums.FieldType.Button:
                         return "<asp:Button ID=\"btnv" + n + "\" runat=\"server\" CssClass=\"btn btn-warning\" Text=\"" + Attr(field.controlText != "" ? field.controlText : field.surfaceFieldDisplay) + "\" OnClientClick=\"return false;\" />\r\n";
-                    case pNums.FieldType.BodyMap:
+                    case pNums.FieldType.ControlledLink:
                         return FormModule(field, "View");
                     case pNums.FieldType.Content:
                         return Content(field);
@@ -711,7 +711,7 @@ namespace framework_business
                         return "<div id=\"" + n + "vAttachments\" runat=\"server\" class=\"surface-attachments\"></div>\r\n";
                     case pNums.FieldType.Notes:
                         return "<div id=\"" + n + "vNotes\" runat=\"server\" class=\"surface-notes\"></div>\r\n";
-                    case pNums.FieldType.GRID:
+                    case pNums.FieldType.Children:
                         return ViewChildGrid(field);
                 }
                 return "";
@@ -831,7 +831,7 @@ namespace framework_business
                     case pNums.FieldType.txtEmail:
                     case pNums.FieldType.Number:
                     case pNums.FieldType.Decimal:
-                    case pNums.FieldType.currency:
+                    case pNums.FieldType.Currency:
                     case pNums.FieldType.Date:
                     case pNums.FieldType.Checkbox:
                     case pNums.FieldType.DropDown:
@@ -867,7 +867,7 @@ namespace framework_business
                     case pNums.FieldType.txtEmail:
                     case pNums.FieldType.Number:
                     case pNums.FieldType.Decimal:
-                    case pNums.FieldType.currency:
+                    case pNums.FieldType.Currency:
                     case pNums.FieldType.Date:
                         return cell + "<asp:TextBox ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\" Text='<%# " + value + " %>' />";
                     case pNums.FieldType.DropDown:

@@ -435,13 +435,13 @@ namespace framework_business
         /// </summary>
         private static string Shown(int fieldTypeId, string relationalObject, object[] data, Dictionary<int, string> lookups)
         {
-            bool isBool = fieldTypeId == (int)pNums.FieldType.Boolean;
+            bool isBool = fieldTypeId == (int)pNums.FieldType.Checkbox;
             if (data == null) return isBool ? "False" : "";
 
             string text = data[2] == DBNull.Value ? "" : Convert.ToString(data[2]);
-            if (fieldTypeId == (int)pNums.FieldType.Numeric)
+            if (fieldTypeId == (int)pNums.FieldType.Number)
                 return data[3] == DBNull.Value ? "0" : Convert.ToInt64(data[3]).ToString(CultureInfo.InvariantCulture);
-            if (fieldTypeId == (int)pNums.FieldType.Decimal || fieldTypeId == (int)pNums.FieldType.Decimal_v)
+            if (fieldTypeId == (int)pNums.FieldType.Decimal || fieldTypeId == (int)pNums.FieldType.Currency)
             {
                 // A currency entry that did not parse is kept as text.
                 if (text != "") return text;
@@ -451,7 +451,7 @@ namespace framework_business
                 return data[5] == DBNull.Value ? "" : Convert.ToDateTime(data[5]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
             if (isBool)
                 return ToBool(data[6]) ? "True" : "False";
-            if (fieldTypeId == (int)pNums.FieldType.Lookup || fieldTypeId == (int)pNums.FieldType.Lookup_v)
+            if (fieldTypeId == (int)pNums.FieldType.RadioButtonList || fieldTypeId == (int)pNums.FieldType.DropDown)
             {
                 // An object-bound dropdown stores its selection as text.
                 if (relationalObject.Length > 0 && relationalObject != "0") return text;
@@ -459,10 +459,10 @@ namespace framework_business
                 int lookupId = data[7] == DBNull.Value ? 0 : Convert.ToInt32(data[7]);
                 return lookups.TryGetValue(lookupId, out display) ? display : "";
             }
-            if (fieldTypeId == (int)pNums.FieldType.LookupMulti || fieldTypeId == (int)pNums.FieldType.MultiCheck)
+            if (fieldTypeId == (int)pNums.FieldType.MultiSelect || fieldTypeId == (int)pNums.FieldType.CheckBoxList)
             {
                 // "3,7" (list box) or "3~R~reason~|~7~R~~|~" (checkbox group): lookup ids in order.
-                string[] parts = fieldTypeId == (int)pNums.FieldType.LookupMulti
+                string[] parts = fieldTypeId == (int)pNums.FieldType.MultiSelect
                     ? text.Split(',')
                     : text.Split(new[] { "~|~" }, StringSplitOptions.None);
                 var shown = new List<string>();

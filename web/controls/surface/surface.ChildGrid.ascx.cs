@@ -29,10 +29,10 @@ public partial class controls_surface_surface : ISurfaceBase
                     "recId", surfaceId.ToString(), "", "pal_", false);
             foreach (oSurface Surface in arrSurfacePal)
             {
-                // Grid fields are read from the current app surface, limited to active GRID fields
+                // Grid fields are read from the current app surface, limited to active Children fields
                 // and ordered by sequence.
                 ArrayList arrSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
-                "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.GRID,
+                "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Children,
                 "sequence", "pal_", false);
                 foreach (oSurfaceField gridSurfaceField in arrSurfaceFields)
                 {
@@ -292,7 +292,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 //find the sub update panel in view
                                                 foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), 
                                                     "surfaceId,surfaceFieldTypeId",
-                                                    Surface.recId.ToString() + "," + (int)pNums.FieldType.UPDATEPANEL, "", "pal_", false))
+                                                    Surface.recId.ToString() + "," + (int)pNums.FieldType.Group, "", "pal_", false))
                                                 {
                                                     // In single-item mode, the panel refreshed is the
                                                     // view's nested update panel, id "upv" + surfaceId +
@@ -342,7 +342,7 @@ public partial class controls_surface_surface : ISurfaceBase
             foreach (oSurface Surface in arrSurfacePal)
             {
                 ArrayList arrSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
-                "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.GRID,
+                "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Children,
                 "sequence", "pal_", false);
                 foreach (oSurfaceField gridSurfaceField in arrSurfaceFields)
                     if (gridSurfaceField.relationalSurface == Surface.name)

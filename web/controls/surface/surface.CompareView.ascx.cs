@@ -40,7 +40,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sField.surfaceFieldTypeId))
                 {
                     #region Text Control
-                    case pNums.FieldType.TextBox:
+                    case pNums.FieldType.Text:
                         Label lblChar = null;
                         if (parentSurfaceField != "")
                         {
@@ -69,7 +69,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Digit Control
-                    case pNums.FieldType.TextBoxDigit:
+                    case pNums.FieldType.Number:
                         Label lblDigit = null;
                         if (parentSurfaceField != "")
                         {
@@ -93,7 +93,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Decimal Control
-                    case pNums.FieldType.TextBoxDecimal:
+                    case pNums.FieldType.Currency:
                         Label lblDecimal = null;
                         if (parentSurfaceField != "")
                         {
@@ -117,7 +117,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Lookup Control
-                    case pNums.FieldType.Lookup:
+                    case pNums.FieldType.RadioButtonList:
                         Label lblLookUp = null;
                         if (parentSurfaceField != "")
                         {
@@ -149,7 +149,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Multi Choice Control
-                    case pNums.FieldType.MultiChoice:
+                    case pNums.FieldType.MultiSelect:
                         Label lblMultiChoice = null;
                         if (parentSurfaceField != "")
                         {
@@ -189,7 +189,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Date Control
-                    case pNums.FieldType.TextBoxDate:
+                    case pNums.FieldType.Date:
                         Label lblDate = null;
                         if (parentSurfaceField != "")
                         {
@@ -216,7 +216,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region CheckBox Control
-                    case pNums.FieldType.CheckBox:
+                    case pNums.FieldType.Checkbox:
                         Label lblBoolean = null;
                         if (parentSurfaceField != "")
                         {
@@ -246,7 +246,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region DropDownList Control
-                    case pNums.FieldType.DropDownList:
+                    case pNums.FieldType.DropDown:
                         Label lblddl = null;
                         if (parentSurfaceField != "")
                         {
@@ -324,7 +324,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     #endregion
 
                     #region Multiple Lookup Control
-                    case pNums.FieldType.Multiple_Lookup:
+                    case pNums.FieldType.CheckBoxList:
                         Label lblMultipleLookup = null;
                         if (parentSurfaceField != "")
                         {

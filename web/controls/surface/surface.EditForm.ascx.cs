@@ -179,7 +179,7 @@ public partial class controls_surface_surface : ISurfaceBase
             foreach (oSurfaceField field in surfaceFields)
             {
                 // Labels and paragraphs are not saved. Inactive fields are skipped too.
-                if (field.surfaceFieldTypeId != pNums.FieldType.Label.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.Paragraph.GetHashCode() && field.isActive)
+                if (field.surfaceFieldTypeId != pNums.FieldType.Tab.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.Group.GetHashCode() && field.isActive)
                 {
                     oSurfaceFieldData sfData = new oSurfaceFieldData();
                     _dt.Clear();
@@ -200,7 +200,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                     {
-                        case pNums.FieldType.InputText:
+                        case pNums.FieldType.Text:
                             TextBox tbInputText = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                             if (tbInputText != null)
                             {
@@ -222,7 +222,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_MobileNumber") contactNumber = tbInputText.Text;
                             }
                             break;
-                        case pNums.FieldType.InputNumber:
+                        case pNums.FieldType.Number:
                             TextBox tbInputNumber = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (tbInputNumber != null)
@@ -317,7 +317,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             }
 
                             break;
-                        case pNums.FieldType.InputDecimal:
+                        case pNums.FieldType.Decimal:
                             TextBox tbInputDecimal = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (tbInputDecimal != null)
@@ -330,7 +330,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             else
                             { }
                             break;
-                        case pNums.FieldType.DropDownList:
+                        case pNums.FieldType.DropDown:
                             DropDownList ddlInputDropdown = (DropDownList)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (ddlInputDropdown != null)
@@ -354,7 +354,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 }
                             }
                             break;
-                        case pNums.FieldType.ListBox:
+                        case pNums.FieldType.MultiSelect:
                             ListBox tbInputLookup = (ListBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (tbInputLookup != null)
@@ -375,7 +375,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             else
                             { }
                             break;
-                        case pNums.FieldType.DateInput:
+                        case pNums.FieldType.Date:
                             TextBox tbInputDate = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (tbInputDate != null)
@@ -388,7 +388,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 { }
                             }
                             break;
-                        case pNums.FieldType.CheckBox:
+                        case pNums.FieldType.Checkbox:
                             CheckBox cbInput = (CheckBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (cbInput != null)
@@ -424,13 +424,13 @@ public partial class controls_surface_surface : ISurfaceBase
                                 { }
                             }
                             break;
-                        case pNums.FieldType.Multiline:
+                        case pNums.FieldType.Note:
                             HtmlTextArea htmlDropdown = (HtmlTextArea)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                             if (htmlDropdown != null) sfData.surfaceFieldValueChar = htmlDropdown.Value;
                             else
                             { }
                             break;
-                        case pNums.FieldType.currency:
+                        case pNums.FieldType.Currency:
                             TextBox tbInputCurrency = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
                             if (tbInputCurrency != null)
@@ -445,7 +445,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     sfData.surfaceFieldValueChar = tbInputCurrency.Text;
                             }
                             break;
-                        case pNums.FieldType.telNumber:
+                        case pNums.FieldType.txtMultiple:
                             TextBox tbInputTelephoneNUmber1 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName + "1");
                             TextBox tbInputTelephoneNUmber2 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName + "2");
                             TextBox tbInputTelephoneNUmber3 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName + "3");
@@ -497,7 +497,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             sfData.surfaceFieldValueChar = tel;
 
                             break;
-                        case pNums.FieldType.checkBoxList:
+                        case pNums.FieldType.CheckBoxList:
                             if (field.alternateView)
                             {
                                 CheckBoxList cbInputCheckboxList = (CheckBoxList)pnlSurfaceForm.FindControl(field.surfaceFieldName);

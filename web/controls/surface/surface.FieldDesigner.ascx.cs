@@ -182,12 +182,12 @@ public partial class controls_surface_surface : ISurfaceBase
             if (SurfaceApp != null)
             {
                 surface = SurfaceApp;
-                int fieldTypeId = (int)pNums.FieldType.TextList;
+                int fieldTypeId = (int)pNums.FieldType.Group;
 
-                // Parent candidates depend on the chosen type. A TextList picks its parent from
-                // Label fields, and every other type picks from TextList fields.
-                if (int.Parse(ddFieldTypes.SelectedValue) == (int)pNums.FieldType.TextList)
-                    fieldTypeId = (int)pNums.FieldType.Label;
+                // Parent candidates depend on the chosen type. A Group picks its parent from
+                // Tab fields, and every other type picks from Group fields.
+                if (int.Parse(ddFieldTypes.SelectedValue) == (int)pNums.FieldType.Group)
+                    fieldTypeId = (int)pNums.FieldType.Tab;
 
                 DataTable dt = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", surface.recId + "," + fieldTypeId, "sequence", "pal_", false);
 
@@ -419,7 +419,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         case "VAT":
                             // GetHashCode on an int returns the same number, so this passes the
                             // field type id as text.
-                            BindActionSource(((int)pNums.FieldType.Upload).GetHashCode().ToString());
+                            BindActionSource(((int)pNums.FieldType.Image).GetHashCode().ToString());
                             break;
 
                         case "Age":
@@ -493,12 +493,12 @@ public partial class controls_surface_surface : ISurfaceBase
             _SurfaceField.surfaceFieldTypeId = fieldTypeId;
 
 
-            // Only types other than Label, Section and TextList get the three-part name. TextList
+            // Only types other than Tab, Section and Group get the three-part name. Group
             // gets parent_display.
-            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Label).GetHashCode().ToString() &&
+            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Tab).GetHashCode().ToString() &&
                 ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Section).GetHashCode().ToString())
             {
-                if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.TextList).GetHashCode().ToString())
+                if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Group).GetHashCode().ToString())
                 {
                     //for generating surfacefieldname attribute value
                     int parentIdNum = 0;
@@ -540,10 +540,10 @@ public partial class controls_surface_surface : ISurfaceBase
                 _SurfaceField.relationalObject = ddModuleLookup.SelectedValue;
 
             string relSurface = "";
-            // relationalSurface is cleared for every type except Relational and SuperSelect, but
+            // relationalSurface is cleared for every type except Children and LookupRelates, but
             // relationalFields is always saved.
-            if (_SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Relational ||
-            _SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.SuperSelect)
+            if (_SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Children ||
+            _SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.LookupRelates)
                 relSurface = ddSurfaceApps.SelectedValue;
             _SurfaceField.relationalSurface = relSurface;
             _SurfaceField.relationalFields = ddSurfaceAppFields.SelectedValue;
@@ -566,7 +566,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 _SurfaceField.controlledValue = txtControlledValue.Value;
             }
 
-            if (_SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Telephone ||
+            if (_SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.txtMultiple ||
             _SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Button ||
             _SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Text)
                 _SurfaceField.controlText = txtControlText.Value;
@@ -645,7 +645,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             switch (enumFieldType)
             {
-                case pNums.FieldType.Label:
+                case pNums.FieldType.Tab:
                     parentGroup.Visible = false;
                     validationGroup.Visible = false;
                     lengthGroup.Visible = false;
@@ -659,7 +659,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     actionSourceGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.TextList:
+                case pNums.FieldType.Group:
                     validationGroup.Visible = false;
                     lengthGroup.Visible = false;
                     chkGridActive.Visible = false;
@@ -686,11 +686,11 @@ public partial class controls_surface_surface : ISurfaceBase
                     chkUnique.Visible = true;
                     break;
 
-                case pNums.FieldType.Upload:
+                case pNums.FieldType.Image:
                     isAutoPostback.Visible = true;
                     break;
 
-                case pNums.FieldType.Picklist:
+                case pNums.FieldType.DropDown:
                     lookupGroup.Visible = true;
                     moduleLookupGroup.Visible = true;
                     lblLookupCat.Text = "Picklist Category";
@@ -710,30 +710,30 @@ public partial class controls_surface_surface : ISurfaceBase
                     isAutoPostback.Visible = true;
                     break;
 
-                case pNums.FieldType.RadioButton:
+                case pNums.FieldType.RadioButtonList:
                     isAutoPostback.Visible = true;
                     lookupGroup.Visible = true;
                     lblLookupCat.Text = "RadioButtonList Category";
                     lengthGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.Telephone:
+                case pNums.FieldType.txtMultiple:
                     lengthGroup.Visible = false;
                     controlText.Visible = true;
                     validationGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.Relational:
+                case pNums.FieldType.Children:
                     lengthGroup.Visible = false;
                     surfaceApp.Visible = true;
                     validationGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.Numeric:
+                case pNums.FieldType.Number:
                     lengthGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.SuperSelect:
+                case pNums.FieldType.LookupRelates:
                     lengthGroup.Visible = false;
                     surfaceApp.Visible = true;
                     surfaceAppFields.Visible = true;
@@ -759,7 +759,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     lengthGroup.Visible = false;
                     break;
 
-                case pNums.FieldType.DollarAmount:
+                case pNums.FieldType.Currency:
                     lengthGroup.Visible = false;
                     break;
 
@@ -773,7 +773,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     compositeGroup.Visible = true;
                     break;
 
-                case pNums.FieldType.CompositeList:
+                case pNums.FieldType.CheckBoxList:
                     isAutoPostback.Visible = true;
                     lookupGroup.Visible = true;
                     lblLookupCat.Text = "CheckboxList Category";

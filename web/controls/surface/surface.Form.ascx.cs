@@ -50,9 +50,9 @@ using framework_library;
                 
                 foreach (oSurfaceField oField in alSurfaceFields)
                 {
-                    // Group and medical-tab containers are hidden when the user's type is below
+                    // Group and Section containers are hidden when the user's type is below
                     // the field's access level. Their child fields are still filled further down.
-                    if ((oField.surfaceFieldTypeId == pNums.FieldType.group.GetHashCode()) || (oField.surfaceFieldTypeId == pNums.FieldType.medicalTab.GetHashCode()))
+                    if ((oField.surfaceFieldTypeId == pNums.FieldType.Group.GetHashCode()) || (oField.surfaceFieldTypeId == pNums.FieldType.Section.GetHashCode()))
                     {
                         Control tabDiv = pnlSurfaceForm.FindControl("divf" + oField.surfaceFieldName);
                         if (tabDiv != null)
@@ -70,8 +70,8 @@ using framework_library;
                     // member falls through the switch and leaves its control untouched.
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), oField.surfaceFieldTypeId))
                     {
-                        //TextStatic
-                        case pNums.FieldType.textStatic:
+                        //LookupRelates
+                        case pNums.FieldType.LookupRelates:
                             // A read-only static text hides its "srt" repeater and skips the
                             // lookups below.
                             if (oField.isReadOnly)
@@ -133,21 +133,21 @@ using framework_library;
                                             // overwrites the value.
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), _field.surfaceFieldTypeId))
                                             {
-                                                case pNums.FieldType.text:
-                                                case pNums.FieldType.textarea:
-                                                case pNums.FieldType.autonumber:
+                                                case pNums.FieldType.Text:
+                                                case pNums.FieldType.Note:
+                                                case pNums.FieldType.txtMultiple:
                                                     specialValue = _data.surfaceFieldValueChar;
                                                     break;
-                                                case pNums.FieldType.number:
+                                                case pNums.FieldType.Number:
                                                     specialValue = _data.surfaceFieldValueNum.ToString();
                                                     break;
-                                                case pNums.FieldType.textDecimal:
+                                                case pNums.FieldType.Decimal:
                                                     specialValue = _data.surfaceFieldValueDecimal.ToString();
                                                     break;
-                                                case pNums.FieldType.datepicker:
+                                                case pNums.FieldType.Date:
                                                     specialValue = _data.surfaceFieldValueDate.ToShortDateString();
                                                     break;
-                                                case pNums.FieldType.dropdown:
+                                                case pNums.FieldType.DropDown:
                                                     specialValue = "";
                                                     foreach (oSurfaceLookup _item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _data.surfaceFieldLookupID.ToString()))
                                                     {
@@ -157,7 +157,7 @@ using framework_library;
                                                         break;
                                                     }
                                                     break;
-                                                case pNums.FieldType.fileUpload:
+                                                case pNums.FieldType.Image:
                                                     if (imgPlaceholder != null)
                                                     {
                                                         string imgUrl = "/upload/surface/" + _data.surfaceFieldValueChar;
@@ -188,7 +188,7 @@ using framework_library;
                                 }
                             }
                             break;
-                        case pNums.FieldType.text:
+                        case pNums.FieldType.Text:
                             {
                                 TextBox txtText = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtText != null)
@@ -210,7 +210,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.number:
+                        case pNums.FieldType.Number:
                             {
                                 TextBox txtNumber = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtNumber != null)
@@ -257,7 +257,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.textDecimal:
+                        case pNums.FieldType.Decimal:
                             {
                                 TextBox txtDecimal = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtDecimal != null)
@@ -278,7 +278,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.dropdown:
+                        case pNums.FieldType.DropDown:
                             {
                                 DropDownList ddDropdown = (DropDownList)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 TextBox txtReason = ((TextBox)pnlSurfaceForm.FindControl("reason" + oField.surfaceFieldName));
@@ -402,7 +402,7 @@ using framework_library;
 
                                 break;
                             }
-                        case pNums.FieldType.multiselectlist:
+                        case pNums.FieldType.MultiSelect:
                             {
                                 ListBox multiSelect = (ListBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (multiSelect != null)
@@ -458,7 +458,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.datepicker:
+                        case pNums.FieldType.Date:
                             {
                                 TextBox txtDatepicker = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtDatepicker != null)
@@ -501,7 +501,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.checkbox:
+                        case pNums.FieldType.Checkbox:
                             {
                                 CheckBox chkCheckbox = (CheckBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (chkCheckbox != null)
@@ -525,7 +525,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.multiselectretrieve:
+                        case pNums.FieldType.Children:
                             {
                                 HtmlGenericControl divControl = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + oField.surfaceFieldName);
                                 Panel pnlGrid = null, pnlCompare = null, pnlForm = null;
@@ -727,7 +727,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.radiolist:
+                        case pNums.FieldType.RadioButtonList:
                             {
                                 RadioButtonList rbListRadio = (RadioButtonList)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 TextBox txtReason = ((TextBox)pnlSurfaceForm.FindControl("reason" + oField.surfaceFieldName));
@@ -838,7 +838,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.textarea:
+                        case pNums.FieldType.Note:
                             {
                                 HtmlTextArea txtTextarea = (HtmlTextArea)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtTextarea != null)
@@ -861,7 +861,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.textOnly:
+                        case pNums.FieldType.Currency:
                             {
                                 TextBox txtTextOnly = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if (txtTextOnly != null)
@@ -893,13 +893,13 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.autonumber:
+                        case pNums.FieldType.txtMultiple:
                             {
                                 bool foundAutoField = false;
                                 int multipleNumberCount = 0;
 
 
-                                // Autonumber parts are numbered textboxes, name + 1, 2, and so on.
+                                // txtMultiple parts are numbered textboxes, name + 1, 2, and so on.
                                 // All existing ones are cleared, up to 49, stopping at the first
                                 // gap.
                                 do
@@ -951,7 +951,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.checkboxgroup:
+                        case pNums.FieldType.CheckBoxList:
                             {
                                 if (oField.alternateView)
                                 {
@@ -1092,7 +1092,7 @@ using framework_library;
 
                                 break;
                             }
-                        case pNums.FieldType.surveyscoring:
+                        case pNums.FieldType.ControlledLink:
                             {
                                 string specialStr = string.Empty;
                                 string popupStr = string.Empty;
@@ -1149,7 +1149,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.procedurebuttonaction:
+                        case pNums.FieldType.Button:
                             {
                                 Button btnRef = (Button)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
                                 if(btnRef != null)
@@ -1183,7 +1183,7 @@ using framework_library;
                                 }
                                 break;
                             }
-                        case pNums.FieldType.fileUpload:
+                        case pNums.FieldType.Image:
                             {
                                 HtmlGenericControl imgPlaceholder = (HtmlGenericControl)pnlSurfaceForm.FindControl(oField.surfaceFieldName + "Div");
                                 if (imgPlaceholder != null)
@@ -1227,7 +1227,7 @@ using framework_library;
                 {
                     // Only controlled groups with a populated child are expanded. Their toggle ids
                     // are joined with commas for one client call.
-                    if(oField.surfaceFieldTypeId == pNums.FieldType.group.GetHashCode())
+                    if(oField.surfaceFieldTypeId == pNums.FieldType.Group.GetHashCode())
                         if(oField.isControlled)
                             if(populatedFields.Contains("|" + oField.recId + "|"))
                                 if (expandGroups == string.Empty)
@@ -1265,7 +1265,7 @@ using framework_library;
                     //Wizard View
                     if (!canShowWizard && currentUser.userType == pNums.UserType.retrict.GetHashCode())
                     {
-                        ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.tab.GetHashCode(), "sequence");
+                        ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.Tab.GetHashCode(), "sequence");
                         pnlWizzardButtons.Visible = true;
                         pnlFormButtons.Visible = false;
                         pnlFormButtonsSingleItem.Visible = false;
@@ -1278,7 +1278,7 @@ using framework_library;
                     }
                     else
                     {
-                        ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.tab.GetHashCode(), "sequence");
+                        ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.Tab.GetHashCode(), "sequence");
                         MaintainActiveTab(alTabs);
                         SetTabsVisible(alTabs);
                         // For this setup code, admins and above jump to the first tab hidden from
@@ -1339,7 +1339,7 @@ using framework_library;
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
 
-                    ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.tab.GetHashCode(), "sequence");
+                    ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.Tab.GetHashCode(), "sequence");
                     SetTabsVisibleNoWizard(alTabs);
 
                 }

@@ -65,7 +65,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     switch ((FieldType)Enum.ToObject(typeof(FieldType), osf.surfaceFieldTypeId))
                     {
                         #region textbox
-                        case FieldType.TextBox:
+                        case FieldType.Text:
 
                             TextBox tb = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
                             if (tb != null)
@@ -227,7 +227,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         #endregion
                         
                         #region date-time
-                        case FieldType.DateTime:
+                        case FieldType.Date:
 
                             TextBox tbDate = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
                             if (tbDate != null)
@@ -301,7 +301,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         #region rating
 
-                        case FieldType.Rating:
+                        case FieldType.Currency:
                             TextBox rating = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
                             if (rating != null)
                             {

@@ -65,10 +65,10 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     foreach (oSurfaceField _surfaceField in surfaceFields)
                     {
-                        // Title fields hold no per-row data, so they are skipped before any
+                        // Tab fields hold no per-row data, so they are skipped before any
                         // lookup.
-                        if (_surfaceField.surfaceFieldTypeId == FieldType.Title.GetHashCode())
-                            if (_surfaceField.surfaceFieldTypeId == FieldType.Title.GetHashCode() || !_surfaceField.isGrid || !_surfaceField.isActive) continue;
+                        if (_surfaceField.surfaceFieldTypeId == FieldType.Tab.GetHashCode())
+                            if (_surfaceField.surfaceFieldTypeId == FieldType.Tab.GetHashCode() || !_surfaceField.isGrid || !_surfaceField.isActive) continue;
 
                         // Only the first stored data row for this item and field is updated. When
                         // no row exists, the edited value is not saved, because nothing is
@@ -86,7 +86,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             switch (fieldType)
                             {
                                 #region "Text Box"
-                                case FieldType.TextBox:
+                                case FieldType.Text:
                                     TextBox txtSurfaceFieldName = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
                                     if (txtSurfaceFieldName != null)
                                     {
@@ -146,7 +146,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     break;
                                 #endregion
                                 #region "Lookup"
-                                case FieldType.Lookup:
+                                case FieldType.RadioButtonList:
                                     DropDownList ddlSurfaceFieldName = (DropDownList)myitem.FindControl(_surfaceField.surfaceFieldName);
                                     if (ddlSurfaceFieldName != null)
                                     {
@@ -208,7 +208,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     break;
                                 #endregion
                                 #region "Text Area"
-                                case FieldType.Textarea:
+                                case FieldType.Note:
                                     HtmlTextArea txtSurfaceFieldName9 = (HtmlTextArea)myitem.FindControl(_surfaceField.surfaceFieldName);
                                     if (txtSurfaceFieldName9 != null)
                                     {
@@ -636,15 +636,15 @@ public partial class controls_surface_surface : ISurfaceBase
                     // The repeater ID must be "rpt" followed by the field recId, such as rpt42
                     // giving 42. Any other text makes int.Parse throw.
                     int fieldId = int.Parse(repeater.ID.Replace("rpt", ""));
-                    ArrayList _surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Title.GetHashCode(), "sequence", "pal_", false);
+                    ArrayList _surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_", false);
                     int counter = 0;
                     foreach (oSurfaceField _sField in _surfaceFields)
                     {
                         counter++;
                         if (_sField.recId == fieldId)
                         {
-                            // jQuery :eq is zero-based, so the position among active Title fields
-                            // is counter - 1. For example, the third Title field gives li:eq(2).
+                            // jQuery :eq is zero-based, so the position among active Tab fields
+                            // is counter - 1. For example, the third Tab field gives li:eq(2).
                             string retval = "$('#gSurfaceTabs li:eq(" + (counter - 1) + ") a').tab('show');";
                             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", retval, true);
                             break;

@@ -133,13 +133,13 @@ public partial class controls_surface_surface:ISurfaceBase
 
                         ddlCompare.DataSource = aSF;
                         ddlCompare.DataValueField = "surfaceItemId";
-                        // The displayed text column depends on the field type. Only txt and
-                        // txtDate set DataTextField, so any other type binds with whatever
+                        // The displayed text column depends on the field type. Only Text and
+                        // Date set DataTextField, so any other type binds with whatever
                         // DataTextField already held.
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldInfo.surfaceFieldTypeId))
                         {
-                            case pNums.FieldType.txt: ddlCompare.DataTextField = "surfaceFieldValueChar"; break;
-                            case pNums.FieldType.txtDate: ddlCompare.DataTextField = "surfaceFieldValueDate"; break;
+                            case pNums.FieldType.Text: ddlCompare.DataTextField = "surfaceFieldValueChar"; break;
+                            case pNums.FieldType.Date: ddlCompare.DataTextField = "surfaceFieldValueDate"; break;
                         }
                     }
                     // ddlCompare stays null when no control with the built ID exists, and the
@@ -787,22 +787,22 @@ public partial class controls_surface_surface:ISurfaceBase
                         //clear values of entered fields if control is to be not visible
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldTab.surfaceFieldTypeId))
                         {
-                            case pNums.FieldType.txt:
-                            case pNums.FieldType.txtNum:
+                            case pNums.FieldType.Text:
+                            case pNums.FieldType.Number:
                             case pNums.FieldType.txtEmail:
-                            case pNums.FieldType.txtDate:
+                            case pNums.FieldType.Date:
                                 ((TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Text = "";
                                 break;
-                            case pNums.FieldType.ddl:
+                            case pNums.FieldType.DropDown:
                                 ((DropDownList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
                                 break;
-                            case pNums.FieldType.chk:
+                            case pNums.FieldType.Checkbox:
                                 ((CheckBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Checked = false;
                                 break;
-                            case pNums.FieldType.rbl:
+                            case pNums.FieldType.RadioButtonList:
                                 ((RadioButtonList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
                                 break;
-                            case pNums.FieldType.txtArea:
+                            case pNums.FieldType.Note:
                                 ((HtmlTextArea)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Value = "";
                                 break;
                             case pNums.FieldType.txtMultiple:
@@ -833,7 +833,7 @@ public partial class controls_surface_surface:ISurfaceBase
 
                                 }
                                 break;
-                            case pNums.FieldType.chkMultiple:
+                            case pNums.FieldType.CheckBoxList:
                                 System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName);
                                 if (pnlChk != null)
                                 {
@@ -908,22 +908,22 @@ public partial class controls_surface_surface:ISurfaceBase
 
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldTab.surfaceFieldTypeId))
                         {
-                            case pNums.FieldType.txt:
-                            case pNums.FieldType.txtNum:
+                            case pNums.FieldType.Text:
+                            case pNums.FieldType.Number:
                             case pNums.FieldType.txtEmail:
-                            case pNums.FieldType.txtDate:
+                            case pNums.FieldType.Date:
                                 ((TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Text = "";
                                 break;
-                            case pNums.FieldType.ddl:
+                            case pNums.FieldType.DropDown:
                                 ((DropDownList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
                                 break;
-                            case pNums.FieldType.chk:
+                            case pNums.FieldType.Checkbox:
                                 ((CheckBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Checked = false;
                                 break;
-                            case pNums.FieldType.rbl:
+                            case pNums.FieldType.RadioButtonList:
                                 ((RadioButtonList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
                                 break;
-                            case pNums.FieldType.txtArea:
+                            case pNums.FieldType.Note:
                                 ((HtmlTextArea)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Value = "";
                                 break;
                             case pNums.FieldType.txtMultiple:
@@ -951,7 +951,7 @@ public partial class controls_surface_surface:ISurfaceBase
 
                                 }
                                 break;
-                            case pNums.FieldType.chkMultiple:
+                            case pNums.FieldType.CheckBoxList:
                                 System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName);
                                 if (pnlChk != null)
                                 {

@@ -157,9 +157,9 @@ public partial class controls_surface_surface : ISurfaceBase
 
                 foreach (oSurfaceField field in surfaceFields)
                 {
-                    // AutoNum fields have no edit control, so their display label is left
+                    // txtMultiple fields have no edit control, so their display label is left
                     // untouched.
-                    if (field.surfaceFieldTypeId == (int)pNums.FieldType.AutoNum) continue;
+                    if (field.surfaceFieldTypeId == (int)pNums.FieldType.txtMultiple) continue;
 
 
                     Label label = (Label)item.FindControl("lbl" + field.surfaceFieldName);
@@ -170,26 +170,26 @@ public partial class controls_surface_surface : ISurfaceBase
                         else label.RemoveCssClass("noShow");
                     switch (enmFieldType)
                     {
-                        case pNums.FieldType.TextBox:
+                        case pNums.FieldType.Text:
                             TextBox txt = (TextBox)item.FindControl(field.surfaceFieldName);
                             if (txt != null)
                                 if (editMode) txt.RemoveCssClass("noShow");
                                 else txt.AddCssClass("noShow");
                             break;
-                        case pNums.FieldType.NumberGeneral:
+                        case pNums.FieldType.Number:
                             txt = (TextBox)item.FindControl(field.surfaceFieldName);
                             if (txt != null)
                                 if (editMode) txt.RemoveCssClass("noShow");
                                 else txt.AddCssClass("noShow");
                             break;
 
-                        case pNums.FieldType.Numbercurrency:
+                        case pNums.FieldType.Currency:
                             txt = (TextBox)item.FindControl(field.surfaceFieldName);
                             if (txt != null)
                                 if (editMode) txt.RemoveCssClass("noShow");
                                 else txt.AddCssClass("noShow");
                             break;
-                        case pNums.FieldType.Lookup:
+                        case pNums.FieldType.RadioButtonList:
 
                             DropDownList ddl = (DropDownList)item.FindControl(field.surfaceFieldName);
                             if (ddl != null)
@@ -218,10 +218,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                 }
                                 else dtp.AddCssClass("noShow");
                             break;
-                        case pNums.FieldType.Boolean:
+                        case pNums.FieldType.Checkbox:
                             CheckBox chk = (CheckBox)item.FindControl(field.surfaceFieldName);
                             CheckBox lblChk = (CheckBox)item.FindControl("lblchk" + field.surfaceFieldName);
-                            // A Boolean field is toggled only when both checkboxes exist. The
+                            // A Checkbox field is toggled only when both checkboxes exist. The
                             // read-only one is a CheckBox prefixed "lblchk".
                             if (chk != null && lblChk != null)
                                 if (editMode)
@@ -235,7 +235,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     chk.AddCssClass("noShow");
                                 }
                             break;
-                        case pNums.FieldType.LongVarchar:
+                        case pNums.FieldType.Note:
                             HtmlTextArea taLongVarchar = (HtmlTextArea)item.FindControl(field.surfaceFieldName);
                             if (taLongVarchar != null)
                                 if (editMode) taLongVarchar.Attributes["class"] = (taLongVarchar.Attributes["class"] ?? string.Empty).Replace("noShow", "");
@@ -388,9 +388,9 @@ public partial class controls_surface_surface : ISurfaceBase
                     {
                         if (lblGridCell != null) lblGridCell.RemoveCssClass("noShow");
                     }
-                    // Because the two sides of the OR share the same inequality, only the AutoNum
+                    // Because the two sides of the OR share the same inequality, only the txtMultiple
                     // check decides entry. The isGrid and isActive flags do not change the result.
-                    if ((field.surfaceFieldTypeId != (int)pNums.FieldType.AutoNum) || (field.surfaceFieldTypeId != (int)pNums.FieldType.AutoNum) && (field.isGrid && field.isActive))
+                    if ((field.surfaceFieldTypeId != (int)pNums.FieldType.txtMultiple) || (field.surfaceFieldTypeId != (int)pNums.FieldType.txtMultiple) && (field.isGrid && field.isActive))
                     {
                         Label lblToSort = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
                         Label lblDateSort = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
@@ -398,7 +398,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                         {
-                            case pNums.FieldType.TextBox:
+                            case pNums.FieldType.Text:
                                 {
                                     TextBox txt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
 
@@ -427,7 +427,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                                     break;
                                 }
-                            case pNums.FieldType.NumberGeneral:
+                            case pNums.FieldType.Number:
                                 {
                                     TextBox txt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
                                     if (txt != null)
@@ -454,7 +454,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         }
                                     break;
                                 }
-                            case pNums.FieldType.Numbercurrency:
+                            case pNums.FieldType.Currency:
                                 {
                                     TextBox txt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
 
@@ -483,7 +483,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         }
                                     break;
                                 }
-                            case pNums.FieldType.Lookup:
+                            case pNums.FieldType.RadioButtonList:
                                 {
 
                                     DropDownList ddl = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
@@ -551,7 +551,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                                     break;
                                 }
-                            case pNums.FieldType.Boolean:
+                            case pNums.FieldType.Checkbox:
                                 {
 
                                     CheckBox chk = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
@@ -591,7 +591,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     }
                                     break;
                                 }
-                            case pNums.FieldType.LongVarchar:
+                            case pNums.FieldType.Note:
                                 {
                                     HtmlTextArea taLongChar = (HtmlTextArea)repeaterItem.FindControl(field.surfaceFieldName);
 

@@ -115,12 +115,12 @@ public partial class controls_surface_surface : ISurfaceBase {
                                 {
                                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), relatedField.surfaceFieldTypeId))
                                     {
-                                        case pNums.FieldType.Char:
-                                        case pNums.FieldType.TextArea:
-                                        case pNums.FieldType.Date_time:
+                                        case pNums.FieldType.Text:
+                                        case pNums.FieldType.Note:
+                                        case pNums.FieldType.txtMultiple:
                                             LookupRelatesValue = relatedFieldData.surfaceFieldValueChar;
                                             break;
-                                        case pNums.FieldType.Numeric:
+                                        case pNums.FieldType.Number:
                                             LookupRelatesValue = relatedFieldData.surfaceFieldValueNum.ToString();
                                             break;
                                         case pNums.FieldType.Decimal:
@@ -146,7 +146,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                             bypassrest = true;
                                             break;
 
-                                        case pNums.FieldType.Lookup:
+                                        case pNums.FieldType.RadioButtonList:
                                             LookupRelatesValue = "";
                                             // Only the first matching lookup row is used. If none
                                             // matches, the value stays empty.
@@ -187,7 +187,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                         break;
 
-                    case pNums.FieldType.Char:
+                    case pNums.FieldType.Text:
                         Label lblChar = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblChar != null)
                         {
@@ -207,7 +207,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.Numeric:
+                    case pNums.FieldType.Number:
                         Label lblNumeric = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblNumeric != null)
                         {
@@ -239,7 +239,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.Lookup:
+                    case pNums.FieldType.RadioButtonList:
                         Label lblLookup = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblLookup != null)
                         {
@@ -259,7 +259,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                   case pNums.FieldType.LookupMulti:
+                   case pNums.FieldType.MultiSelect:
                         Label lblLookupMulti = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblLookupMulti != null)
                         {
@@ -315,7 +315,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.Boolean:
+                    case pNums.FieldType.Checkbox:
                         Label lblBoolean = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblBoolean != null)
                         {
@@ -409,7 +409,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
 
 
-                    case pNums.FieldType.Lookup_v:
+                    case pNums.FieldType.DropDown:
                         Label lblLookup_v = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblLookup_v != null)
                         {
@@ -429,7 +429,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.TextArea:
+                    case pNums.FieldType.Note:
                         HtmlTextArea txtaField = (HtmlTextArea)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (txtaField != null)
                         {
@@ -445,7 +445,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.Decimal_v:
+                    case pNums.FieldType.Currency:
                         Label lblDecimal_v = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (lblDecimal_v != null)
                         {
@@ -461,7 +461,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         break;
 
-                    case pNums.FieldType.MultiCheck:
+                    case pNums.FieldType.CheckBoxList:
                         Label mlblv = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
                         if (mlblv != null)
                         {
@@ -473,7 +473,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                 if (field.recId == data.surfaceFieldID)
                                 {
 
-                                    // MultiCheck values are items separated by "~|~". Each item
+                                    // CheckBoxList values are items separated by "~|~". Each item
                                     // may carry a "~R~" suffix that is not part of the id. For
                                     // example, "4~R~x~|~9" yields lookup ids 4 and 9.
                                     if (data.surfaceFieldValueChar.ToString() != "") {
@@ -545,7 +545,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                         break;
 
-                    case pNums.FieldType.BodyMap:
+                    case pNums.FieldType.ControlledLink:
 
                         string fieldType = string.Empty;
                         string labelType = string.Empty;
@@ -668,7 +668,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
             // Tab columns come from SurfaceApp, not from _surfaceItem.surfaceId. They are ordered
             // by sequence, which MaintainActiveTab and SetTabsVisible both receive.
-            ArrayList fieldsColumn = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + pNums.FieldType.Column.GetHashCode(), "sequence", "pal_");
+            ArrayList fieldsColumn = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + pNums.FieldType.Tab.GetHashCode(), "sequence", "pal_");
             MaintainActiveTab(fieldsColumn, true);
             SetTabsVisible(fieldsColumn, true);
 

@@ -41,12 +41,12 @@ public partial class controls_surface_surface : ISurfaceBase
             // unchanged.
             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sf.surfaceFieldTypeId))
             {
-                case pNums.FieldType.String:
+                case pNums.FieldType.Text:
                     if (action == "Copy" && pnlSurfaceForm.FindControl(sourceField) != null && pnlSurfaceForm.FindControl(sourceName) != null)
                         ((TextBox)pnlSurfaceForm.FindControl(sourceField)).Text = ((TextBox)pnlSurfaceForm.FindControl(sourceName)).Text;
                     else { }
                     break;
-                case pNums.FieldType.Integer:
+                case pNums.FieldType.Number:
                     if (action == "Copy" && pnlSurfaceForm.FindControl(sourceField) != null && pnlSurfaceForm.FindControl(sourceName) != null)
                         ((TextBox)pnlSurfaceForm.FindControl(sourceField)).Text = ((TextBox)pnlSurfaceForm.FindControl(sourceName)).Text;
                     else { }
@@ -61,14 +61,14 @@ public partial class controls_surface_surface : ISurfaceBase
                         ((TextBox)pnlSurfaceForm.FindControl(sourceField)).Text = ((TextBox)pnlSurfaceForm.FindControl(sourceName)).Text;
                     else { }
                     break;
-                case pNums.FieldType.TextArea:
+                case pNums.FieldType.Note:
                     if (action == "Copy" && pnlSurfaceForm.FindControl(sourceField) != null && pnlSurfaceForm.FindControl(sourceName) != null)
                         ((HtmlTextArea)pnlSurfaceForm.FindControl(sourceField)).Value = ((HtmlTextArea)pnlSurfaceForm.FindControl(sourceName)).Value;
                     else { }
                     break;
                 // A cell number is rendered as six text boxes, named with the suffixes 1 to 6.
                 // Each part is copied only when both its target and its source box exist.
-                case pNums.FieldType.cellNumber:
+                case pNums.FieldType.txtMultiple:
                     if (action == "Copy")
                     {
                         TextBox cel1 = (TextBox)pnlSurfaceForm.FindControl(sourceField + "1");
@@ -166,7 +166,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             // Only tab stops that are active and not read-only count when moving forward.
             // btnPrevious also includes read-only ones, so the two lists can differ.
-            ArrayList mySurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.SurfaceTabStop, "sequence", "pal_");
+            ArrayList mySurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_");
             // If the save fails, the user stays on the current tab instead of moving on.
             if (PerformSave())
             {
@@ -191,7 +191,7 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         try
         {
-            ArrayList mySurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.SurfaceTabStop, "sequence", "pal_");
+            ArrayList mySurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Tab, "sequence", "pal_");
             SetPreviousTab(mySurfaceFields);
             if (SurfaceApp.isModal)
                 ScriptManager.RegisterStartupScript(Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);

@@ -302,7 +302,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 xData.GetTypedByCriteriaSpecific("recId", typeof (oSurface), "recId", SurfaceApp.recId.ToString()))
             {
               foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof (oSurfaceField),
-                "surfaceId,isActive,surfaceFieldTypeId", ParentSurfaceId + ",1," + pNums.FieldType.SurfaceApp.GetHashCode(),
+                "surfaceId,isActive,surfaceFieldTypeId", ParentSurfaceId + ",1," + pNums.FieldType.Children.GetHashCode(),
                 "sequence"))
               {
                 // Only the parent's form-type field that names this child form is used. The loop
