@@ -88,9 +88,8 @@ namespace framework_business
         /// oUser.userType, compared with &lt;, &gt;, &gt;= and with oSurfaceField.accessLevel:
         /// retrict is the lowest (only it gets the wizard-only view; above it sees the user-link
         /// picker); Member (self registration) and the types below BranchAdministrator are not
-        /// sent back to the grid after finishing a wizard; Staff = Registration, the same level
-        /// at the two designer checks ("&gt; Staff", "&gt; Registration"), so only Admin sees the
-        /// designer; Admin = admin.
+        /// sent back to the grid after finishing a wizard; the designer checks are "&gt; Staff",
+        /// so only Admin sees the designer.
         /// </summary>
         public enum UserType
         {
@@ -101,9 +100,7 @@ namespace framework_business
             Client = 5,
             BranchAdministrator = 6,
             Staff = 7,
-            Registration = Staff,
-            Admin = 8,
-            admin = Admin
+            Admin = 8
         }
         #endregion
 
@@ -116,7 +113,6 @@ namespace framework_business
         {
             Patients = 1,
             surfaceApp = 10,
-            Surface = surfaceApp,
             notes = 17
         }
         #endregion
@@ -159,14 +155,8 @@ namespace framework_business
         public enum SurfaceGridEditType
         {
             Form = 1,
-            Modal = Form,
-            ChildApp = Form,
             Row = 2,
-            Repeater = Row,
-            RowEdit = Row,
-            Grid = 3,
-            CompositeGridEdit = Grid,
-            FullGrid = Grid
+            Grid = 3
         }
         #endregion
 

@@ -97,7 +97,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childItem.surfaceId.ToString(), string.Empty, "pal_", false))
                     {
-                        if (gridOptions.surfaceGridEditTypeId == pNums.SurfaceGridEditType.FullGrid.GetHashCode())
+                        if (gridOptions.surfaceGridEditTypeId == pNums.SurfaceGridEditType.Grid.GetHashCode())
                         {
                             SaveSurfaceGrid((Repeater)rowEdit.Parent, childItem.surfaceId);
                         }
@@ -140,7 +140,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
                     foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childItem.surfaceId.ToString(), string.Empty, "pal_", false))
                     {
-                        if (gridOptions.surfaceGridEditTypeId == pNums.SurfaceGridEditType.FullGrid.GetHashCode())
+                        if (gridOptions.surfaceGridEditTypeId == pNums.SurfaceGridEditType.Grid.GetHashCode())
                         {
                             BindChildGrid(childItem.surfaceId);
                         }

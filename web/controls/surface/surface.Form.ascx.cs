@@ -1286,7 +1286,7 @@ using framework_library;
                         // 0-based.
                         if (setup.code == "SHOU-1")
                         {
-                            if (currentUser.userType >= pNums.UserType.admin.GetHashCode() && this.SurfaceApp.isWizzard)
+                            if (currentUser.userType >= pNums.UserType.Admin.GetHashCode() && this.SurfaceApp.isWizzard)
                             {
                                 int topicCount = 0;
                                 foreach (oSurfaceField _tab in alTabs)
@@ -1311,7 +1311,7 @@ using framework_library;
                     // return early. Everyone else falls through to the full form buttons.
                     if (setup.code == "SHOU-1")
                     {
-                        if (currentUser.userType < pNums.UserType.admin.GetHashCode())
+                        if (currentUser.userType < pNums.UserType.Admin.GetHashCode())
                         {
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = true;

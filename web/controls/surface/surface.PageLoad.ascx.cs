@@ -564,7 +564,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
     /// <summary>
     /// This opens an existing record for editing in the child modal, but only when the grid options
-    /// of that record's form use the ChildApp edit type.
+    /// of that record's form use the Form edit type.
     /// </summary>
     private void PersistChildEdit(int itemId)
     {
@@ -575,7 +575,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 foreach (oSurfaceGridOptions sgo in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", si.surfaceId.ToString(), "", "pal_"))
                 {
                     SurfaceGridEditType type = (SurfaceGridEditType)Enum.ToObject(typeof(SurfaceGridEditType), sgo.surfaceGridEditTypeId);
-                    if (type == SurfaceGridEditType.ChildApp)
+                    if (type == SurfaceGridEditType.Form)
                     {
                         foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", si.surfaceId.ToString(), "", "pal_"))
                         {
@@ -691,11 +691,11 @@ public partial class controls_surface_surface : ISurfaceBase
                         }
                         else
                         {
-                            // With this setup code, users below the Registration type get only the
+                            // With this setup code, users below the Staff type get only the
                             // single-item buttons, without save, refresh or back.
                             if (setup.code == "SHOU-1")
                             {
-                                if (user.userType < UserType.Registration.GetHashCode())
+                                if (user.userType < UserType.Staff.GetHashCode())
                                 {
                                     pnlFormButtons.Visible = false;
                                     pnlFormButtonsSingleItem.Visible = true;
@@ -733,7 +733,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         if (setup.code == "SHOU-1")
                         {
-                            if (user.userType < UserType.Registration.GetHashCode())
+                            if (user.userType < UserType.Staff.GetHashCode())
                             {
                                 pnlFormButtons.Visible = false;
                                 pnlFormButtonsSingleItem.Visible = true;
@@ -893,9 +893,9 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
 
 
-                    // Only user types above Registration get the designer lists and the inline
+                    // Only user types above Staff get the designer lists and the inline
                     // editing tools.
-                    if (user.userType > UserType.Registration.GetHashCode())
+                    if (user.userType > UserType.Staff.GetHashCode())
                     {
                         BindFieldTypes();
                         BindSequence();

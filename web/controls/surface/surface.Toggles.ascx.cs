@@ -73,7 +73,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
 
                 // Edit is offered from the view only for row-edit grids that are not modal.
-                if (SurfaceAppGridEditTypeId == ((int)pNums.SurfaceGridEditType.RowEdit) && SurfaceApp.isModal == false)
+                if (SurfaceAppGridEditTypeId == ((int)pNums.SurfaceGridEditType.Row) && SurfaceApp.isModal == false)
                     this.ToggleHeadingButtonVisibility(true, btnEdit);
 
                 else

@@ -333,7 +333,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
 
                     oNote note = new oNote();
-                    note.moduleId = (int)pNums.Module.Surface;
+                    note.moduleId = (int)pNums.Module.surfaceApp;
                     note.typeId = (int)pNums.NoteType.SurfaceAction;
                     note.entityId = SurfaceAppItemId;
                     note.title = "Surface Item Created";
@@ -675,7 +675,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 switch ((pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), sgo.surfaceGridEditTypeId))
                 {
                     //MODAL
-                    case pNums.SurfaceGridEditType.Modal:
+                    case pNums.SurfaceGridEditType.Form:
                         foreach (oSurface srf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", si.surfaceId.ToString(), "", "pal_"))
                         {
                             if (!System.IO.File.Exists(Server.MapPath(surfacePath + srf.name + ".ascx")))
@@ -721,14 +721,14 @@ public partial class controls_surface_surface : ISurfaceBase
                         }
                         break;
                     //REPEATER
-                    case pNums.SurfaceGridEditType.Repeater:
+                    case pNums.SurfaceGridEditType.Row:
                         //if repeater item is passed toggle row edit
                         if (rptItem != null)
                             ToggleRowEdit(itemId, si, true, rptItem);
                         else { }
                         break;
                     //GRID EDIT
-                    case pNums.SurfaceGridEditType.CompositeGridEdit:
+                    case pNums.SurfaceGridEditType.Grid:
                         if (rptItem != null)
                             ToggleGridEdit(true, (Repeater)rptItem.Parent, itemId, si.surfaceId);
                         break;
