@@ -12,8 +12,6 @@ namespace framework_business
         /// Names that share a switch in the code keep different ids; where such a pair would
         /// otherwise be one role, the second name has an id of its own (Hidden, Varchar,
         /// SingleCheck, Composite, txtEmail).
-        /// Fixed by the code: Date = 7, the child-surface grid = 11, the related-field display =
-        /// 13, the note (text area) = 21.
         /// </summary>
         public enum FieldType
         {
@@ -150,7 +148,7 @@ namespace framework_business
         /// <summary>
         /// oSurfaceGridOptions.surfaceGridEditTypeId: 1 the form (a modal, or the child surface's
         /// own form; the default when a surface has no grid options), 2 one row of the grid, 3 the
-        /// whole grid (the code tests the literal 3).
+        /// whole grid.
         /// </summary>
         public enum SurfaceGridEditType
         {

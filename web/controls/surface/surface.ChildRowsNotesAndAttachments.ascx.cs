@@ -614,7 +614,7 @@ public partial class controls_surface_surface : ISurfaceBase
             int itemId = this.SurfaceAppItemId;
             attachment.entityId = itemId;
             attachment.fieldName = hfFieldNameFile.Value;
-            attachment.moduleId = 10;
+            attachment.moduleId = (int)pNums.Module.surfaceApp;
             attachment.isActive = true;
             attachment.typeId = (e.File.ContentType.StartsWith("image"))
                 ? pNums.AttachmentType.Image.GetHashCode()
@@ -715,7 +715,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 note.isActive = true;
                 note.moduleId = pNums.Module.surfaceApp.GetHashCode();
                 note.title = user.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                note.typeId = 1;
+                note.typeId = (int)pNums.NoteType.Note;
                 note.userIdSaved = user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                 {
@@ -827,7 +827,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 newNoteItem.moduleId = pNums.Module.surfaceApp.GetHashCode();
                 newNoteItem.title = user.name + " (" + utils.fixDate(DateTime.Now) + ")";
                 newNoteItem.fieldName = hfFieldNameNote.Value;
-                newNoteItem.typeId = 1;
+                newNoteItem.typeId = (int)pNums.NoteType.Note;
                 newNoteItem.userIdSaved = user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     newNoteItem.customValue = ddNoteCustom.SelectedItem.Text;

@@ -213,19 +213,19 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     // The rules run in this order and stop at the first failure. Type 11 may not
                     // reference this same app. Type 13 needs a field chosen, where "0" means none,
                     // and may not reference this same app.
-                    if (field.surfaceFieldTypeId == 11 && app.name == field.relationalSurface)
+                    if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.Children && app.name == field.relationalSurface)
                     {
                         pnlResultSurfaceField.Visible = true;
                         lblResultSurfaceField.Text = "The surface app "
                             + app.name + " cannot be added as a grid field to "
                             + "the surface app " + app.name + ".";
                     }
-                    else if (field.surfaceFieldTypeId == 13 && field.relationalFields == "0")
+                    else if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.LookupRelates && field.relationalFields == "0")
                     {
                         pnlResultSurfaceField.Visible = true;
                         lblResultSurfaceField.Text = "Please select a Surface Field.";
                     }
-                    else if (field.surfaceFieldTypeId == 13 && app.name == field.relationalSurface)
+                    else if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.LookupRelates && app.name == field.relationalSurface)
                     {
                         pnlResultSurfaceField.Visible = true;
                         lblResultSurfaceField.Text = "A surface field cannot relate to a field "
@@ -271,19 +271,19 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     var existing = framework_business.xData.VerifyExists("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", app.recId.ToString() +"," + field.surfaceFieldName, "", "pal_", false);
                     if (!existing)
                     {
-                        if (field.surfaceFieldTypeId == 11 && app.name == field.relationalSurface)
+                        if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.Children && app.name == field.relationalSurface)
                         {
                             pnlResultSurfaceField.Visible = true;
                             lblResultSurfaceField.Text = "The surface app "
                                 + app.name + " cannot be added as a grid field to "
                                 + "the surface app " + app.name + ".";
                         }
-                        else if (field.surfaceFieldTypeId == 13 && field.relationalFields == "0")
+                        else if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.LookupRelates && field.relationalFields == "0")
                         {
                             pnlResultSurfaceField.Visible = true;
                             lblResultSurfaceField.Text = "Please select a Surface Field.";
                         }
-                        else if (field.surfaceFieldTypeId == 13 && app.name == field.relationalSurface)
+                        else if (field.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.LookupRelates && app.name == field.relationalSurface)
                         {
                             pnlResultSurfaceField.Visible = true;
                             lblResultSurfaceField.Text = "A surface field cannot relate to a field "

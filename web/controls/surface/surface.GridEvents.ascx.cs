@@ -210,7 +210,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         oUser sessionUser = new oUser();
                         if (verifySession("user")) { sessionUser = (oUser)Session["user"]; }
                         var keyfield="";
-                        foreach (object o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + ",21,1", "", "pal_", false))
+                        foreach (object o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)FieldType.Note + ",1", "", "pal_", false))
                         {
                             keyfield = ((oSurfaceField)o).surfaceFieldName;
                             break;
@@ -390,7 +390,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				ArrayList surfaceFieldDataCollection = new ArrayList();
 				if (SurfaceApp != null)
 				{
-					if (SurfaceAppGridEditTypeId == 3) { SaveSurfaceGrid((Repeater)(object)rptrItem.Parent, SurfaceApp.recId); }
+					if (SurfaceAppGridEditTypeId == (int)SurfaceGridEditType.Grid) { SaveSurfaceGrid((Repeater)(object)rptrItem.Parent, SurfaceApp.recId); }
 					else if (SurfaceApp != null)
 					{
 						if (SurfaceAppItem != null)
@@ -427,7 +427,7 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			if (sender.GetType() == typeof(LinkButton))
 			{
-				if (SurfaceAppGridEditTypeId == 3)
+				if (SurfaceAppGridEditTypeId == (int)SurfaceGridEditType.Grid)
 				{
 					int pageNumber = 0;
 					int.TryParse(txbPageNumber.Value, out pageNumber);
@@ -509,7 +509,7 @@ public partial class controls_surface_surface : ISurfaceBase
 							formData = CalculateVAT(setup.vatRate, formValue, false).ToString("N2");
 							continue;
 						case "Age":
-							if (surfaceField.surfaceFieldTypeId == 7)
+							if (surfaceField.surfaceFieldTypeId == (int)FieldType.Date)
 							{
 								DateTime birthDate;   // a cleared or unreadable date gives age 0, as an empty ID number does
 								DateTime.TryParse(tbElement.Text, out birthDate);

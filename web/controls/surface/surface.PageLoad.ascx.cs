@@ -969,7 +969,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 // option is used.
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
-                    int type = 1;
+                    int type = (int)SurfaceGridEditType.Form;
                     
                     foreach (oSurfaceGridOptions o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_"))
                     {

@@ -699,11 +699,10 @@ public partial class controls_surface_surface : ISurfaceBase
         {
             if (utils.verifySession("PatientType"))
             {
-                // x and y compare the raw session value with 1 and 2, not with the PatientType
-                // enum. Fields shown for x are hidden for y, and a value that is neither hides
-                // both groups.
-                bool x = (Convert.ToInt32(Session["PatientType"].ToString()) == 1);
-                bool y = (Convert.ToInt32(Session["PatientType"].ToString()) == 2);
+                // x and y compare the raw session value with Adult and Child. Fields shown for
+                // x are hidden for y, and a value that is neither hides both groups.
+                bool x = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Adult);
+                bool y = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Child);
 
                 bool z = Convert.ToInt32(Session["PatientType"].ToString()) == PatientType.Adult.GetHashCode();
 
