@@ -211,7 +211,7 @@ namespace tests
 
             var added2 = new oSurfaceFieldData { surfaceItemId = item, surfaceFieldID = 3, surfaceFieldValueBool = true };
             added.surfaceFieldValueNum = 8;
-            Assert.True(xData.UpdateTypedCollection("recId", t, new ArrayList { added, added2 }, "pal_", false));
+            Assert.True(xData.SaveTypedCollection("recId", t, new ArrayList { added, added2 }, "pal_", false));
             Assert.True(added2.recId > 0);
 
             ArrayList rows = xData.GetTypedByCriteriaSpecific("recId", t, "surfaceItemId", item.ToString(), "surfaceFieldID");
@@ -259,7 +259,7 @@ namespace tests
             int cat = NewCategory();
             int z = NewLookup(cat, "z");
             int y = NewLookup(cat, "y");
-            DataTable dynamicTable = xData.GetDynamicByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId", cat.ToString(), string.Empty, "pal_", null, false);
+            DataTable dynamicTable = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId", cat.ToString(), string.Empty, "pal_", false);
             Assert.Equal(new[] { z, y }, dynamicTable.Rows.Cast<DataRow>().Select(r => (int)r["recId"]).ToArray());
             DataTable all = xData.GetDynamicTable("recId", typeof(oSurfaceLookup), "display", "pal_");
             List<int> order = all.Rows.Cast<DataRow>().Select(r => (int)r["recId"]).Where(i => i == y || i == z).ToList();

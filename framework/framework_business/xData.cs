@@ -91,12 +91,6 @@ namespace framework_business
             return ToTable(type, Read(type, fields, values, orderBy, prefix, 0));
         }
 
-        /// <summary>As GetTypedByCriteriaSpecificTable; <paramref name="unused"/> is null at every caller.</summary>
-        public static DataTable GetDynamicByCriteriaSpecific(string keyField, Type type, string fields, string values, string orderBy, string prefix, object unused, bool clearCache = false)
-        {
-            return ToTable(type, Read(type, fields, values, orderBy, prefix, 0));
-        }
-
         /// <summary>Every row of the type's table as a DataTable.</summary>
         public static DataTable GetDynamicTable(string keyField, Type type, string orderBy = "", string prefix = "pal_")
         {
@@ -153,12 +147,6 @@ namespace framework_business
         /// writes each new key back into the element. False, with nothing stored, when any fails.
         /// </summary>
         public static bool SaveTypedCollection(string keyField, Type type, IList items, string prefix = "pal_", bool clearCache = false)
-        {
-            return SaveAll(keyField, type, items, prefix);
-        }
-
-        /// <summary>Same as SaveTypedCollection: callers pass new and stored elements alike.</summary>
-        public static bool UpdateTypedCollection(string keyField, Type type, IList items, string prefix = "pal_", bool clearCache = false)
         {
             return SaveAll(keyField, type, items, prefix);
         }

@@ -143,7 +143,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             ddEventType.Items.Clear();
 
             // add types
-            DataTable _dt = xData.GetDynamicByCriteriaSpecific("recId", typeof(oCalendarEventType), "isActive", "1", string.Empty, "pal_", null, false);
+            DataTable _dt = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oCalendarEventType), "isActive", "1", string.Empty, "pal_", false);
             ddEventType.DataSource = _dt;
             ddEventType.DataTextField = "name";
             ddEventType.DataValueField = "recId";
@@ -179,7 +179,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             ddStatuses.Items.Clear();
 
             // add types
-            DataTable _dt = xData.GetDynamicByCriteriaSpecific("recId", typeof(oCalendarStatus), "isActive", "1", string.Empty, "pal_", null, false);
+            DataTable _dt = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oCalendarStatus), "isActive", "1", string.Empty, "pal_", false);
             ddStatuses.DataSource = _dt;
             ddStatuses.DataTextField = "status";
             ddStatuses.DataValueField = "recId";

@@ -107,7 +107,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             this.SaveSurfaceRow(ref childItem, ref fieldsData, rowEdit);
                             if (xData.UpdateTyped("recId", childItem.recId.ToString(), typeof(oSurfaceItem), childItem, "pal_", false))
                             {
-                                xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), fieldsData, "pal_", false);
+                                xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), fieldsData, "pal_", false);
                                 this.ToggleRowEdit(childItem.recId, childItem, false, rowEdit);
                             }
                         }

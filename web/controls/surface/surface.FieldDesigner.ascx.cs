@@ -134,7 +134,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 // the update reports true.
                 if (resultset.Count > 0)
                 {
-                    if (xData.UpdateTypedCollection("recId", typeof(oSurfaceField), resultset, "pal_", false))
+                    if (xData.SaveTypedCollection("recId", typeof(oSurfaceField), resultset, "pal_", false))
                     {
                         pnlResult.Visible = true;
                         lblResult.Text = "Layout was saved successfully.";

@@ -399,7 +399,7 @@ public partial class controls_surface_surface : ISurfaceBase
 							SaveSurfaceRow(ref surfaceItem, ref surfaceFieldDataCollection, rptrItem);
 							if (xData.UpdateTyped("recId", surfaceItem.recId.ToString(), typeof(oSurfaceItem), surfaceItem, "pal_", false))
 							{
-								xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), surfaceFieldDataCollection, "pal_", false);
+								xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), surfaceFieldDataCollection, "pal_", false);
 								SurfaceAppItem = surfaceItem;
 								SurfaceAppItemId = surfaceItem.recId;
 								ToggleRowEdit(surfaceItem.recId, surfaceItem, false, rptrItem);

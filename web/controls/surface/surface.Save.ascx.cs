@@ -320,7 +320,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         if (xData.UpdateTyped("recId", _surfaceItem.recId.ToString(), typeof(oSurfaceItem), _surfaceItem, "pal_", false))
                         {
                             #region "bulk update surface field data"
-                            xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), _surfaceDatas, "pal_", false);
+                            xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), _surfaceDatas, "pal_", false);
                             #endregion
 
                             #region "refresh grid"
