@@ -729,7 +729,6 @@ public partial class controls_surface_surface : ISurfaceBase
     private bool SendRegistrationEmail(string firstName, string surname, string email, string patientNumber, string contactNumber, string registrationDate)
     {
         string body = string.Empty;
-        string title = string.Empty;
 
         oEmail email2 = new oEmail();
 
@@ -739,7 +738,6 @@ public partial class controls_surface_surface : ISurfaceBase
             if (template.templateName.ToLower() == "patient registration notification")
             {
                 body = template.templateContent;
-                title = template.templateName;
                 break;
             }
 
@@ -750,8 +748,6 @@ public partial class controls_surface_surface : ISurfaceBase
         body = body.Replace("{ContactNumber}", contactNumber);
         body = body.Replace("{RegistrationDate}", registrationDate);
         body = body.Replace("{WebAddress}", ConfigurationManager.AppSettings["WebAddy"]);
-
-        oSetup setup = handler.ReturnSetup();
 
         email2.fromAddress = ConfigurationManager.AppSettings["from"];
         email2.bccAddress = ConfigurationManager.AppSettings["bcc"];

@@ -1128,11 +1128,9 @@ using framework_library;
 
                                 if (specialStr == "BodyMap")
                                 {
-                                    string recData = _data.surfaceFieldValueChar;
-
                                     // The stored string is JavaScript-encoded before it goes into
                                     // the startup script.
-                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(recData) + "','1');", true);
+                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(_data.surfaceFieldValueChar) + "','1');", true);
                                 }
                                 else
                                 {
@@ -1299,8 +1297,7 @@ using framework_library;
                                 }
                                 if (topicCount > 0)
                                 {
-                                    string _script = "setCurrentTab(" + (topicCount - 1) + ");";
-                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showFirstNonWizard", _script, true);
+                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showFirstNonWizard", "setCurrentTab(" + (topicCount - 1) + ");", true);
                                 }
                             }
                         }

@@ -645,8 +645,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         {
                             // jQuery :eq is zero-based, so the position among active Title fields
                             // is counter - 1. For example, the third Title field gives li:eq(2).
-                            string retval = "$('#gSurfaceTabs li:eq(" + (counter - 1) + ") a').tab('show');";
-                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", retval, true);
+                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", "$('#gSurfaceTabs li:eq(" + (counter - 1) + ") a').tab('show');", true);
                             break;
                         }
 

@@ -59,7 +59,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                 // accessLevel. The fields inside are still filled in.
                 if(field.surfaceFieldTypeId ==  pNums.FieldType.Section.GetHashCode() || field.surfaceFieldTypeId ==  pNums.FieldType.Group.GetHashCode()) 
                 { 
-                    Control div = (Control)pnlSurfaceForm.FindControl("divv" + controlIdxX + field.surfaceFieldName);
+                    Control div = pnlSurfaceForm.FindControl("divv" + controlIdxX + field.surfaceFieldName);
                     if (div != null) { div.Visible = user.userType >= field.accessLevel; }
                 }
 
@@ -548,15 +548,13 @@ public partial class controls_surface_surface : ISurfaceBase {
                     case pNums.FieldType.BodyMap:
 
                         string fieldType = string.Empty;
-                        string labelType = string.Empty;
                         string controlID = string.Empty;
 
                         // field.controlledValue is the recId of the module record. It provides the
-                        // module kind, the label type and the control ID prefix (objectName).
+                        // module kind and the control ID prefix (objectName).
                         foreach (oModule item in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_"))
                         {
                             fieldType = item.module;
-                            labelType = item.control;
                             controlID = item.objectName + field.surfaceFieldName;
                         }
 
@@ -586,11 +584,10 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                         if (fieldType == "BodyMap")
                         {
-                            string BodyParts = fieldData.surfaceFieldValueChar;
                             // JavaScriptStringEncode is needed because the value goes inside a
                             // single-quoted script literal. The registration key is fixed, so a
                             // second body-map field on the same page adds no second script.
-                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(BodyParts) + "','1','1');", true);
+                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(fieldData.surfaceFieldValueChar) + "','1','1');", true);
 
                         }
                         else

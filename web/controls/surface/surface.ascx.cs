@@ -503,7 +503,7 @@ public partial class controls_surface_surface : ISurfaceBase
           if(pageNumber > 0)
             startIndex = (pageNumber - 1)*maxRecords;
           else
-            startIndex = 0*maxRecords;
+            startIndex = 0;
 
 
           // Write the clamped page number back so the pager shows the page actually loaded.
