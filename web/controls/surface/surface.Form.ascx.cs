@@ -338,8 +338,8 @@ using framework_library;
                                                             // lookup's category has at least one lookup that
                                                             // wants a reason. It is only editable when the
                                                             // selected lookup itself wants one.
-                                                            ArrayList alDocs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", _lookup.categoryId + ",1");
-                                                            if (alDocs != null && alDocs.Count > 0)
+                                                            ArrayList reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", _lookup.categoryId + ",1");
+                                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                                             {
                                                                 txtReason.Visible = true;
                                                                 if (_lookup.wantsReason)
@@ -370,8 +370,8 @@ using framework_library;
                                         // When nothing is stored, the reason box stays disabled,
                                         // and its visibility depends on whether the field's
                                         // category has any reason-wanting lookups.
-                                        ArrayList alDocs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", oField.lookupCategory + ",1");
-                                        if (alDocs != null && alDocs.Count > 0)
+                                        ArrayList reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", oField.lookupCategory + ",1");
+                                        if (reasonLookups != null && reasonLookups.Count > 0)
                                             txtReason.Visible = true;
                                         else
                                             txtReason.Visible = false;
@@ -589,12 +589,12 @@ using framework_library;
                                         // under ParentSurfaceItemId 0.
                                         if ((dtMultiselectretrieve.Rows.Count == 0 && oField.defaultToCurrent) || (_surfaceItem.recId == 0 && oField.defaultToCurrent && dtMultiselectretrieve.Rows.Count > 0))
                                         {
-                                            DataTable dtMultiselectretrieve1 = new DataTable();
-                                            int _relSurfaceItemId = 0;
+                                            DataTable dtTemplateRows = new DataTable();
+                                            int createdBy = 0;
                                             // The new child items are recorded as created by the
                                             // session user's id, or by 0 when there is no session.
                                             if (utils.verifySession("user"))
-                                                _relSurfaceItemId = ((oUser)Session["user"]).recId;
+                                                createdBy = ((oUser)Session["user"]).recId;
 
                                             ArrayList al = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", relatedSurfaceId.ToString());
                                             if (dtMultiselectretrieve.Rows.Count == 0)
@@ -611,10 +611,10 @@ using framework_library;
                                                 parms.Add(param3);
 
 
-                                                dtMultiselectretrieve1 = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", parms);
+                                                dtTemplateRows = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", parms);
                                             }
                                             else
-                                                dtMultiselectretrieve1 = dtMultiselectretrieve.Copy();
+                                                dtTemplateRows = dtMultiselectretrieve.Copy();
 
                                             // The parent has to be saved first so that
                                             // SurfaceAppItemId can be written into the copies. If
@@ -623,11 +623,11 @@ using framework_library;
                                                 if (!PerformSave(false, true))
                                                     return;
 
-                                            foreach (DataRow linkedRow in dtMultiselectretrieve1.Rows)
+                                            foreach (DataRow linkedRow in dtTemplateRows.Rows)
                                             {
                                                 string _itemID= linkedRow["itemID"].ToString();
                                                 oSurfaceItem _item = new oSurfaceItem();
-                                                _item.createdBy = _relSurfaceItemId;
+                                                _item.createdBy = createdBy;
                                                 _item.dateCreated = DateTime.Now;
                                                 _item.isActive = true;
                                                 _item.isDeleted = false;
@@ -741,8 +741,8 @@ using framework_library;
                                     if (txtReason != null) {
                                         txtReason.Text = "";
                                         txtReason.Enabled = false;
-                                        ArrayList alDocs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", oField.lookupCategory + ",1");
-                                        if (alDocs != null && alDocs.Count > 0)
+                                        ArrayList reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", oField.lookupCategory + ",1");
+                                        if (reasonLookups != null && reasonLookups.Count > 0)
                                             txtReason.Visible = true;
                                         else
                                             txtReason.Visible = false;
@@ -773,12 +773,12 @@ using framework_library;
                                                         if (DivMedicalAid != null)
                                                             DivMedicalAid.Visible = rbListRadio.SelectedItem == null || rbListRadio.SelectedItem.Text != "Yes";
 
-                                                        UpdatePanel divEmployerDetailsInjuryonDuty = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
-                                                        if (divEmployerDetailsInjuryonDuty != null)
-                                                            divEmployerDetailsInjuryonDuty.Update();
-                                                        UpdatePanel divMedicalAidIfapplicable = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
-                                                        if (divMedicalAidIfapplicable != null)
-                                                            divMedicalAidIfapplicable.Update();
+                                                        UpdatePanel upEmployerDetailsInjuryonDuty = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
+                                                        if (upEmployerDetailsInjuryonDuty != null)
+                                                            upEmployerDetailsInjuryonDuty.Update();
+                                                        UpdatePanel upMedicalAidIfapplicable = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
+                                                        if (upMedicalAidIfapplicable != null)
+                                                            upMedicalAidIfapplicable.Update();
                                                     }
                                                         
 
@@ -791,8 +791,8 @@ using framework_library;
 
                                                         foreach (oSurfaceLookup _lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _item.surfaceFieldLookupID.ToString()))
                                                         {
-                                                            ArrayList alDocs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", _lookup.categoryId + ",1");
-                                                            if (alDocs != null && alDocs.Count > 0)
+                                                            ArrayList reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", _lookup.categoryId + ",1");
+                                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                                             {
                                                                 txtReason.Visible = true;
                                                                 if (_lookup.wantsReason)
@@ -927,18 +927,18 @@ using framework_library;
                                         // matches its position. For example, "[2]abc" at position
                                         // 2 gives "abc". Only single-digit indexes can match, and
                                         // parts shorter than three characters are skipped.
-                                        string[] arrLookup = _item.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
-                                        for (int i = 0; i < arrLookup.Length; i++)
+                                        string[] parts = _item.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
+                                        for (int i = 0; i < parts.Length; i++)
                                         {
-                                            string recIdStr = arrLookup[i];
+                                            string part = parts[i];
                                             cnt++;
                                             TextBox txtTextAuto = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName + cnt);
                                             // Parts are only enabled or disabled when a stored
                                             // value exists. With no value, the cleared boxes keep
                                             // their earlier Enabled state.
-                                            if (txtTextAuto != null && recIdStr.Length > 2 && recIdStr.Substring(1, 1) == cnt.ToString())
+                                            if (txtTextAuto != null && part.Length > 2 && part.Substring(1, 1) == cnt.ToString())
                                             {
-                                                txtTextAuto.Text = recIdStr.Substring(3);
+                                                txtTextAuto.Text = part.Substring(3);
                                                 if (txtTextAuto.Text != "" && !populatedFields.Contains("|" + oField.parentId + "|"))
                                                     populatedFields += "|" + oField.parentId + "|";
                                             }
@@ -1094,15 +1094,15 @@ using framework_library;
                             }
                         case pNums.FieldType.surveyscoring:
                             {
-                                string specialStr = string.Empty;
-                                string popupStr = string.Empty;
+                                string moduleName = string.Empty;
+                                string popupControlId = string.Empty;
                                 // controlledValue holds a module recId. Its module name chooses
                                 // body map or popup, and objectName plus the field name form the
                                 // popup control's id.
                                 foreach (oModule mod in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", oField.controlledValue))
                                 {
-                                    specialStr = mod.module;
-                                    popupStr = mod.objectName + oField.surfaceFieldName;
+                                    moduleName = mod.module;
+                                    popupControlId = mod.objectName + oField.surfaceFieldName;
                                 }
 
                                 oSurfaceFieldData _data = new oSurfaceFieldData();
@@ -1126,7 +1126,7 @@ using framework_library;
 
 
 
-                                if (specialStr == "BodyMap")
+                                if (moduleName == "BodyMap")
                                 {
                                     // The stored string is JavaScript-encoded before it goes into
                                     // the startup script.
@@ -1138,7 +1138,7 @@ using framework_library;
                                     // Resolved at runtime. The found control has to expose
                                     // ReloadControl(oSurfaceFieldData, bool), or a runtime binder
                                     // exception is thrown and goes to the catch.
-                                    dynamic ctrlToReset = this.FindControl(popupStr);
+                                    dynamic ctrlToReset = this.FindControl(popupControlId);
                                     if (ctrlToReset != null)
                                         ctrlToReset.ReloadControl(_data, oField.alternateView);
                                     else
