@@ -237,8 +237,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                     }
 
 
-                                    int iTemp = 0;
-                                    int.TryParse(tbInputNumber.Text, out iTemp);
+                                    int typedNumber = 0;
+                                    int.TryParse(tbInputNumber.Text, out typedNumber);
 
                                     // A controlled field ignores the typed number whenever it
                                     // differs from the stored one. It takes the next value of the
@@ -247,20 +247,20 @@ public partial class controls_surface_surface : ISurfaceBase
                                     // controlledValue of "41", a stored value of 0 and a typed 5
                                     // give 42. If controlledValue does not parse, the counter
                                     // starts from 0, so the result is 1.
-                                    if (field.isControlled && sfData.surfaceFieldValueNum != iTemp)
+                                    if (field.isControlled && sfData.surfaceFieldValueNum != typedNumber)
                                     {
-                                        int newHold = 0;
-                                        int.TryParse(field.controlledValue, out newHold);
-                                        newHold++;
-                                        field.controlledValue = newHold.ToString();
+                                        int nextNumber = 0;
+                                        int.TryParse(field.controlledValue, out nextNumber);
+                                        nextNumber++;
+                                        field.controlledValue = nextNumber.ToString();
 
                                         xData.UpdateTyped("recId", (field.recId).ToString(), typeof(oSurfaceField), field, "pal_", false);
 
-                                        sfData.surfaceFieldValueNum = newHold;
-                                        tbInputNumber.Text = newHold.ToString();
+                                        sfData.surfaceFieldValueNum = nextNumber;
+                                        tbInputNumber.Text = nextNumber.ToString();
                                     }
                                     else
-                                        sfData.surfaceFieldValueNum = iTemp;
+                                        sfData.surfaceFieldValueNum = typedNumber;
                                     if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = sfData.surfaceFieldValueNum.ToString();
                                 }
                                 else
@@ -342,10 +342,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                     sfData.surfaceFieldValueChar = ddlInputDropdown.SelectedValue.ToString();
                                 else
                                 {
-                                    int iTemp = 0;
-                                    int.TryParse(ddlInputDropdown.SelectedValue, out iTemp);
+                                    int lookupId = 0;
+                                    int.TryParse(ddlInputDropdown.SelectedValue, out lookupId);
 
-                                    sfData.surfaceFieldLookupID = iTemp;
+                                    sfData.surfaceFieldLookupID = lookupId;
 
                                     TextBox tbInputDropdown = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
                                     if (tbInputDropdown != null) sfData.surfaceFieldValueChar = tbInputDropdown.Text;
@@ -355,13 +355,13 @@ public partial class controls_surface_surface : ISurfaceBase
                             }
                             break;
                         case pNums.FieldType.ListBox:
-                            ListBox tbInputLookup = (ListBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                            ListBox lbInputLookup = (ListBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 
-                            if (tbInputLookup != null)
+                            if (lbInputLookup != null)
                             {
                                 string lookups = string.Empty;
 
-                                foreach (ListItem li in tbInputLookup.Items)
+                                foreach (ListItem li in lbInputLookup.Items)
                                 {
                                     // Selected values are joined with commas, for example
                                     // "3,7,12". With nothing selected the result is an empty
@@ -413,9 +413,9 @@ public partial class controls_surface_surface : ISurfaceBase
 
                             if (rblInput != null)
                             {
-                                int iTemp = 0;
-                                int.TryParse(rblInput.SelectedValue, out iTemp);
-                                sfData.surfaceFieldLookupID = iTemp;
+                                int lookupId = 0;
+                                int.TryParse(rblInput.SelectedValue, out lookupId);
+                                sfData.surfaceFieldLookupID = lookupId;
 
                                 TextBox tbReason = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
                                 if (tbReason != null)
@@ -425,8 +425,8 @@ public partial class controls_surface_surface : ISurfaceBase
                             }
                             break;
                         case pNums.FieldType.Multiline:
-                            HtmlTextArea htmlDropdown = (HtmlTextArea)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                            if (htmlDropdown != null) sfData.surfaceFieldValueChar = htmlDropdown.Value;
+                            HtmlTextArea txtaMultiline = (HtmlTextArea)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                            if (txtaMultiline != null) sfData.surfaceFieldValueChar = txtaMultiline.Value;
                             else
                             { }
                             break;
@@ -435,12 +435,12 @@ public partial class controls_surface_surface : ISurfaceBase
 
                             if (tbInputCurrency != null)
                             {
-                                decimal iTemp = 0;
+                                decimal amount = 0;
 
                                 // A value that parses is stored as a decimal. Anything else is
                                 // kept as the raw text in the char column.
-                                if (Decimal.TryParse(tbInputCurrency.Text, out iTemp))
-                                    sfData.surfaceFieldValueDecimal = iTemp;
+                                if (Decimal.TryParse(tbInputCurrency.Text, out amount))
+                                    sfData.surfaceFieldValueDecimal = amount;
                                 else
                                     sfData.surfaceFieldValueChar = tbInputCurrency.Text;
                             }
@@ -621,8 +621,8 @@ public partial class controls_surface_surface : ISurfaceBase
 
                                             if (divInputImage != null)
                                             {
-                                                string addLocation2 = "/upload/surface/" + surfaceItemId + "/" + fileName;
-                                                divInputImage.Style.Add("background-image", "url(" + addLocation2 + ")");
+                                                string imageUrl = "/upload/surface/" + surfaceItemId + "/" + fileName;
+                                                divInputImage.Style.Add("background-image", "url(" + imageUrl + ")");
                                             }
                                         }
 
@@ -730,7 +730,7 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         string body = string.Empty;
 
-        oEmail email2 = new oEmail();
+        oEmail message = new oEmail();
 
         // The template is picked by name, ignoring case. With no match the body stays empty, the
         // replacements do nothing, and an empty message is still sent.
@@ -749,13 +749,13 @@ public partial class controls_surface_surface : ISurfaceBase
         body = body.Replace("{RegistrationDate}", registrationDate);
         body = body.Replace("{WebAddress}", ConfigurationManager.AppSettings["WebAddy"]);
 
-        email2.fromAddress = ConfigurationManager.AppSettings["from"];
-        email2.bccAddress = ConfigurationManager.AppSettings["bcc"];
+        message.fromAddress = ConfigurationManager.AppSettings["from"];
+        message.bccAddress = ConfigurationManager.AppSettings["bcc"];
         // The notice goes to the configured admin address, not to the patient's email.
-        email2.toAddress = ConfigurationManager.AppSettings["admin"];
-        email2.Body = body;
+        message.toAddress = ConfigurationManager.AppSettings["admin"];
+        message.Body = body;
 
-        return communication.SendAnEmail(email2, "");
+        return communication.SendAnEmail(message, "");
     }
 
     #endregion
