@@ -106,14 +106,14 @@ public partial class controls_surface_surface : ISurfaceBase
                                 #endregion
                                 #region "Number"
                                 case FieldType.Number:
-                                    TextBox txtSurfaceFieldName1 = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
-                                    if (txtSurfaceFieldName1 != null)
+                                    TextBox txtNumber = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
+                                    if (txtNumber != null)
                                     {
-                                        txtSurfaceFieldName1.AddCssClass("noShow");
+                                        txtNumber.AddCssClass("noShow");
                                         Int32 tempInt32 = 0;
                                         // Text that does not parse stores 0 instead of keeping the
                                         // old value.
-                                        Int32.TryParse(txtSurfaceFieldName1.Text, out tempInt32);
+                                        Int32.TryParse(txtNumber.Text, out tempInt32);
                                         _surfaceData.surfaceFieldValueNum = tempInt32;
                                         lblMain.Text = _surfaceData.surfaceFieldValueNum.ToString();
                                         lblToSort.Text = _surfaceData.surfaceFieldValueNum.ToString();
@@ -126,15 +126,15 @@ public partial class controls_surface_surface : ISurfaceBase
                                 #endregion
                                 #region "Decimal"
                                 case FieldType.Decimal:
-                                    TextBox txtSurfaceFieldName2 = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
-                                    if (txtSurfaceFieldName2 != null)
+                                    TextBox txtDecimal = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
+                                    if (txtDecimal != null)
                                     {
-                                        txtSurfaceFieldName2.AddCssClass("noShow");
+                                        txtDecimal.AddCssClass("noShow");
                                         decimal tempDecimal;
                                         tempDecimal = 0;
                                         // Text that does not parse stores 0, the same as for
                                         // Number.
-                                        decimal.TryParse(txtSurfaceFieldName2.Text, out tempDecimal);
+                                        decimal.TryParse(txtDecimal.Text, out tempDecimal);
                                         _surfaceData.surfaceFieldValueDecimal = tempDecimal;
                                         lblMain.Text = utils.returnFormattedDecimal(Convert.ToString(_surfaceData.surfaceFieldValueDecimal), false);
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(_surfaceData.surfaceFieldValueDecimal), false);
@@ -167,15 +167,15 @@ public partial class controls_surface_surface : ISurfaceBase
                                 #endregion
                                 #region "Date"
                                 case FieldType.Date:
-                                    TextBox txtSurfaceFieldName3 = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
-                                    if (txtSurfaceFieldName3 != null)
+                                    TextBox txtDate = (TextBox)myitem.FindControl(_surfaceField.surfaceFieldName);
+                                    if (txtDate != null)
                                     {
-                                        txtSurfaceFieldName3.AddCssClass("noShow");
+                                        txtDate.AddCssClass("noShow");
                                         // An empty date box leaves the stored date and both labels
                                         // unchanged.
-                                        if (txtSurfaceFieldName3.Text != string.Empty)
+                                        if (txtDate.Text != string.Empty)
                                         {
-                                            _surfaceData.surfaceFieldValueDate = utils.formatStringToDate(txtSurfaceFieldName3.Text);
+                                            _surfaceData.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
                                            
                                             lblMain.Text = _surfaceData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                             lblToSort.Text = _surfaceData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
@@ -209,11 +209,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                 #endregion
                                 #region "Text Area"
                                 case FieldType.Textarea:
-                                    HtmlTextArea txtSurfaceFieldName9 = (HtmlTextArea)myitem.FindControl(_surfaceField.surfaceFieldName);
-                                    if (txtSurfaceFieldName9 != null)
+                                    HtmlTextArea txtaTextArea = (HtmlTextArea)myitem.FindControl(_surfaceField.surfaceFieldName);
+                                    if (txtaTextArea != null)
                                     {
-                                        txtSurfaceFieldName9.Attributes.Add("class", "noShow");
-                                        _surfaceData.surfaceFieldValueChar = txtSurfaceFieldName9.Value;
+                                        txtaTextArea.Attributes.Add("class", "noShow");
+                                        _surfaceData.surfaceFieldValueChar = txtaTextArea.Value;
                                         
                                         lblMain.Text = HttpUtility.HtmlEncode(_surfaceData.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(_surfaceData.surfaceFieldValueChar);
@@ -279,7 +279,7 @@ public partial class controls_surface_surface : ISurfaceBase
         
         #region "save whole item"
         bool result = false;
-        bool parentItem = false;
+        bool createdParentItem = false;
         //save the surface data
         oSurfaceItem _surfaceItem = new oSurfaceItem();
 
@@ -315,7 +315,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     // the deleted flag.
                     _surfaceItem.isActive = !draft;
                     _surfaceItem.isDeleted = false;
-                    if (SaveSurfaceForm(ref _surfaceItem, ref _surfaceDatas, ref parentItem))
+                    if (SaveSurfaceForm(ref _surfaceItem, ref _surfaceDatas, ref createdParentItem))
                     {
                         if (xData.UpdateTyped("recId", _surfaceItem.recId.ToString(), typeof(oSurfaceItem), _surfaceItem, "pal_", false))
                         {
@@ -324,12 +324,12 @@ public partial class controls_surface_surface : ISurfaceBase
                             #endregion
 
                             #region "refresh grid"
-                            Int32 tempInt32 = 0;
+                            Int32 pageNumber = 0;
                             // The page number falls back to 0 when it does not parse. The entries
                             // value uses int.Parse, so a non-numeric value throws.
-                            Int32.TryParse(txbPageNumber.Value, out tempInt32);
-                            Int32 tempInt32SE = int.Parse(ddSurfaceEntries.SelectedValue);
-                            BindSurfaceGrid(tempInt32, tempInt32SE);
+                            Int32.TryParse(txbPageNumber.Value, out pageNumber);
+                            Int32 pageSize = int.Parse(ddSurfaceEntries.SelectedValue);
+                            BindSurfaceGrid(pageNumber, pageSize);
                             #endregion
                             SurfaceAppItem = _surfaceItem;
                             SurfaceAppItemId = _surfaceItem.recId;
@@ -382,7 +382,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     _surfaceItem.dateCreated = DateTime.Now;
                     _surfaceItem.createdBy = _user.recId;
 
-                    if (SaveSurfaceForm(ref _surfaceItem, ref _surfaceDatas, ref parentItem))
+                    if (SaveSurfaceForm(ref _surfaceItem, ref _surfaceDatas, ref createdParentItem))
                     {
                         _surfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), _surfaceItem, "pal_", false);
 
@@ -402,11 +402,11 @@ public partial class controls_surface_surface : ISurfaceBase
                             result = true;
 
                             #region"refresh grid"
-                            Int32 tempInt32 = 0;
-                            Int32.TryParse(txbPageNumber.Value, out tempInt32);
-                            Int32 tempInt32SE = int.Parse(ddSurfaceEntries.SelectedValue);
+                            Int32 pageNumber = 0;
+                            Int32.TryParse(txbPageNumber.Value, out pageNumber);
+                            Int32 pageSize = int.Parse(ddSurfaceEntries.SelectedValue);
 
-                            BindSurfaceGrid(tempInt32, tempInt32SE);
+                            BindSurfaceGrid(pageNumber, pageSize);
                             #endregion
                             SurfaceAppItem = _surfaceItem;
                             SurfaceAppItemId = _surfaceItem.recId;
@@ -417,10 +417,10 @@ public partial class controls_surface_surface : ISurfaceBase
                             #region "move all images that were linked to not yet created itemid and link it"
                             if (utils.verifySession("SurfaceItemImagesNotLinked"))
                             {
-                                string msourcePath = string.Empty;
-                                string msourceName = string.Empty;
-                                string msourceFolder = string.Empty;
-                                string mSurfaceFieldId = string.Empty;
+                                string sourceFolder = string.Empty;
+                                string targetFolder = string.Empty;
+                                string fileName = string.Empty;
+                                string surfaceFieldId = string.Empty;
 
                                 // Each pending image entry is "path|fileName|fieldId", and entries
                                 // are separated by ';'. An entry with fewer than three parts makes
@@ -428,21 +428,21 @@ public partial class controls_surface_surface : ISurfaceBase
                                 // error page.
                                 foreach (string image in Session["SurfaceItemImagesNotLinked"].ToString().Split(';'))
                                 {
-                                    msourcePath = image.Split('|')[0];
-                                    msourceFolder = image.Split('|')[1];
-                                    mSurfaceFieldId = image.Split('|')[2];
+                                    sourceFolder = image.Split('|')[0];
+                                    fileName = image.Split('|')[1];
+                                    surfaceFieldId = image.Split('|')[2];
 
-                                    msourceName = Path.Combine(Path.GetDirectoryName(msourcePath.TrimEnd('\\', '/')), _surfaceItem.recId.ToString()) + Path.DirectorySeparatorChar;
-                                    utils.validateFolder(msourceName);
+                                    targetFolder = Path.Combine(Path.GetDirectoryName(sourceFolder.TrimEnd('\\', '/')), _surfaceItem.recId.ToString()) + Path.DirectorySeparatorChar;
+                                    utils.validateFolder(targetFolder);
 
-                                    File.Move(Path.Combine(msourcePath, msourceFolder), msourceName + msourceFolder);
+                                    File.Move(Path.Combine(sourceFolder, fileName), targetFolder + fileName);
 
-                                    foreach (oSurfaceFieldData _surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", _surfaceItem.recId + "," + mSurfaceFieldId, "", "pal_", false))
+                                    foreach (oSurfaceFieldData _fieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", _surfaceItem.recId + "," + surfaceFieldId, "", "pal_", false))
                                     {
                                         // The stored value is "itemId/fileName". For example, item
                                         // 57 and file a.jpg give "57/a.jpg".
-                                        _surfaceField.surfaceFieldValueChar = _surfaceItem.recId.ToString() + "/" + msourceFolder;
-                                        xData.UpdateTyped("recId", _surfaceField.recId.ToString(), typeof(oSurfaceFieldData), _surfaceField, "pal_", false);
+                                        _fieldData.surfaceFieldValueChar = _surfaceItem.recId.ToString() + "/" + fileName;
+                                        xData.UpdateTyped("recId", _fieldData.recId.ToString(), typeof(oSurfaceFieldData), _fieldData, "pal_", false);
                                     }
                                 }
                                 utils.disposeSession("SurfaceItemImagesNotLinked");
@@ -514,7 +514,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                             Session["newItem"] = "saved";
                             //check if all links to parent are created, if so raise event to save the parent
-                            if (parentItem && ParentSurfaceItemId > 0)
+                            if (createdParentItem && ParentSurfaceItemId > 0)
                             {
                                 CommandEventArgs ce = new CommandEventArgs("SaveParentSurfaceItem", ParentSurfaceItemId);
                                 this.RaiseBubbleEvent(null, ce);
@@ -578,13 +578,13 @@ public partial class controls_surface_surface : ISurfaceBase
     private void CalculateAge(string sourceID, string destinationID)
     {
         oAge _age = new oAge();
-        TextBox dt = (TextBox)this.pnlSurfaceForm.FindControl(sourceID);
+        TextBox txtDate = (TextBox)this.pnlSurfaceForm.FindControl(sourceID);
         TextBox txt = (TextBox)this.pnlSurfaceForm.FindControl(destinationID);
 
         // The age is filled only when a date is present, and only the whole years are shown.
-        if (dt != null && dt.Text != string.Empty && txt != null)
+        if (txtDate != null && txtDate.Text != string.Empty && txt != null)
         {
-            _age = utils.FormatAge(utils.formatStringToDate(dt.Text), DateTime.Now);
+            _age = utils.FormatAge(utils.formatStringToDate(txtDate.Text), DateTime.Now);
             txt.Text = _age.years.ToString();
         }
     }
@@ -616,12 +616,12 @@ public partial class controls_surface_surface : ISurfaceBase
     private void CalculatebirthdayFromID(string sourceID, string destinationID)
     {
         oAge _age = new oAge();
-        TextBox dt = (TextBox)this.pnlSurfaceForm.FindControl(sourceID);
+        TextBox txtIdNumber = (TextBox)this.pnlSurfaceForm.FindControl(sourceID);
         TextBox txt = (TextBox)this.pnlSurfaceForm.FindControl(destinationID);
 
         // This runs even when the ID box is empty, so how an empty ID turns into a date depends on
         // FormatBirthdayFromID.
-        if (dt != null && txt != null) txt.Text = utils.FormatBirthdayFromID(dt.Text).ToString("dd/MM/yyyy");
+        if (txtIdNumber != null && txt != null) txt.Text = utils.FormatBirthdayFromID(txtIdNumber.Text).ToString("dd/MM/yyyy");
     }
 
 
