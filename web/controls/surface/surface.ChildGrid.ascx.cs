@@ -97,8 +97,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                 oSurface childSurface = new oSurface();
                                 // The child surface is matched by name, and only the first match
                                 // is used.
-                                ArrayList arrADOBJ = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", gridSurfaceField.relationalSurface, "", "pal_", false);
-                                foreach (oSurface s in arrADOBJ)
+                                ArrayList arrChildSurfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", gridSurfaceField.relationalSurface, "", "pal_", false);
+                                foreach (oSurface s in arrChildSurfaces)
                                 {
                                     childSurfaceId = s.recId;
                                     childSurface = s;
@@ -352,9 +352,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         
                         foreach (oSurfaceField surfaceField in arrSurfaceField)
                         {
-                            ArrayList arrADOBJ = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
+                            ArrayList arrTabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                                 "recId", surfaceField.parentId.ToString(), "", "pal_", false);
-                            foreach (oSurfaceField s in arrADOBJ)
+                            foreach (oSurfaceField s in arrTabFields)
                             {
                                 HtmlGenericControl li = null;
                                 // Tab items are named "li_f" in the edit form and "li_v" in the

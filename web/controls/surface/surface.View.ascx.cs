@@ -462,10 +462,10 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.MultiCheck:
-                        Label mlblv = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
-                        if (mlblv != null)
+                        Label lblMultiCheck = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        if (lblMultiCheck != null)
                         {
-                            mlblv.Text = "";
+                            lblMultiCheck.Text = "";
                             foreach (oSurfaceFieldData data in surfaceFieldDataLIst)
                             {
                                 // The scan does not stop at the first match, so when several rows
@@ -502,7 +502,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                         }
 
                                         
-                                        mlblv.Text = cbText;
+                                        lblMultiCheck.Text = cbText;
 
                                     }
 
@@ -547,14 +547,14 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                     case pNums.FieldType.BodyMap:
 
-                        string fieldType = string.Empty;
+                        string moduleName = string.Empty;
                         string controlID = string.Empty;
 
                         // field.controlledValue is the recId of the module record. It provides the
                         // module kind and the control ID prefix (objectName).
                         foreach (oModule item in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_"))
                         {
-                            fieldType = item.module;
+                            moduleName = item.module;
                             controlID = item.objectName + field.surfaceFieldName;
                         }
 
@@ -582,7 +582,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                             fieldData.surfaceId = _surfaceItem.surfaceId;
                         }
 
-                        if (fieldType == "BodyMap")
+                        if (moduleName == "BodyMap")
                         {
                             // JavaScriptStringEncode is needed because the value goes inside a
                             // single-quoted script literal. The registration key is fixed, so a
@@ -618,13 +618,13 @@ public partial class controls_surface_surface : ISurfaceBase {
                             // Visits are found by SurfaceAppItemId, not by this record's recId.
                             // They are ordered newest sign-in first, and only that first visit
                             // decides the status.
-                            foreach (oMedicalPatientVisitLog patientStatus in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
+                            foreach (oMedicalPatientVisitLog visit in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
                             {
 
                                 // A visit not yet signed out (no sign-out year after 1900) shows
                                 // "In Progress". Otherwise it shows "Pending". With no visits at
                                 // all, the button keeps its markup text and classes.
-                                if (patientStatus.signOutDate.Year <= 1900)
+                                if (visit.signOutDate.Year <= 1900)
                                 {
 
                                     btnProfilePatientStatus.Text = "Status: In Progress";
