@@ -204,9 +204,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                                     {
                                                         if (field.surfaceFieldName == "ParentSurfaceItemId")
                                                         {
-                                                            // Mend: the copy belongs to this surface's item, whose children the
+                                                            // The copy belongs to this surface's item, whose children the
                                                             // grid lists (SurfaceAppItemId, as PopulateSurfaceForm links them), not
-                                                            // to this surface's own parent, which made the copies templates.
+                                                            // to this surface's own parent, which would make the copies templates.
                                                             oFieldData.surfaceFieldValueNum = this.SurfaceAppItemId;
                                                             break;
                                                         }
@@ -229,7 +229,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         dynamicParameters3.Add(surfaceId3);
                                         oDynamicParam parentSurfaceItemId3 = new oDynamicParam();
                                         parentSurfaceItemId3.paramDisplayName = "ParentSurfaceItemId";
-                                        // Mend: re-read under this item, where the copies were linked (was ParentSurfaceItemId).
+                                        // Re-read under this item, where the copies were linked.
                                         parentSurfaceItemId3.paramObject = this.SurfaceAppItemId;
                                         dynamicParameters3.Add(parentSurfaceItemId3);
 

@@ -343,7 +343,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         // The grid container's ID also includes the field's surfaceId and an
                         // underscore before the field name.
                         HtmlGenericControl divChildren = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + controlIdxX + field.surfaceFieldName);
-                        // Mend: any container (a Panel, as BindChildGrid reads it); was cast to HtmlGenericControl.
+                        // Any container will do: BindChildGrid reads it as a Panel.
                         Control divChildrenRepeater = pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + controlIdxX + field.surfaceId + "_" + field.surfaceFieldName);
 
                         if (divChildren != null && divChildrenRepeater != null)
