@@ -180,11 +180,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // surfaceItemId.
                                             surfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), surfaceItem, "pal_", false);
 
-                                            ArrayList inner = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
+                                            ArrayList templateData = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
                                                 "surfaceItemId", itemId,
                                                 "", "pal_", false);
 
-                                            foreach (oSurfaceFieldData oFieldData in inner)
+                                            foreach (oSurfaceFieldData oFieldData in templateData)
                                             {
                                                 // Clearing recId and pointing the row at the new
                                                 // item turns each template value into a copy for

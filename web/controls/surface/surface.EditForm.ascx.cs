@@ -322,10 +322,10 @@ public partial class controls_surface_surface : ISurfaceBase
 
                             if (tbInputDecimal != null)
                             {
-                                decimal src = 0;
-                                decimal.TryParse(tbInputDecimal.Text, out src);
+                                decimal typedDecimal = 0;
+                                decimal.TryParse(tbInputDecimal.Text, out typedDecimal);
 
-                                sfData.surfaceFieldValueDecimal = src;
+                                sfData.surfaceFieldValueDecimal = typedDecimal;
                             }
                             else
                             { }
