@@ -33,8 +33,7 @@ public partial class controls_surface_surface : ISurfaceBase {
             if (isChild) { controlIdxX = _surfaceItem.surfaceId.ToString(); }
 
 
-            DataTable dt = default(DataTable);
-            dt = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
+            DataTable dt = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
 
             // All stored values for this record are loaded once. Each field case below scans this
             // list for rows whose surfaceFieldID equals the field's recId.
