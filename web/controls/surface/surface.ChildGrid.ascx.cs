@@ -97,8 +97,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                 oSurface childSurface = new oSurface();
                                 // The child surface is matched by name, and only the first match
                                 // is used.
-                                ArrayList arrADOBJ = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", gridSurfaceField.relationalSurface, "", "pal_", false);
-                                foreach (oSurface s in arrADOBJ)
+                                ArrayList arrChildSurfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", gridSurfaceField.relationalSurface, "", "pal_", false);
+                                foreach (oSurface s in arrChildSurfaces)
                                 {
                                     childSurfaceId = s.recId;
                                     childSurface = s;
@@ -180,11 +180,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // surfaceItemId.
                                             surfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), surfaceItem, "pal_", false);
 
-                                            ArrayList inner = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
+                                            ArrayList templateData = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
                                                 "surfaceItemId", itemId,
                                                 "", "pal_", false);
 
-                                            foreach (oSurfaceFieldData oFieldData in inner)
+                                            foreach (oSurfaceFieldData oFieldData in templateData)
                                             {
                                                 // Clearing recId and pointing the row at the new
                                                 // item turns each template value into a copy for
@@ -204,9 +204,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                                     {
                                                         if (field.surfaceFieldName == "ParentSurfaceItemId")
                                                         {
-                                                            // Mend: the copy belongs to this surface's item, whose children the
+                                                            // The copy belongs to this surface's item, whose children the
                                                             // grid lists (SurfaceAppItemId, as PopulateSurfaceForm links them), not
-                                                            // to this surface's own parent, which made the copies templates.
+                                                            // to this surface's own parent, which would make the copies templates.
                                                             oFieldData.surfaceFieldValueNum = this.SurfaceAppItemId;
                                                             break;
                                                         }
@@ -229,7 +229,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         dynamicParameters3.Add(surfaceId3);
                                         oDynamicParam parentSurfaceItemId3 = new oDynamicParam();
                                         parentSurfaceItemId3.paramDisplayName = "ParentSurfaceItemId";
-                                        // Mend: re-read under this item, where the copies were linked (was ParentSurfaceItemId).
+                                        // Re-read under this item, where the copies were linked.
                                         parentSurfaceItemId3.paramObject = this.SurfaceAppItemId;
                                         dynamicParameters3.Add(parentSurfaceItemId3);
 
@@ -352,9 +352,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         
                         foreach (oSurfaceField surfaceField in arrSurfaceField)
                         {
-                            ArrayList arrADOBJ = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
+                            ArrayList arrTabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                                 "recId", surfaceField.parentId.ToString(), "", "pal_", false);
-                            foreach (oSurfaceField s in arrADOBJ)
+                            foreach (oSurfaceField s in arrTabFields)
                             {
                                 HtmlGenericControl li = null;
                                 // Tab items are named "li_f" in the edit form and "li_v" in the

@@ -33,8 +33,7 @@ public partial class controls_surface_surface : ISurfaceBase {
             if (isChild) { controlIdxX = _surfaceItem.surfaceId.ToString(); }
 
 
-            DataTable dt = default(DataTable);
-            dt = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
+            DataTable dt = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
 
             // All stored values for this record are loaded once. Each field case below scans this
             // list for rows whose surfaceFieldID equals the field's recId.
@@ -59,7 +58,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                 // accessLevel. The fields inside are still filled in.
                 if(field.surfaceFieldTypeId ==  pNums.FieldType.Section.GetHashCode() || field.surfaceFieldTypeId ==  pNums.FieldType.Group.GetHashCode()) 
                 { 
-                    Control div = (Control)pnlSurfaceForm.FindControl("divv" + controlIdxX + field.surfaceFieldName);
+                    Control div = pnlSurfaceForm.FindControl("divv" + controlIdxX + field.surfaceFieldName);
                     if (div != null) { div.Visible = user.userType >= field.accessLevel; }
                 }
 
@@ -343,7 +342,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         // The grid container's ID also includes the field's surfaceId and an
                         // underscore before the field name.
                         HtmlGenericControl divChildren = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + controlIdxX + field.surfaceFieldName);
-                        // Mend: any container (a Panel, as BindChildGrid reads it); was cast to HtmlGenericControl.
+                        // Any container will do: BindChildGrid reads it as a Panel.
                         Control divChildrenRepeater = pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + controlIdxX + field.surfaceId + "_" + field.surfaceFieldName);
 
                         if (divChildren != null && divChildrenRepeater != null)
@@ -462,10 +461,10 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.CheckBoxList:
-                        Label mlblv = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
-                        if (mlblv != null)
+                        Label lblMultiCheck = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        if (lblMultiCheck != null)
                         {
-                            mlblv.Text = "";
+                            lblMultiCheck.Text = "";
                             foreach (oSurfaceFieldData data in surfaceFieldDataLIst)
                             {
                                 // The scan does not stop at the first match, so when several rows
@@ -502,7 +501,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                         }
 
                                         
-                                        mlblv.Text = cbText;
+                                        lblMultiCheck.Text = cbText;
 
                                     }
 
@@ -547,16 +546,14 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                     case pNums.FieldType.ControlledLink:
 
-                        string fieldType = string.Empty;
-                        string labelType = string.Empty;
+                        string moduleName = string.Empty;
                         string controlID = string.Empty;
 
                         // field.controlledValue is the recId of the module record. It provides the
-                        // module kind, the label type and the control ID prefix (objectName).
+                        // module kind and the control ID prefix (objectName).
                         foreach (oModule item in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_"))
                         {
-                            fieldType = item.module;
-                            labelType = item.control;
+                            moduleName = item.module;
                             controlID = item.objectName + field.surfaceFieldName;
                         }
 
@@ -584,13 +581,12 @@ public partial class controls_surface_surface : ISurfaceBase {
                             fieldData.surfaceId = _surfaceItem.surfaceId;
                         }
 
-                        if (fieldType == "BodyMap")
+                        if (moduleName == "BodyMap")
                         {
-                            string BodyParts = fieldData.surfaceFieldValueChar;
                             // JavaScriptStringEncode is needed because the value goes inside a
                             // single-quoted script literal. The registration key is fixed, so a
                             // second body-map field on the same page adds no second script.
-                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(BodyParts) + "','1','1');", true);
+                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(fieldData.surfaceFieldValueChar) + "','1','1');", true);
 
                         }
                         else
@@ -621,13 +617,13 @@ public partial class controls_surface_surface : ISurfaceBase {
                             // Visits are found by SurfaceAppItemId, not by this record's recId.
                             // They are ordered newest sign-in first, and only that first visit
                             // decides the status.
-                            foreach (oMedicalPatientVisitLog patientStatus in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
+                            foreach (oMedicalPatientVisitLog visit in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
                             {
 
                                 // A visit not yet signed out (no sign-out year after 1900) shows
                                 // "In Progress". Otherwise it shows "Pending". With no visits at
                                 // all, the button keeps its markup text and classes.
-                                if (patientStatus.signOutDate.Year <= 1900)
+                                if (visit.signOutDate.Year <= 1900)
                                 {
 
                                     btnProfilePatientStatus.Text = "Status: In Progress";
