@@ -21,10 +21,10 @@ public partial class controls_surface_surface : ISurfaceBase
 {
     protected void lnkCloneCompareChild_Click(object sender, System.EventArgs e)
     {
-        string lnkval = ((LinkButton)sender).ID.Replace("lnkClone", "ddlCompare");
-        if (pnlSurfaceView.FindControl(lnkval) != null)
+        string ddlCompareId = ((LinkButton)sender).ID.Replace("lnkClone", "ddlCompare");
+        if (pnlSurfaceView.FindControl(ddlCompareId) != null)
         {
-            int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(lnkval)).SelectedValue);
+            int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddlCompareId)).SelectedValue);
             this.EditChild(id, null, true);
         }
     }
@@ -89,9 +89,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 int id = int.Parse(((LinkButton)sender).CommandArgument);
                 if (id > 0)
                 {
-                    foreach (oSurfaceItem iSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", id.ToString(), string.Empty, "pal_", false))
+                    foreach (oSurfaceItem surfaceItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", id.ToString(), string.Empty, "pal_", false))
                     {
-                        childItem = iSurface;
+                        childItem = surfaceItem;
                         break;
                     }
 
@@ -422,17 +422,17 @@ public partial class controls_surface_surface : ISurfaceBase
         try
         {
             parentControl.InnerHtml = "";
-            ArrayList problems = new ArrayList();
+            ArrayList noteList = new ArrayList();
             foreach (oNote item in xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId,typeId", string.Concat(new object[]{pNums.Module.surfaceApp.GetHashCode(),",",itemId.ToString(),",",pNums.NoteType.Note.GetHashCode()}), string.Empty, "pal_", false))
             {
-                problems.Add(item);
+                noteList.Add(item);
             }
 
-            if (problems != null)
+            if (noteList != null)
             {
-                if (problems.Count > 0)
+                if (noteList.Count > 0)
                 {
-                    oNote[] notes = problems.OfType<oNote>().OrderByDescending(n => n.dateSaved).ToArray();
+                    oNote[] notes = noteList.OfType<oNote>().OrderByDescending(n => n.dateSaved).ToArray();
 
 
                     StringBuilder stb = new StringBuilder();
@@ -467,9 +467,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         if (note.customValue != string.Empty)
                         {
                             stb.AppendLine(@"<div style=""padding:0px 0px 0px 10px"">");
-                            foreach (oNoteType oNoteType in xData.GetTypedByCriteriaSpecific("recId", typeof(oNoteType), "recId", note.typeId.ToString(), string.Empty, "pal_", false))
+                            foreach (oNoteType noteType in xData.GetTypedByCriteriaSpecific("recId", typeof(oNoteType), "recId", note.typeId.ToString(), string.Empty, "pal_", false))
                             {
-                                stb.AppendLine("<b>" + HttpUtility.HtmlEncode(oNoteType.customItem) + ": ");
+                                stb.AppendLine("<b>" + HttpUtility.HtmlEncode(noteType.customItem) + ": ");
                             }
                             stb.AppendLine(HttpUtility.HtmlEncode(note.customValue) + "</b></div>");
                         }

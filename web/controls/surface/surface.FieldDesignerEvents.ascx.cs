@@ -475,15 +475,15 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
 
     /// <summary>
     /// Rebinds the field list to the app chosen in the dropdown, using its selected value as the
-    /// id.
+    /// surface name.
     /// </summary>
     protected void ddSurfaceApps_SelectedIndexChanged(object sender, EventArgs e)
     {
         try
         {
-            string appId = ((DropDownList)sender).SelectedValue.ToString();
+            string surfaceName = ((DropDownList)sender).SelectedValue;
 
-            this.BindSurfaceAppFields(appId);
+            this.BindSurfaceAppFields(surfaceName);
         }
         catch (Exception ex)
         {

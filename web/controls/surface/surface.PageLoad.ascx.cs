@@ -132,11 +132,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                     }
 
 
-                                    int _int = 0;
+                                    int number = 0;
                                     // Text that does not parse saves as 0, because TryParse leaves
-                                    // _int at 0.
-                                    int.TryParse(tbn.Text, out _int);
-                                    osfd.surfaceFieldValueNum = _int;
+                                    // number at 0.
+                                    int.TryParse(tbn.Text, out number);
+                                    osfd.surfaceFieldValueNum = number;
 
                                     // A controlled number only ever moves up by one, and only when
                                     // the typed value is above it. For example, a controlled value
@@ -146,13 +146,13 @@ public partial class controls_surface_surface : ISurfaceBase
                                     {
                                         // Convert.ToInt32 here and TryParse below read the same
                                         // controlledValue string.
-                                        if (_int > Convert.ToInt32(osf.controlledValue))
+                                        if (number > Convert.ToInt32(osf.controlledValue))
                                         {
-                                            int control = 0;
-                                            int.TryParse(osf.controlledValue, out control);
-                                            control++;
+                                            int controlledNumber = 0;
+                                            int.TryParse(osf.controlledValue, out controlledNumber);
+                                            controlledNumber++;
 
-                                            osf.controlledValue = control.ToString();
+                                            osf.controlledValue = controlledNumber.ToString();
                                             xData.UpdateTyped("recId", osf.recId.ToString(), typeof(oSurfaceField), osf, "pal_", false);
                                         }
                                     }
@@ -185,10 +185,10 @@ public partial class controls_surface_surface : ISurfaceBase
                             TextBox tbd = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
                             if (tbd != null)
                             {
-                                decimal _dec = 0;
-                                decimal.TryParse(tbd.Text, out _dec);
+                                decimal decimalValue = 0;
+                                decimal.TryParse(tbd.Text, out decimalValue);
 
-                                osfd.surfaceFieldValueDecimal = _dec;
+                                osfd.surfaceFieldValueDecimal = decimalValue;
                             }
                             break;
                         #endregion
@@ -305,12 +305,12 @@ public partial class controls_surface_surface : ISurfaceBase
                             TextBox rating = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
                             if (rating != null)
                             {
-                                decimal _result = 0.00M;
+                                decimal ratingValue = 0.00M;
                                 // A rating that parses as a decimal goes into the decimal column.
                                 // Anything else is kept as text in the char column.
-                                if (decimal.TryParse(rating.Text, out _result))
+                                if (decimal.TryParse(rating.Text, out ratingValue))
                                 {
-                                    osfd.surfaceFieldValueDecimal = _result;
+                                    osfd.surfaceFieldValueDecimal = ratingValue;
                                 }
                                 else
                                 {
@@ -934,11 +934,11 @@ public partial class controls_surface_surface : ISurfaceBase
                             //Check if we need to inlin another app on top of this one
                             if (utils.verifySession("ChildInline"))
                             {
-                                int X = 0;
-                                int.TryParse(Session["ChildInline"].ToString(), out X);
+                                int childItemId = 0;
+                                int.TryParse(Session["ChildInline"].ToString(), out childItemId);
                                 // A child inline edit is opened only for a positive item id. The
                                 // session key is removed either way.
-                                if (X > 0) PersistChildEdit(X);
+                                if (childItemId > 0) PersistChildEdit(childItemId);
                                 utils.disposeSession("ChildInline");
                             }
                         }

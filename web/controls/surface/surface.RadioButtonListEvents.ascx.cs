@@ -25,23 +25,23 @@ public partial class controls_surface_surface : ISurfaceBase
             // front.
             TextBox reason = (TextBox)ctrlRadioButtonList.Parent.FindControl("reason" + id);
 
-            RequiredFieldValidator recvar = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + id);
+            RequiredFieldValidator reasonValidator = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + id);
 
-            string variantId = ctrlRadioButtonList.SelectedItem.Value;
+            string lookupId = ctrlRadioButtonList.SelectedItem.Value;
             // Each lookup record matching the selected value applies the reason rules again. If
             // none match, the reason box is left as it was.
-            var surface = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", variantId, "", "pal_", false);
+            var surface = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_", false);
             foreach (oSurfaceLookup item in surface)
             {
                 if (item.wantsReason)
                 {
                     reason.Enabled = true;
 
-                    if (recvar != null)
+                    if (reasonValidator != null)
                     {
                         // Point the validator at the reason box before enabling it.
-                        recvar.ControlToValidate = reason.ID;
-                        recvar.Enabled = true;
+                        reasonValidator.ControlToValidate = reason.ID;
+                        reasonValidator.Enabled = true;
                     }
 
                     reason.Focus();
@@ -53,8 +53,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     reason.Text = "";
                     reason.Enabled = false;
 
-                    if (recvar != null)
-                        recvar.Enabled = false;
+                    if (reasonValidator != null)
+                        reasonValidator.Enabled = false;
                 }
 
                 #region FIRST

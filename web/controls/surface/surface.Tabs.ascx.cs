@@ -606,7 +606,7 @@ public partial class controls_surface_surface:ISurfaceBase
     {
         try
         {
-            oSetup SurfaceVisibility = handler.ReturnSetup(false);
+            oSetup setup = handler.ReturnSetup(false);
 
             string tabPrefix = isView ? "v" : "f";
 
@@ -616,7 +616,7 @@ public partial class controls_surface_surface:ISurfaceBase
 
                 if (aSurfaceTab != null)
                 {
-                    if (SurfaceVisibility.code == "SHOU-1" || SurfaceVisibility.code == "GLOB-1")
+                    if (setup.code == "SHOU-1" || setup.code == "GLOB-1")
                     {
                         if (fieldTab.isHiddenFromWizzard)
                         {
@@ -747,16 +747,16 @@ public partial class controls_surface_surface:ISurfaceBase
     private void SetToggleViewActionVisibilityCheckboxList(System.Web.UI.WebControls.CheckBox chkBox)
     {
         //get surface field
-        string tabName = string.Empty;
+        string fieldName = string.Empty;
 
         // The source field name comes from the checkbox's parent ID. When the parent has no ID,
         // the grandparent's ID is used instead.
         if (chkBox.Parent.ID != null)
-            tabName = chkBox.Parent.ID;
+            fieldName = chkBox.Parent.ID;
         else
-            tabName = chkBox.Parent.Parent.ID;
+            fieldName = chkBox.Parent.Parent.ID;
 
-        System.Collections.ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", tabName, "", "pal_", false);
+        System.Collections.ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", fieldName, "", "pal_", false);
 
         if (surfaceFields != null && surfaceFields.Count > 0)
         {
@@ -807,15 +807,15 @@ public partial class controls_surface_surface:ISurfaceBase
                                 break;
                             case pNums.FieldType.txtMultiple:
                                 bool controlWasFound = false;
-                                int fakeControlId = 0;
+                                int partNumber = 0;
                                 // Multiple-text fields are numbered controls: name1, name2 and so
                                 // on. Clearing stops at the first missing number or after 50
                                 // controls.
                                 while (true)
                                 {
                                     controlWasFound = false;
-                                    fakeControlId += 1;
-                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + fakeControlId.ToString());
+                                    partNumber += 1;
+                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + partNumber.ToString());
                                     if (txtMultiple != null)
                                     {
                                         txtMultiple.Text = "";
@@ -823,7 +823,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                     }
                                     if (controlWasFound)
                                     {
-                                        if (fakeControlId >= 50)
+                                        if (partNumber >= 50)
                                             break;
                                         else
                                             continue;
@@ -841,14 +841,14 @@ public partial class controls_surface_surface:ISurfaceBase
                                     {
                                         if (parentControl != null && parentControl.Controls.Count > 0)
                                         {
-                                            System.Web.UI.Control control2 = parentControl.Controls[0];
+                                            System.Web.UI.Control firstChild = parentControl.Controls[0];
                                             // Each child container is expected to hold a CheckBox
                                             // as its first control, with an optional TextBox named
                                             // after the checkbox ID plus "Text". That text box is
                                             // emptied and disabled together with the checkbox.
-                                            if (control2.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
+                                            if (firstChild.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
                                             {
-                                                CheckBox childChck = (CheckBox)control2;
+                                                CheckBox childChck = (CheckBox)firstChild;
                                                 childChck.Checked = false;
                                                 TextBox childTxt = (TextBox)parentControl.FindControl(childChck.ID + "Text");
                                                 if (childTxt != null)
@@ -877,9 +877,9 @@ public partial class controls_surface_surface:ISurfaceBase
     private void SetToggleViewActionVisibilityRadioButtonList(RadioButtonList rbl)
     {
         //get surface field
-        string tabName = rbl.ID;
+        string fieldName = rbl.ID;
 
-        System.Collections.ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", tabName, "", "pal_", false);
+        System.Collections.ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", fieldName, "", "pal_", false);
 
         if (surfaceFields != null && surfaceFields.Count > 0)
         {
@@ -928,12 +928,12 @@ public partial class controls_surface_surface:ISurfaceBase
                                 break;
                             case pNums.FieldType.txtMultiple:
                                 bool controlWasFound = false;
-                                int fakeControlId = 0;
+                                int partNumber = 0;
                                 while (true)
                                 {
                                     controlWasFound = false;
-                                    fakeControlId += 1;
-                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + fakeControlId.ToString());
+                                    partNumber += 1;
+                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + partNumber.ToString());
                                     if (txtMultiple != null)
                                     {
                                         txtMultiple.Text = "";
@@ -941,7 +941,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                     }
                                     if (controlWasFound)
                                     {
-                                        if (fakeControlId >= 50)
+                                        if (partNumber >= 50)
                                             break;
                                         else
                                             continue;
@@ -959,10 +959,10 @@ public partial class controls_surface_surface:ISurfaceBase
                                     {
                                         if (parentControl != null && parentControl.Controls.Count > 0)
                                         {
-                                            System.Web.UI.Control control2 = parentControl.Controls[0];
-                                            if (control2.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
+                                            System.Web.UI.Control firstChild = parentControl.Controls[0];
+                                            if (firstChild.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
                                             {
-                                                CheckBox childChck = (CheckBox)control2;
+                                                CheckBox childChck = (CheckBox)firstChild;
                                                 childChck.Checked = false;
                                                 TextBox childTxt = (TextBox)parentControl.FindControl(childChck.ID + "Text");
                                                 if (childTxt != null)

@@ -29,8 +29,8 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         // The button ID is expected to carry a three-character prefix. The rest of the ID must
         // match a surfaceFieldName exactly.
-        string warFooter = ((Button)sender).ID.Substring(3);
-        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", warFooter, "", "pal_", false))
+        string fieldName = ((Button)sender).ID.Substring(3);
+        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", fieldName, "", "pal_", false))
         {
             string sourceField = sf.surfaceFieldName;
             // Index [0] throws if the actionSource or action record does not exist. No guard is
