@@ -101,7 +101,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				string ddID = ((LinkButton)sender).ID.Replace("lnkEdit", "ddlCompare");
 				if (pnlSurfaceView.FindControl(ddID) != null)
 				{
-					int id = Convert.ToInt32(((DropDownList)(object)pnlSurfaceView.FindControl(ddID)).SelectedValue);
+					int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddID)).SelectedValue);
 					EditSurface(id, null);
 				}
 			}
@@ -140,7 +140,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				string ddID = ((LinkButton)sender).ID.Replace("lnkClone", "ddlCompare");
 				if (pnlSurfaceView.FindControl(ddID) != null)
 				{
-					int id = Convert.ToInt32(((DropDownList)(object)pnlSurfaceView.FindControl(ddID)).SelectedValue);
+					int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddID)).SelectedValue);
 					CloneSurface(id);
 				}
 			}
@@ -406,7 +406,7 @@ public partial class controls_surface_surface : ISurfaceBase
 							}
 						}
 					}
-					if (rptrItem.Parent != null && rptrItem.Parent.GetType() == typeof(Repeater)) { KeepSelectedGridTab((Repeater)(object)rptrItem.Parent); }
+					if (rptrItem.Parent != null && rptrItem.Parent.GetType() == typeof(Repeater)) { KeepSelectedGridTab((Repeater)rptrItem.Parent); }
 					int pageNumber = 0;
 					int.TryParse(txbPageNumber.Value, out pageNumber);
 					int pageSize = int.Parse(ddSurfaceEntries.SelectedValue);
@@ -586,7 +586,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			{
 				CheckBox checkboxUsed = (CheckBox)sender;
 				// do the text-box toggle handy
-				TextBox txtboxUsed = (TextBox)(object)checkboxUsed.Parent.FindControl(checkboxUsed.ID + "Text");
+				TextBox txtboxUsed = (TextBox)checkboxUsed.Parent.FindControl(checkboxUsed.ID + "Text");
 				if (txtboxUsed != null)
 				{
 					txtboxUsed.Enabled = checkboxUsed.Checked;

@@ -41,14 +41,14 @@ public partial class controls_surface_surface:ISurfaceBase
             bool clearCache = false;
             #endregion
 
-            System.Collections.ArrayList aSurfaceFields = (ArrayList)xData.GetTypedByCriteriaSpecific(ASearchReturnField, ASearchReturnType, ASearchColumn, ASearchValue, ASearchOrderColumn, table_prefix, clearCache);
+            System.Collections.ArrayList aSurfaceFields = xData.GetTypedByCriteriaSpecific(ASearchReturnField, ASearchReturnType, ASearchColumn, ASearchValue, ASearchOrderColumn, table_prefix, clearCache);
 
             // Only the first comparable filter field, ordered by sequence, is used. The loop
             // exists just to take the first element of the ArrayList, and when the list is empty
             // fieldInfo stays null and no dropdown is bound.
             foreach (oSurfaceField aField in aSurfaceFields)
             {
-                fieldInfo = (oSurfaceField)aField;
+                fieldInfo = aField;
                 break;
             }
 
@@ -129,7 +129,7 @@ public partial class controls_surface_surface:ISurfaceBase
                         ASearchColumn = "surfaceId,surfaceFieldID";
                         ASearchValue = surface.recId + "," + fieldInfo.recId;
                         ASearchOrderColumn = "";
-                        ArrayList aSF = (ArrayList)xData.GetTypedByCriteriaSpecific(ASearchReturnField, typeof(oSurfaceFieldData), ASearchColumn, ASearchValue, ASearchOrderColumn, table_prefix, false);
+                        ArrayList aSF = xData.GetTypedByCriteriaSpecific(ASearchReturnField, typeof(oSurfaceFieldData), ASearchColumn, ASearchValue, ASearchOrderColumn, table_prefix, false);
 
                         ddlCompare.DataSource = aSF;
                         ddlCompare.DataValueField = "surfaceItemId";
