@@ -433,8 +433,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         case "Copy":
                             // Copy offers source fields of the same type as the field being
                             // edited, taken from the type list.
-                            string objType = ddFieldTypes.SelectedValue;
-                            BindActionSource(objType);
+                            BindActionSource(ddFieldTypes.SelectedValue);
                             break;
                     }
 

@@ -71,7 +71,6 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
     protected void btnNewField_Click(object sender, EventArgs e)
     {
         oSurfaceField field = new oSurfaceField();
-        oSurface app = new oSurface();
 
         try
         {
@@ -118,9 +117,6 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
     /// </summary>
     protected void btnNewGroupField_Click(object sender, EventArgs e)
     {
-        oSurface app = new oSurface();
-        ArrayList apps = new ArrayList();
-
         try
         {
             if (sender.GetType() == typeof(LinkButton) && this.SurfaceApp != null)
@@ -235,9 +231,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     {
                         // When the update returns false, nothing is rebuilt, no message is set and
                         // no redirect happens.
-                        bool f = framework_business.xData.UpdateTyped("recId", field.recId.ToString(), typeof(oSurfaceField), field, "pal_", false);
-
-                        if (f)
+                        if (framework_business.xData.UpdateTyped("recId", field.recId.ToString(), typeof(oSurfaceField), field, "pal_", false))
                         {
                             // After the rebuild, the session copy is refreshed so later saves keep
                             // updating this same row.
@@ -340,7 +334,6 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
     protected void lnkEditField_Click(object sender, EventArgs e)
     {
         oSurfaceField field = new oSurfaceField();
-        ArrayList apps = new ArrayList();
 
         try
         {
@@ -397,8 +390,6 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
     /// </summary>
     protected void lnkRemoveField_Click(object sender, EventArgs e)
     {
-        ArrayList apps = new ArrayList();
-
         try
         {
             if (sender.GetType() == typeof(LinkButton))

@@ -119,7 +119,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			if (sender.GetType() == typeof(LinkButton))
 			{
-				RepeaterItem rptrItem = (RepeaterItem)((LinkButton)sender).Parent;
 				int id = int.Parse(((LinkButton)sender).CommandArgument);
 				if (id > 0) { CloneSurface(id); }
 			}
@@ -158,7 +157,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			if (sender.GetType() == typeof(LinkButton))
 			{
-				LinkButton lnkClick = (LinkButton)sender;
 				int id = int.Parse(((LinkButton)sender).CommandArgument);
 				if (id > 0)
 				{
@@ -438,7 +436,6 @@ public partial class controls_surface_surface : ISurfaceBase
 				{
 					RepeaterItem rptrItem = (RepeaterItem)((LinkButton)sender).Parent;
 					oSurfaceItem surfaceItem = new oSurfaceItem();
-					ArrayList surfaceFieldDataCollection = new ArrayList();
 					if (SurfaceApp != null)
 					{
 						if (SurfaceAppItem != null)
@@ -533,7 +530,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			DropDownList ddlElement = (DropDownList)sender;
 			string ddlName = ddlElement.ID;
-			string ddlText = ddlElement.SelectedItem.Text.ToString();
 			// check if there is a reason box related to the ddl
 			if (ddlElement.Parent.FindControl("reason" + ddlName) != null)
 			{

@@ -30,8 +30,7 @@ public partial class controls_surface_surface : ISurfaceBase
             string lookupId = ctrlRadioButtonList.SelectedItem.Value;
             // Each lookup record matching the selected value applies the reason rules again. If
             // none match, the reason box is left as it was.
-            var surface = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_", false);
-            foreach (oSurfaceLookup item in surface)
+            foreach (oSurfaceLookup item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_", false))
             {
                 if (item.wantsReason)
                 {

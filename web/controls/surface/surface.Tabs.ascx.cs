@@ -491,8 +491,7 @@ public partial class controls_surface_surface:ISurfaceBase
 
                         //update last tab edited on surfaceItem, also need to make sure we don't render previous tabs when we return
                         SurfaceAppItem.lastTabCompleted = fieldTab.recId;
-                        string table_prefix = "pal_";
-                        xData.UpdateTyped("recId", SurfaceAppItem.recId.ToString(), typeof(oSurfaceItem), SurfaceAppItem, table_prefix, false);
+                        xData.UpdateTyped("recId", SurfaceAppItem.recId.ToString(), typeof(oSurfaceItem), SurfaceAppItem, "pal_", false);
                         break; //finish
                     }
                     else
