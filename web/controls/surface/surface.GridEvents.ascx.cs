@@ -101,7 +101,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				string ddID = ((LinkButton)sender).ID.Replace("lnkEdit", "ddlCompare");
 				if (pnlSurfaceView.FindControl(ddID) != null)
 				{
-					int id = Convert.ToInt32(((DropDownList)(object)pnlSurfaceView.FindControl(ddID)).SelectedValue);
+					int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddID)).SelectedValue);
 					EditSurface(id, null);
 				}
 			}
@@ -119,7 +119,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			if (sender.GetType() == typeof(LinkButton))
 			{
-				RepeaterItem rptrItem = (RepeaterItem)((LinkButton)sender).Parent;
 				int id = int.Parse(((LinkButton)sender).CommandArgument);
 				if (id > 0) { CloneSurface(id); }
 			}
@@ -140,7 +139,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				string ddID = ((LinkButton)sender).ID.Replace("lnkClone", "ddlCompare");
 				if (pnlSurfaceView.FindControl(ddID) != null)
 				{
-					int id = Convert.ToInt32(((DropDownList)(object)pnlSurfaceView.FindControl(ddID)).SelectedValue);
+					int id = Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddID)).SelectedValue);
 					CloneSurface(id);
 				}
 			}
@@ -158,7 +157,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			if (sender.GetType() == typeof(LinkButton))
 			{
-				LinkButton lnkClick = (LinkButton)sender;
 				int id = int.Parse(((LinkButton)sender).CommandArgument);
 				if (id > 0)
 				{
@@ -406,7 +404,7 @@ public partial class controls_surface_surface : ISurfaceBase
 							}
 						}
 					}
-					if (rptrItem.Parent != null && rptrItem.Parent.GetType() == typeof(Repeater)) { KeepSelectedGridTab((Repeater)(object)rptrItem.Parent); }
+					if (rptrItem.Parent != null && rptrItem.Parent.GetType() == typeof(Repeater)) { KeepSelectedGridTab((Repeater)rptrItem.Parent); }
 					int pageNumber = 0;
 					int.TryParse(txbPageNumber.Value, out pageNumber);
 					int pageSize = int.Parse(ddSurfaceEntries.SelectedValue);
@@ -438,7 +436,6 @@ public partial class controls_surface_surface : ISurfaceBase
 				{
 					RepeaterItem rptrItem = (RepeaterItem)((LinkButton)sender).Parent;
 					oSurfaceItem surfaceItem = new oSurfaceItem();
-					ArrayList surfaceFieldDataCollection = new ArrayList();
 					if (SurfaceApp != null)
 					{
 						if (SurfaceAppItem != null)
@@ -533,7 +530,6 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			DropDownList ddlElement = (DropDownList)sender;
 			string ddlName = ddlElement.ID;
-			string ddlText = ddlElement.SelectedItem.Text.ToString();
 			// check if there is a reason box related to the ddl
 			if (ddlElement.Parent.FindControl("reason" + ddlName) != null)
 			{
@@ -586,7 +582,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			{
 				CheckBox checkboxUsed = (CheckBox)sender;
 				// do the text-box toggle handy
-				TextBox txtboxUsed = (TextBox)(object)checkboxUsed.Parent.FindControl(checkboxUsed.ID + "Text");
+				TextBox txtboxUsed = (TextBox)checkboxUsed.Parent.FindControl(checkboxUsed.ID + "Text");
 				if (txtboxUsed != null)
 				{
 					txtboxUsed.Enabled = checkboxUsed.Checked;
