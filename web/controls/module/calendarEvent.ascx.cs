@@ -1019,7 +1019,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     string _path = string.Empty;
                     string _innerPath = string.Empty;
                     string _src = string.Empty;
-                    if (a.typeId == 2)
+                    if (a.typeId == (int)pNums.AttachmentType.File)
                     {
                         _path = Server.MapPath("~/upload/" + a.folderName + "/file/" + a.fileName);
                         _innerPath = HttpUtility.HtmlEncode(a.sourcePath + "/upload/" + a.folderName + "/file/" + a.fileName);
@@ -1108,7 +1108,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 html.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + HttpUtility.HtmlEncode(_note.caption) + "</div>");
 
                 // documents
-                string critarea = 17 + "," + _note.recId;
+                string critarea = (int)pNums.Module.notes + "," + _note.recId;
                 ArrayList _attachments = xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "moduleId,entityId", critarea, string.Empty, "pal_", false);
 
                 if (_attachments.Count > 0)
@@ -1132,7 +1132,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                         string _innerPath = string.Empty;
                         string _src = string.Empty;
 
-                        if (a.typeId == 2)
+                        if (a.typeId == (int)pNums.AttachmentType.File)
                         {
                             _path = Server.MapPath("~/upload/" + a.folderName + "/file/" + a.fileName);
                             _innerPath = HttpUtility.HtmlEncode(a.sourcePath + "/upload/" + a.folderName + "/file/" + a.fileName);
@@ -1214,7 +1214,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             _attachment.entityId = _entityId;
             _attachment.moduleId = 22;
             _attachment.isActive = true;
-            _attachment.typeId = e.File.ContentType.StartsWith("image") ? 1 : 2;
+            _attachment.typeId = e.File.ContentType.StartsWith("image") ? (int)pNums.AttachmentType.Image : (int)pNums.AttachmentType.File;
             _attachment.folderName = "calendar/" + Event.recId;
 
             int userId = _user.recId;
@@ -1323,7 +1323,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _save.isActive = true;
                 _save.moduleId = 22;
                 _save.title = _user.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                _save.typeId = 1;
+                _save.typeId = (int)pNums.NoteType.Note;
                 _save.userIdSaved = _user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     _save.customValue = ddNoteCustom.SelectedItem.Text;
@@ -1339,9 +1339,9 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
 
 
             _attachment.entityId = _save.recId;
-            _attachment.moduleId = 17;
+            _attachment.moduleId = (int)pNums.Module.notes;
             _attachment.isActive = true;
-            _attachment.typeId = e.File.ContentType.StartsWith("image") ? 1 : 2;
+            _attachment.typeId = e.File.ContentType.StartsWith("image") ? (int)pNums.AttachmentType.Image : (int)pNums.AttachmentType.File;
             _attachment.folderName = "calendar/" + Event.recId;
 
             int userId = _user.recId;
@@ -1448,7 +1448,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _save.isActive = true;
                 _save.moduleId = 22;
                 _save.title = _user.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                _save.typeId = 1;
+                _save.typeId = (int)pNums.NoteType.Note;
                 _save.userIdSaved = _user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     _save.customValue = ddNoteCustom.SelectedItem.Text;
