@@ -300,7 +300,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             oSetup _setup = new oSetup();
             foreach (oSetup s in xData.GetTypedCollection("recId", typeof(oSetup), "", "pal_", false))
             {
-                _setup = (oSetup)s;
+                _setup = s;
                 break;
             }
 
@@ -699,7 +699,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                         oUser _user = new oUser();
                         foreach (oUser p in xCalendar.GetUsersForCalendar(CalendarId, _uid.ToString()))
                         {
-                            _user = (oUser)p;
+                            _user = p;
                             break;
                         }
                         if (_user.recId > 0) // found patient
@@ -1009,7 +1009,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     string _fullname = "";
                     foreach (oUser _user in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", a.userIdSaved.ToString(), "", "pal_", true)) //hydrated nav props
                     {
-                        _fullname = (_user).name;
+                        _fullname = _user.name;
                         break;
                     }
 
@@ -1121,7 +1121,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
 
                         foreach (oUser _user in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", a.userIdSaved.ToString(), "", "pal_", true))
                         {
-                            _fullname = ((oUser)_user).name;
+                            _fullname = _user.name;
                             break;
                         }
 
