@@ -1234,7 +1234,6 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
-            _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
 
 
             _imgPath = Server.MapPath("~/upload/" + _attachment.folderName + "/image/");
@@ -1361,7 +1360,6 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
-            _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
 
 
             _imgPath = Server.MapPath("~/upload/" + _attachment.folderName + "/image/");

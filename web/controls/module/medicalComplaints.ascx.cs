@@ -515,7 +515,6 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
     {
         try
         {
-            Button _btnSave = (Button)sender;
             SaveComplaint();
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showComplaintForm", "$('.modComplaint" + controlMode + "').modal();", true);
         }

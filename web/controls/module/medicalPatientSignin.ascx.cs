@@ -99,7 +99,6 @@ public partial class controls_module_medicalPatientSignin : System.Web.UI.UserCo
                 if (_oneRow.RowType == DataControlRowType.DataRow)
                 {
                     //- retreive the row object in this control
-                    DataRowView rowView = (DataRowView)_oneRow.DataItem;
                     Label _lblId = (Label)_oneRow.FindControl("lblId");
                     RadioButtonList _rbl = (RadioButtonList)_oneRow.FindControl("rblPainLevel");
 
