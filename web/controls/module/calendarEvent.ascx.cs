@@ -730,8 +730,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
     {
         try
         {
-            Type type = sender.GetType();
-            if (type == typeof(LinkButton)) // remove row
+            if (sender.GetType() == typeof(LinkButton)) // remove row
             {
                 int _userId = int.Parse(((LinkButton)sender).CommandArgument);
                 if (utils.verifySession("tempUsers"))
@@ -977,8 +976,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 iconImage.Dispose();
                 fileIcon.Dispose();
 
-                string _data = Convert.ToBase64String(arrIcon);
-                src = string.Format("data:image/png;base64,{0}", _data);
+                src = string.Format("data:image/png;base64,{0}", Convert.ToBase64String(arrIcon));
             }
 
             return src;
@@ -1210,8 +1208,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 if (!SaveEvent()) return; // event not saved exit      
             }
 
-            int _entityId = Event.recId;
-            _attachment.entityId = _entityId;
+            _attachment.entityId = Event.recId;
             _attachment.moduleId = 22;
             _attachment.isActive = true;
             _attachment.typeId = e.File.ContentType.StartsWith("image") ? (int)pNums.AttachmentType.Image : (int)pNums.AttachmentType.File;

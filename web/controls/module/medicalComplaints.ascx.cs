@@ -243,8 +243,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             txtComplaintNotes.Text = MedicalPatientComplaint.complaintNotes;
             rblComplaintStatus.Items.FindByValue(MedicalPatientComplaint.isActive ? "1" : "0").Selected = true;
 
-            string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(MedicalPatientComplaint.bodyMap) + "','1');", true);
         }
         catch (Exception ex)
         {
@@ -500,8 +499,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             btnSave.Visible = true;
             controlMode = "Full";
 
-            string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(MedicalPatientComplaint.bodyMap) + "','1');", true);
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showComplaintForm", "$('.modComplaint" + controlMode + "').modal();", true);
             upComplaintForm.Update();
         }

@@ -139,8 +139,7 @@ public partial class controls_module_signin : System.Web.UI.UserControl
     
     private void BindGrid()
     {
-        System.Collections.ArrayList complaints = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientComplaints),"surfaceItemId,isActive", SurfaceItemId.ToString()+",1","", "pal_", false);
-        grdSubjectives.DataSource = complaints;
+        grdSubjectives.DataSource = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientComplaints),"surfaceItemId,isActive", SurfaceItemId.ToString()+",1","", "pal_", false);
         grdSubjectives.DataBind();
     }
 
