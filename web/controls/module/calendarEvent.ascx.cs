@@ -248,10 +248,10 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     _len = _item.Text.Length;
             }
             ddRoom.Items.Add(new ListItem("Other", "Other"));
-            ListItem _its = new ListItem(string.Empty.PadRight(_len, '-'), "Separator");
-            _its.Attributes.Add("disabled", "disabled");
+            ListItem _separator = new ListItem(string.Empty.PadRight(_len, '-'), "Separator");
+            _separator.Attributes.Add("disabled", "disabled");
 
-            ddRoom.Items.Add(_its);
+            ddRoom.Items.Add(_separator);
             ddRoom.Items.Add(new ListItem(_txt, "Manage"));
         }
         catch (Exception ex)

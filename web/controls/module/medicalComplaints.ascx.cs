@@ -436,7 +436,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
     {
         try
         {
-            LinkButton _lnkView = (LinkButton)sender;
+            LinkButton _lnkEdit = (LinkButton)sender;
             int complaintId = Int32.Parse(((LinkButton)sender).CommandArgument);
 
             if (complaintId > 0)
@@ -448,9 +448,9 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
 
                 btnSave.Visible = true;
 
-                if (_lnkView.ID.Contains("Alt"))
+                if (_lnkEdit.ID.Contains("Alt"))
                     controlMode = "Alt";
-                else if (_lnkView.ID.Contains("Patient"))
+                else if (_lnkEdit.ID.Contains("Patient"))
                     controlMode = "Patient";
                 else
                     controlMode = "Full";

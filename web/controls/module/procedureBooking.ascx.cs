@@ -185,16 +185,16 @@ public partial class controls_module_procedureBooking : System.Web.UI.UserContro
 
                             if (_procedureId>0){
                                 
-                                oMedicalPatientProcedureBooking _diag = new oMedicalPatientProcedureBooking();
-                                _diag.dateSaved = DateTime.Now;                                
-                                _diag.procedureId = _procedureId;
-                                _diag.surfaceItemId = surfaceItemId;
+                                oMedicalPatientProcedureBooking _booking = new oMedicalPatientProcedureBooking();
+                                _booking.dateSaved = DateTime.Now;                                
+                                _booking.procedureId = _procedureId;
+                                _booking.surfaceItemId = surfaceItemId;
                                 int _loggedInUser = 0;
                                 if (utils.verifySession("user")) _loggedInUser = ((oUser)Session["user"]).recId;                              
-                                _diag.userIdSaved = _loggedInUser;
-                                _diag.procedureQty = _quantity < 1 ? 1 : _quantity;
-                                _diag.recId = xData.SaveTyped("recId", typeof(oMedicalPatientProcedureBooking), _diag, "pal_");
-                                if (surfaceItemId == 0) _newList.Add(_diag);
+                                _booking.userIdSaved = _loggedInUser;
+                                _booking.procedureQty = _quantity < 1 ? 1 : _quantity;
+                                _booking.recId = xData.SaveTyped("recId", typeof(oMedicalPatientProcedureBooking), _booking, "pal_");
+                                if (surfaceItemId == 0) _newList.Add(_booking);
                             }
                         }
                     }
