@@ -248,10 +248,10 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     _len = _item.Text.Length;
             }
             ddRoom.Items.Add(new ListItem("Other", "Other"));
-            ListItem _its = new ListItem(string.Empty.PadRight(_len, '-'), "Separator");
-            _its.Attributes.Add("disabled", "disabled");
+            ListItem _separator = new ListItem(string.Empty.PadRight(_len, '-'), "Separator");
+            _separator.Attributes.Add("disabled", "disabled");
 
-            ddRoom.Items.Add(_its);
+            ddRoom.Items.Add(_separator);
             ddRoom.Items.Add(new ListItem(_txt, "Manage"));
         }
         catch (Exception ex)
@@ -300,7 +300,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             oSetup _setup = new oSetup();
             foreach (oSetup s in xData.GetTypedCollection("recId", typeof(oSetup), "", "pal_", false))
             {
-                _setup = (oSetup)s;
+                _setup = s;
                 break;
             }
 
@@ -699,7 +699,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                         oUser _user = new oUser();
                         foreach (oUser p in xCalendar.GetUsersForCalendar(CalendarId, _uid.ToString()))
                         {
-                            _user = (oUser)p;
+                            _user = p;
                             break;
                         }
                         if (_user.recId > 0) // found patient
@@ -730,8 +730,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
     {
         try
         {
-            Type type = sender.GetType();
-            if (type == typeof(LinkButton)) // remove row
+            if (sender.GetType() == typeof(LinkButton)) // remove row
             {
                 int _userId = int.Parse(((LinkButton)sender).CommandArgument);
                 if (utils.verifySession("tempUsers"))
@@ -977,8 +976,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 iconImage.Dispose();
                 fileIcon.Dispose();
 
-                string _data = Convert.ToBase64String(arrIcon);
-                src = string.Format("data:image/png;base64,{0}", _data);
+                src = string.Format("data:image/png;base64,{0}", Convert.ToBase64String(arrIcon));
             }
 
             return src;
@@ -1009,7 +1007,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     string _fullname = "";
                     foreach (oUser _user in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", a.userIdSaved.ToString(), "", "pal_", true)) //hydrated nav props
                     {
-                        _fullname = (_user).name;
+                        _fullname = _user.name;
                         break;
                     }
 
@@ -1019,7 +1017,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                     string _path = string.Empty;
                     string _innerPath = string.Empty;
                     string _src = string.Empty;
-                    if (a.typeId == 2)
+                    if (a.typeId == (int)pNums.AttachmentType.File)
                     {
                         _path = Server.MapPath("~/upload/" + a.folderName + "/file/" + a.fileName);
                         _innerPath = HttpUtility.HtmlEncode(a.sourcePath + "/upload/" + a.folderName + "/file/" + a.fileName);
@@ -1108,7 +1106,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 html.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + HttpUtility.HtmlEncode(_note.caption) + "</div>");
 
                 // documents
-                string critarea = 17 + "," + _note.recId;
+                string critarea = (int)pNums.Module.notes + "," + _note.recId;
                 ArrayList _attachments = xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "moduleId,entityId", critarea, string.Empty, "pal_", false);
 
                 if (_attachments.Count > 0)
@@ -1121,7 +1119,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
 
                         foreach (oUser _user in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", a.userIdSaved.ToString(), "", "pal_", true))
                         {
-                            _fullname = ((oUser)_user).name;
+                            _fullname = _user.name;
                             break;
                         }
 
@@ -1132,7 +1130,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                         string _innerPath = string.Empty;
                         string _src = string.Empty;
 
-                        if (a.typeId == 2)
+                        if (a.typeId == (int)pNums.AttachmentType.File)
                         {
                             _path = Server.MapPath("~/upload/" + a.folderName + "/file/" + a.fileName);
                             _innerPath = HttpUtility.HtmlEncode(a.sourcePath + "/upload/" + a.folderName + "/file/" + a.fileName);
@@ -1210,11 +1208,10 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 if (!SaveEvent()) return; // event not saved exit      
             }
 
-            int _entityId = Event.recId;
-            _attachment.entityId = _entityId;
+            _attachment.entityId = Event.recId;
             _attachment.moduleId = 22;
             _attachment.isActive = true;
-            _attachment.typeId = e.File.ContentType.StartsWith("image") ? 1 : 2;
+            _attachment.typeId = e.File.ContentType.StartsWith("image") ? (int)pNums.AttachmentType.Image : (int)pNums.AttachmentType.File;
             _attachment.folderName = "calendar/" + Event.recId;
 
             int userId = _user.recId;
@@ -1234,7 +1231,6 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
-            _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
 
 
             _imgPath = Server.MapPath("~/upload/" + _attachment.folderName + "/image/");
@@ -1323,7 +1319,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _save.isActive = true;
                 _save.moduleId = 22;
                 _save.title = _user.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                _save.typeId = 1;
+                _save.typeId = (int)pNums.NoteType.Note;
                 _save.userIdSaved = _user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     _save.customValue = ddNoteCustom.SelectedItem.Text;
@@ -1339,9 +1335,9 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
 
 
             _attachment.entityId = _save.recId;
-            _attachment.moduleId = 17;
+            _attachment.moduleId = (int)pNums.Module.notes;
             _attachment.isActive = true;
-            _attachment.typeId = e.File.ContentType.StartsWith("image") ? 1 : 2;
+            _attachment.typeId = e.File.ContentType.StartsWith("image") ? (int)pNums.AttachmentType.Image : (int)pNums.AttachmentType.File;
             _attachment.folderName = "calendar/" + Event.recId;
 
             int userId = _user.recId;
@@ -1361,7 +1357,6 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             _attachment.fileName = _attachment.entityId + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string _imgPath, _sourceFile, _thumbPath;
-            _sourceFile = _imgPath = _thumbPath = string.Empty;//set default location         
 
 
             _imgPath = Server.MapPath("~/upload/" + _attachment.folderName + "/image/");
@@ -1448,7 +1443,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 _save.isActive = true;
                 _save.moduleId = 22;
                 _save.title = _user.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                _save.typeId = 1;
+                _save.typeId = (int)pNums.NoteType.Note;
                 _save.userIdSaved = _user.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     _save.customValue = ddNoteCustom.SelectedItem.Text;

@@ -243,8 +243,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             txtComplaintNotes.Text = MedicalPatientComplaint.complaintNotes;
             rblComplaintStatus.Items.FindByValue(MedicalPatientComplaint.isActive ? "1" : "0").Selected = true;
 
-            string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(MedicalPatientComplaint.bodyMap) + "','1');", true);
         }
         catch (Exception ex)
         {
@@ -437,7 +436,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
     {
         try
         {
-            LinkButton _lnkView = (LinkButton)sender;
+            LinkButton _lnkEdit = (LinkButton)sender;
             int complaintId = Int32.Parse(((LinkButton)sender).CommandArgument);
 
             if (complaintId > 0)
@@ -449,9 +448,9 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
 
                 btnSave.Visible = true;
 
-                if (_lnkView.ID.Contains("Alt"))
+                if (_lnkEdit.ID.Contains("Alt"))
                     controlMode = "Alt";
-                else if (_lnkView.ID.Contains("Patient"))
+                else if (_lnkEdit.ID.Contains("Patient"))
                     controlMode = "Patient";
                 else
                     controlMode = "Full";
@@ -500,8 +499,7 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
             btnSave.Visible = true;
             controlMode = "Full";
 
-            string bodyHighlight = MedicalPatientComplaint.bodyMap;
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyHighlight) + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(MedicalPatientComplaint.bodyMap) + "','1');", true);
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showComplaintForm", "$('.modComplaint" + controlMode + "').modal();", true);
             upComplaintForm.Update();
         }
@@ -515,7 +513,6 @@ public partial class controls_module_medicalComplaints : System.Web.UI.UserContr
     {
         try
         {
-            Button _btnSave = (Button)sender;
             SaveComplaint();
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showComplaintForm", "$('.modComplaint" + controlMode + "').modal();", true);
         }
