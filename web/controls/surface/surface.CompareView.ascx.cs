@@ -438,7 +438,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
         try
         {
             // get the current fields in this surface
-            ArrayList surfaceFieldList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", _surfaceItem.surfaceId.ToString() + ",1," + ((int)pNums.FieldType.FlashPlayer).GetHashCode(), "sequence", "pal_", false);
+            ArrayList surfaceFieldList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", _surfaceItem.surfaceId.ToString() + ",1," + (int)pNums.FieldType.FlashPlayer, "sequence", "pal_", false);
            // get the saved data for this item
             ArrayList surfaceFieldDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId.ToString() + "," + _surfaceItem.recId.ToString(), "recId", "pal_", false);
 

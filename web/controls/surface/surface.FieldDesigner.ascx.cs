@@ -417,18 +417,16 @@ public partial class controls_surface_surface : ISurfaceBase
                         // The source list is chosen by the action's display text. Any text not
                         // matched here leaves ddActionSource as it was before.
                         case "VAT":
-                            // GetHashCode on an int returns the same number, so this passes the
-                            // field type id as text.
-                            BindActionSource(((int)pNums.FieldType.Image).GetHashCode().ToString());
+                            BindActionSource(((int)pNums.FieldType.Image).ToString());
                             break;
 
                         case "Age":
                             // Age accepts two field types, with their ids joined by "|".
-                            BindActionSource(((int)pNums.FieldType.Date).GetHashCode().ToString() + "|" + ((int)pNums.FieldType.Hidden).GetHashCode().ToString());
+                            BindActionSource(((int)pNums.FieldType.Date).ToString() + "|" + ((int)pNums.FieldType.Hidden).ToString());
                             break;
 
                         case "Gender":
-                            BindActionSource(((int)pNums.FieldType.Hidden).GetHashCode().ToString());
+                            BindActionSource(((int)pNums.FieldType.Hidden).ToString());
                             break;
                         case "Copy":
                             // Copy offers source fields of the same type as the field being
@@ -494,10 +492,10 @@ public partial class controls_surface_surface : ISurfaceBase
 
             // Only types other than Tab, Section and Group get the three-part name. Group
             // gets parent_display.
-            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Tab).GetHashCode().ToString() &&
-                ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Section).GetHashCode().ToString())
+            if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Tab).ToString() &&
+                ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Section).ToString())
             {
-                if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Group).GetHashCode().ToString())
+                if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Group).ToString())
                 {
                     //for generating surfacefieldname attribute value
                     int parentIdNum = 0;

@@ -26,7 +26,7 @@ using framework_library;
             // Stays false unless the app is a wizard and the current item reports its wizard as
             // completed. False with a restricted user means the wizard buttons are shown and the
             // method returns early.
-            bool canShowWizard = false;
+            bool wizardCompleted = false;
             try
             {
                 // Only active fields of this surface, ordered by sequence. That order decides the
@@ -1258,10 +1258,10 @@ using framework_library;
                 {
                     oSetup setup = handler.ReturnSetup();
                     if (SurfaceAppItem != null)
-                        canShowWizard = SurfaceAppItem.isWizardCompleted;
+                        wizardCompleted = SurfaceAppItem.isWizardCompleted;
 
                     //Wizard View
-                    if (!canShowWizard && currentUser.userType == pNums.UserType.retrict.GetHashCode())
+                    if (!wizardCompleted && currentUser.userType == pNums.UserType.retrict.GetHashCode())
                     {
                         ArrayList alTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + pNums.FieldType.Tab.GetHashCode(), "sequence");
                         pnlWizzardButtons.Visible = true;

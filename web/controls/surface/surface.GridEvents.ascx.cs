@@ -166,7 +166,7 @@ public partial class controls_surface_surface : ISurfaceBase
 						SurfaceAppItemId = surfaceItem.recId;
 						ActiveTabPanel = string.Empty;
 						PopulateSurfaceForm(surfaceItem, false);
-						CalculateAge("PatientInformation_PatientDetails_DateofBirth", "PatientInformation_PatientDetails_Age"); // the group every other call names (was "RalneLor")
+						CalculateAge("PatientInformation_PatientDetails_DateofBirth", "PatientInformation_PatientDetails_Age"); // the group every other call names
 						SetPatientType("PatientType_PatientType_PatientType");
 						if (SurfaceApp.isWizzard) { btnFinish.Visible = false; btnNext.Visible = true; }
 						TogglePanels("pnlSurfaceForm");
@@ -388,7 +388,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				ArrayList surfaceFieldDataCollection = new ArrayList();
 				if (SurfaceApp != null)
 				{
-					if (SurfaceAppGridEditTypeId == (int)SurfaceGridEditType.Grid) { SaveSurfaceGrid((Repeater)(object)rptrItem.Parent, SurfaceApp.recId); }
+					if (SurfaceAppGridEditTypeId == (int)SurfaceGridEditType.Grid) { SaveSurfaceGrid((Repeater)rptrItem.Parent, SurfaceApp.recId); }
 					else if (SurfaceApp != null)
 					{
 						if (SurfaceAppItem != null)
@@ -563,7 +563,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			// do we have a match where we need to toggle the visibility of another control ?
 			if (cbElement.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryonDuty")
 			{
-				Control ctlVisibility = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty"); // the form's group (divf), as the radio list toggles it (was the view's divv)
+				Control ctlVisibility = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty"); // the form's group (divf), as the radio list toggles it
 				if (ctlVisibility != null) { ctlVisibility.Visible = cbElement.Checked; }
 			}
 		}

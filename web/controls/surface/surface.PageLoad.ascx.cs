@@ -667,7 +667,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (this.SurfaceApp.isWizzard)
                 {
                     oSetup setup = handler.ReturnSetup(false);
-                    ArrayList x = new ArrayList();
+                    ArrayList tabs = new ArrayList();
 
                     if (this.SurfaceAppItem != null)
                     {
@@ -676,11 +676,11 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     if (!isWizardComplete && user.userType == UserType.retrict.GetHashCode())
                     {
-                        x = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode() + ",0", "sequence", "pal_");
+                        tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode() + ",0", "sequence", "pal_");
 
                         // Wizard buttons are shown only when there is more than one active,
                         // non-hidden tab. With one tab or none, the normal form buttons are shown.
-                        if (x.Count > 1)
+                        if (tabs.Count > 1)
                         {
                             pnlWizzardButtons.Visible = true;
                             pnlFormButtons.Visible = false;
@@ -727,9 +727,9 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
                     else
                     {
-                        x = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
+                        tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
                         // A completed wizard, or any user but the restricted one, shows its tabs as a normal form.
-                        SetTabsVisible(x, false);
+                        SetTabsVisible(tabs, false);
 
                         if (setup.code == "SHOU-1")
                         {
@@ -772,8 +772,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
 
-                    ArrayList y = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
-                    SetTabsVisibleNoWizard(y);
+                    ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
+                    SetTabsVisibleNoWizard(tabs);
                 }
                 if (!Page.IsPostBack)
                 {
@@ -961,8 +961,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 }
                 else if ((!isWizardComplete) && (ActiveTabPanel != null) && (ActiveTabPanel != string.Empty))
                 {
-                    ArrayList x = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
-                    MaintainActiveTab(x, false);
+                    ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + FieldType.Tab.GetHashCode(), "sequence", "pal_");
+                    MaintainActiveTab(tabs, false);
                 }
 
                 // The edit type defaults to 1 when the form has no grid options. Only the first

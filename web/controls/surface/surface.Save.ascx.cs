@@ -698,67 +698,65 @@ public partial class controls_surface_surface : ISurfaceBase
         {
             if (utils.verifySession("PatientType"))
             {
-                // x and y compare the raw session value with Adult and Child. Fields shown for
-                // x are hidden for y, and a value that is neither hides both groups.
-                bool x = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Adult);
-                bool y = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Child);
-
-                bool z = Convert.ToInt32(Session["PatientType"].ToString()) == PatientType.Adult.GetHashCode();
+                // isAdult and isChild compare the raw session value with Adult and Child. Fields shown
+                // for an adult are hidden for a child, and a value that is neither hides both groups.
+                bool isAdult = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Adult);
+                bool isChild = (Convert.ToInt32(Session["PatientType"].ToString()) == (int)PatientType.Child);
 
                 Control c = this.FindControl("srtPatientInformation_PatientDetails_IDPassportNumber");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_MobileNumber");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_TelephoneH");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_TelephoneW");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_EmailAddress");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_NumberofChildren");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_AgesofChildren");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_EmployerName");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PatientDetails_Occupation");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
 
                 c = this.FindControl("srtPatientInformation_PatientDetails_Age");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PatientDetails_BirthHeightcm");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PatientDetails_BirthWeightkg");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PatientDetails_CurrentHeightcm");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PatientDetails_CurrentWeightkg");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PatientDetails_Placeholder");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
 
                 c = this.FindControl("divfPatientInformation_MotherDetails");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("divfPatientInformation_FatherDetails");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("divfPatientInformation_SpouseDetailsifapplicable");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
 
                 c = this.FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromPatient");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromSpouse");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromMother");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromFather");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
 
                 c = this.FindControl("srtPatientInformation_EmergencyContact_CopyFromSpouse");
-                if (c != null) c.Visible = x;
+                if (c != null) c.Visible = isAdult;
                 c = this.FindControl("srtPatientInformation_EmergencyContact_CopyFromMother");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
                 c = this.FindControl("srtPatientInformation_EmergencyContact_CopyFromFather");
-                if (c != null) c.Visible = y;
+                if (c != null) c.Visible = isChild;
 
                 // Visibility set on the server reaches the browser on a partial postback only when
                 // the enclosing UpdatePanel is updated: the groups (divf) are in upSurface.

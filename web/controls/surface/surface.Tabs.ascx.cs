@@ -765,11 +765,11 @@ public partial class controls_surface_surface:ISurfaceBase
 
             // If several ToggleViewing "Visible" actions exist, the last recId found wins. If none
             // exist, valueToCheck stays empty.
-            foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.ActionType.ToggleViewing).GetHashCode() + ",Visible", "", "pal_", false))
+            foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", (int)pNums.ActionType.ToggleViewing + ",Visible", "", "pal_", false))
                 valueToCheck = action.recId.ToString();
 
             //get surface action
-            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + ((int)pNums.ActionType.ToggleViewing).GetHashCode() + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
+            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
             {
                 // Only the first dependent field whose actionValue equals the checkbox text is
                 // handled, because of the break at the end of this block.
@@ -886,11 +886,11 @@ public partial class controls_surface_surface:ISurfaceBase
 
             string valueToCheck = "";
 
-            foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.ActionType.ToggleViewing).GetHashCode() + ",Visible", "", "pal_", false))
+            foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", (int)pNums.ActionType.ToggleViewing + ",Visible", "", "pal_", false))
                 valueToCheck = action.recId.ToString();
 
             //get surface action
-            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + ((int)pNums.ActionType.ToggleViewing).GetHashCode() + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
+            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
             {
                 //get the corresponding control with the field name and check if control is visible
                 System.Web.UI.Control control = pnlSurfaceForm.FindControl("divToggleView" + fieldTab.surfaceFieldName);
