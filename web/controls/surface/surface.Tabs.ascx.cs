@@ -769,14 +769,14 @@ public partial class controls_surface_surface:ISurfaceBase
                 valueToCheck = action.recId.ToString();
 
             //get surface action
-            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
+            foreach (oSurfaceField dependentField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
             {
                 // Only the first dependent field whose actionValue equals the checkbox text is
                 // handled, because of the break at the end of this block.
-                if (chkBox.Text == fieldTab.actionValue)
+                if (chkBox.Text == dependentField.actionValue)
                 {
                     //get the corresponding control with the field name and check if control is visible
-                    System.Web.UI.Control control = pnlSurfaceForm.FindControl("divToggleView" + fieldTab.surfaceFieldName);
+                    System.Web.UI.Control control = pnlSurfaceForm.FindControl("divToggleView" + dependentField.surfaceFieldName);
 
                     if (control != null)
                         control.Visible = chkBox.Checked;
@@ -784,25 +784,25 @@ public partial class controls_surface_surface:ISurfaceBase
                     if (!chkBox.Checked)
                     {
                         //clear values of entered fields if control is to be not visible
-                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldTab.surfaceFieldTypeId))
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), dependentField.surfaceFieldTypeId))
                         {
                             case pNums.FieldType.Text:
                             case pNums.FieldType.Number:
                             case pNums.FieldType.txtEmail:
                             case pNums.FieldType.Date:
-                                ((TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Text = "";
+                                ((TextBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Text = "";
                                 break;
                             case pNums.FieldType.DropDown:
-                                ((DropDownList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
+                                ((DropDownList)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.Checkbox:
-                                ((CheckBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Checked = false;
+                                ((CheckBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Checked = false;
                                 break;
                             case pNums.FieldType.RadioButtonList:
-                                ((RadioButtonList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
+                                ((RadioButtonList)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.Note:
-                                ((HtmlTextArea)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Value = "";
+                                ((HtmlTextArea)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Value = "";
                                 break;
                             case pNums.FieldType.txtMultiple:
                                 bool controlWasFound = false;
@@ -814,7 +814,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                 {
                                     controlWasFound = false;
                                     partNumber += 1;
-                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + partNumber.ToString());
+                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName + partNumber.ToString());
                                     if (txtMultiple != null)
                                     {
                                         txtMultiple.Text = "";
@@ -833,7 +833,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                 }
                                 break;
                             case pNums.FieldType.CheckBoxList:
-                                System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName);
+                                System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName);
                                 if (pnlChk != null)
                                 {
                                     foreach (System.Web.UI.Control parentControl in pnlChk.Controls)
@@ -890,40 +890,40 @@ public partial class controls_surface_surface:ISurfaceBase
                 valueToCheck = action.recId.ToString();
 
             //get surface action
-            foreach (oSurfaceField fieldTab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
+            foreach (oSurfaceField dependentField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleViewing + "," + valueToCheck + "," + surfaceField.recId, "", "pal_", false))
             {
                 //get the corresponding control with the field name and check if control is visible
-                System.Web.UI.Control control = pnlSurfaceForm.FindControl("divToggleView" + fieldTab.surfaceFieldName);
+                System.Web.UI.Control control = pnlSurfaceForm.FindControl("divToggleView" + dependentField.surfaceFieldName);
 
                 if (control != null)
                 {
                     // The option text may contain "&nbsp;" padding. Both the "&nbsp;" and "&nbsp"
                     // forms are removed before comparing with actionValue.
-                    if (rbl.SelectedItem != null && rbl.SelectedItem.Text.Replace("&nbsp;", "").Replace("&nbsp", "") == fieldTab.actionValue)
+                    if (rbl.SelectedItem != null && rbl.SelectedItem.Text.Replace("&nbsp;", "").Replace("&nbsp", "") == dependentField.actionValue)
                         control.Visible = true;
                     else
                     {
                         control.Visible = false;
 
-                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldTab.surfaceFieldTypeId))
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), dependentField.surfaceFieldTypeId))
                         {
                             case pNums.FieldType.Text:
                             case pNums.FieldType.Number:
                             case pNums.FieldType.txtEmail:
                             case pNums.FieldType.Date:
-                                ((TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Text = "";
+                                ((TextBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Text = "";
                                 break;
                             case pNums.FieldType.DropDown:
-                                ((DropDownList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
+                                ((DropDownList)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.Checkbox:
-                                ((CheckBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Checked = false;
+                                ((CheckBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Checked = false;
                                 break;
                             case pNums.FieldType.RadioButtonList:
-                                ((RadioButtonList)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).ClearSelection();
+                                ((RadioButtonList)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.Note:
-                                ((HtmlTextArea)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName)).Value = "";
+                                ((HtmlTextArea)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName)).Value = "";
                                 break;
                             case pNums.FieldType.txtMultiple:
                                 bool controlWasFound = false;
@@ -932,7 +932,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                 {
                                     controlWasFound = false;
                                     partNumber += 1;
-                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName + partNumber.ToString());
+                                    TextBox txtMultiple = (TextBox)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName + partNumber.ToString());
                                     if (txtMultiple != null)
                                     {
                                         txtMultiple.Text = "";
@@ -951,7 +951,7 @@ public partial class controls_surface_surface:ISurfaceBase
                                 }
                                 break;
                             case pNums.FieldType.CheckBoxList:
-                                System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(fieldTab.surfaceFieldName);
+                                System.Web.UI.WebControls.Panel pnlChk = (Panel)pnlSurfaceForm.FindControl(dependentField.surfaceFieldName);
                                 if (pnlChk != null)
                                 {
                                     foreach (System.Web.UI.Control parentControl in pnlChk.Controls)

@@ -393,7 +393,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     if ((field.surfaceFieldTypeId != (int)pNums.FieldType.txtMultiple) || (field.surfaceFieldTypeId != (int)pNums.FieldType.txtMultiple) && (field.isGrid && field.isActive))
                     {
                         Label lblToSort = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
-                        Label lblDateSort = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+                        Label lblCell = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
 
 
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
@@ -413,7 +413,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // and ToggleGridEdit decodes them when it copies a
                                             // label's text into a lookup. The two need to stay
                                             // paired.
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(cellValue);
+                                            lblCell.Text = HttpUtility.HtmlEncode(cellValue);
                                             lblToSort.Text = HttpUtility.HtmlEncode(cellValue);
 
                                         }
@@ -421,7 +421,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         {
                                             txt.AddCssClass("noShow");
                                             fieldData.surfaceFieldValueChar = txt.Text;
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                            lblCell.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                             lblToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                         }
 
@@ -437,7 +437,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             string cellValue = string.Empty;
                                             if (dtRow.Rows.Count > 0) cellValue = dtRow.Rows[0]["surfaceFieldValueNum"].ToString();
                                             txt.Text = cellValue;
-                                            lblDateSort.Text = cellValue;
+                                            lblCell.Text = cellValue;
                                             lblToSort.Text = cellValue;
 
                                         }
@@ -449,7 +449,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // "abc" or "1.5" is therefore stored as 0.
                                             int.TryParse(txt.Text, out intTxtValue);
                                             fieldData.surfaceFieldValueNum = intTxtValue;
-                                            lblDateSort.Text = fieldData.surfaceFieldValueNum.ToString();
+                                            lblCell.Text = fieldData.surfaceFieldValueNum.ToString();
                                             lblToSort.Text = fieldData.surfaceFieldValueNum.ToString();
                                         }
                                     break;
@@ -465,7 +465,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             string cellValue = string.Empty;
                                             if (dtRow.Rows.Count > 0) cellValue = dtRow.Rows[0]["surfaceFieldValueDecimal"].ToString();
                                             txt.Text = cellValue;
-                                            lblDateSort.Text = cellValue;
+                                            lblCell.Text = cellValue;
                                             lblToSort.Text = cellValue;
                                         }
                                         else
@@ -478,7 +478,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // separators.
                                             decimal.TryParse(txt.Text, out decTxtValue);
                                             fieldData.surfaceFieldValueDecimal = decTxtValue;
-                                            lblDateSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
+                                            lblCell.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                             lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                         }
                                     break;
@@ -499,7 +499,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             if (ddl.Items.FindByValue(cellValue) != null) ddl.SelectedValue = cellValue;
                                             // SelectedItem is null when the list has no items, so
                                             // an empty lookup list throws here.
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
+                                            lblCell.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
                                             lblToSort.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
 
                                         }
@@ -511,7 +511,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // lookup id 0.
                                             int.TryParse(ddl.SelectedValue, out iDDLValue);
                                             fieldData.surfaceFieldLookupID = iDDLValue;
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
+                                            lblCell.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
                                             lblToSort.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
                                         }
                                     break;
@@ -532,7 +532,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             if (dtRow.Rows.Count > 0) cellValue = Convert.ToDateTime(dtRow.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
                                             txtDate.Text = cellValue;
 
-                                            lblDateSort.Text = cellValue;
+                                            lblCell.Text = cellValue;
                                             lblToSort.Text = cellValue;
                                         }
                                         else
@@ -544,7 +544,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             if (txtDate.Text != string.Empty)
                                             {
                                                 fieldData.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
-                                                lblDateSort.Text = fieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                                lblCell.Text = fieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                                 lblToSort.Text = fieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                             }
                                         }
@@ -605,7 +605,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             string cellValue = string.Empty;
                                             if (dtRow.Rows.Count > 0) cellValue = dtRow.Rows[0]["surfaceFieldValueChar"].ToString();
                                             taLongChar.Value = cellValue;
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(cellValue);
+                                            lblCell.Text = HttpUtility.HtmlEncode(cellValue);
                                             lblToSort.Text = HttpUtility.HtmlEncode(cellValue);
 
                                         }
@@ -616,7 +616,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // textarea.
                                             taLongChar.Attributes.Add("class", "noShow");
                                             fieldData.surfaceFieldValueChar = taLongChar.Value;
-                                            lblDateSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                            lblCell.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                             lblToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                         }
                                     break;

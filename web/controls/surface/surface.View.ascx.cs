@@ -26,11 +26,11 @@ public partial class controls_surface_surface : ISurfaceBase {
     {
         try
         {
-            string controlIdxX = "";
+            string childIdInfix = "";
             // Child surfaces put their surfaceId into every control ID so they do not collide with
             // the parent's controls. For example, field "Name" on surface 12 becomes "lblv12Name"
             // as a child and "lblvName" at top level.
-            if (isChild) { controlIdxX = _surfaceItem.surfaceId.ToString(); }
+            if (isChild) { childIdInfix = _surfaceItem.surfaceId.ToString(); }
 
 
             DataTable dt = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
@@ -58,7 +58,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                 // accessLevel. The fields inside are still filled in.
                 if(field.surfaceFieldTypeId ==  pNums.FieldType.Section.GetHashCode() || field.surfaceFieldTypeId ==  pNums.FieldType.Group.GetHashCode()) 
                 { 
-                    Control div = pnlSurfaceForm.FindControl("divv" + controlIdxX + field.surfaceFieldName);
+                    Control div = pnlSurfaceForm.FindControl("divv" + childIdInfix + field.surfaceFieldName);
                     if (div != null) { div.Visible = user.userType >= field.accessLevel; }
                 }
 
@@ -132,7 +132,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                             // The image div is named after this field, not the
                                             // related one. bypassrest keeps the value label from
                                             // being written afterwards.
-                                            HtmlGenericControl divRelatedImage = (HtmlGenericControl)pnlSurfaceForm.FindControl("v" + controlIdxX + field.surfaceFieldName + "Div");
+                                            HtmlGenericControl divRelatedImage = (HtmlGenericControl)pnlSurfaceForm.FindControl("v" + childIdInfix + field.surfaceFieldName + "Div");
                                             if (divRelatedImage != null)
                                             {
                                                 string imageURL = "/images/placeholder.png";
@@ -172,12 +172,12 @@ public partial class controls_surface_surface : ISurfaceBase {
                         }
                         // The caption label gets the related field's display name, or this field's
                         // own name for the "user" and "date" cases.
-                        Label lblLookupRelatesLabel = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName + "Label");
+                        Label lblLookupRelatesLabel = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName + "Label");
                         if (lblLookupRelatesLabel != null) { lblLookupRelatesLabel.Text = LookupRelatesDisplay; }
 
                         if (!bypassrest)
                         {
-                            Label lblLookupRelatesValue = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName + "Value");
+                            Label lblLookupRelatesValue = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName + "Value");
                             if (lblLookupRelatesValue != null) { lblLookupRelatesValue.Text = HttpUtility.HtmlEncode(LookupRelatesValue); }
                             else { }
 
@@ -187,7 +187,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Text:
-                        Label lblChar = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblChar = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblChar != null)
                         {
                             // The label is reset first so it shows empty, not markup text, when no
@@ -207,7 +207,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Number:
-                        Label lblNumeric = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblNumeric = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblNumeric != null)
                         {
                             lblNumeric.Text = "";
@@ -223,7 +223,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Decimal:
-                        Label lblDecimal = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblDecimal = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblDecimal != null)
                         {
                             lblDecimal.Text = "";
@@ -239,7 +239,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.RadioButtonList:
-                        Label lblLookup = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblLookup = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblLookup != null)
                         {
                             lblLookup.Text = "";
@@ -259,7 +259,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                    case pNums.FieldType.MultiSelect:
-                        Label lblLookupMulti = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblLookupMulti = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblLookupMulti != null)
                         {
                             lblLookupMulti.Text = "";
@@ -297,7 +297,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Date:
-                        Label lblDate = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblDate = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblDate != null)
                         {
                             lblDate.Text = "";
@@ -315,7 +315,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Checkbox:
-                        Label lblBoolean = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblBoolean = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblBoolean != null)
                         {
                             // "No" is the default, so a missing row and a false value look the
@@ -341,9 +341,9 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                         // The grid container's ID also includes the field's surfaceId and an
                         // underscore before the field name.
-                        HtmlGenericControl divChildren = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + controlIdxX + field.surfaceFieldName);
+                        HtmlGenericControl divChildren = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + childIdInfix + field.surfaceFieldName);
                         // Any container will do: BindChildGrid reads it as a Panel.
-                        Control divChildrenRepeater = pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + controlIdxX + field.surfaceId + "_" + field.surfaceFieldName);
+                        Control divChildrenRepeater = pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + childIdInfix + field.surfaceId + "_" + field.surfaceFieldName);
 
                         if (divChildren != null && divChildrenRepeater != null)
                         {
@@ -409,7 +409,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
 
                     case pNums.FieldType.DropDown:
-                        Label lblLookup_v = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblLookup_v = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblLookup_v != null)
                         {
                             lblLookup_v.Text = "";
@@ -429,7 +429,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Note:
-                        HtmlTextArea txtaField = (HtmlTextArea)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        HtmlTextArea txtaField = (HtmlTextArea)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (txtaField != null)
                         {
                             txtaField.Value = "";
@@ -445,7 +445,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Currency:
-                        Label lblDecimal_v = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblDecimal_v = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblDecimal_v != null)
                         {
                             lblDecimal_v.Text = "";
@@ -461,7 +461,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.CheckBoxList:
-                        Label lblMultiCheck = (Label)pnlSurfaceView.FindControl("lblv" + controlIdxX + field.surfaceFieldName);
+                        Label lblMultiCheck = (Label)pnlSurfaceView.FindControl("lblv" + childIdInfix + field.surfaceFieldName);
                         if (lblMultiCheck != null)
                         {
                             lblMultiCheck.Text = "";
@@ -519,7 +519,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
 
                         // Unlike the label cases, the image div is looked up in pnlSurfaceForm.
-                        HtmlGenericControl divImage = (HtmlGenericControl)pnlSurfaceForm.FindControl("v" + controlIdxX + field.surfaceFieldName + "Div");
+                        HtmlGenericControl divImage = (HtmlGenericControl)pnlSurfaceForm.FindControl("v" + childIdInfix + field.surfaceFieldName + "Div");
                         if (divImage != null)
                         {
                             // The placeholder stays when there is no stored row or the stored file
@@ -607,7 +607,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                         break;
 
                     case pNums.FieldType.Button:
-                        Button btnProfilePatientStatus = (Button)pnlSurfaceForm.FindControl("btnv" + controlIdxX + field.surfaceFieldName);
+                        Button btnProfilePatientStatus = (Button)pnlSurfaceForm.FindControl("btnv" + childIdInfix + field.surfaceFieldName);
 
 
                         if (btnProfilePatientStatus != null && field.surfaceFieldName == "PatientProfile_PatientStatus")
